@@ -1,0 +1,34 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public class MapBoardDropInput : MonoBehaviour, IPointerDownHandler, IPointerEnterHandler
+{
+    public int x;
+    public int y;
+
+    bool isDrag;
+
+    public void OnPointerDown(PointerEventData eventData)
+    {
+        if (eventData.button == PointerEventData.InputButton.Left)
+        {
+            MapToolManager.Instance.ClickMapBoardDropInput(gameObject);
+        }
+        else if (eventData.button == PointerEventData.InputButton.Right)
+        {
+            MapToolManager.Instance.DespawnChild(gameObject);
+        }
+    }
+
+    public void OnPointerEnter(PointerEventData eventData)
+    {
+        if (Input.GetMouseButton(0))
+        {
+            MapToolManager.Instance.ClickMapBoardDropInput(gameObject);
+        }
+        else if (Input.GetMouseButton(1))
+        {
+            MapToolManager.Instance.DespawnChild(gameObject);
+        }
+    }
+}
