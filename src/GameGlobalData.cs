@@ -510,7 +510,7 @@ public class GameGlobalData
     /// onRankingUpdated reaches every subscriber, and there is no replay, so a subscriber only
     /// receives values sent after it subscribes.
     /// </summary>
-    public static UniRx.IObservable<int> OnRankingLoadAsObservable()
+    public static IObservable<int> OnRankingLoadAsObservable()
     {
         return onRankingUpdated;
     }

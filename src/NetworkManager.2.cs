@@ -122,7 +122,7 @@ public partial class NetworkManager : Singleton<NetworkManager>
     ////////////////////////////////////////////////////////
     #region // Country Code
 
-    public UniRx.IObservable<NETWORK_ERROR_CODE> GetCountryCode()
+    public IObservable<NETWORK_ERROR_CODE> GetCountryCode()
     {
         // Each subscription starts a new lookup. Disposing it does not cancel the request, because
         // the returned disposable is empty.

@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Host
+{
+	// The scenes the game loads and the root objects each held in Unity: the components that carry inspector
+	// wiring and are found, not created. Each root is a placeholder object named after its component; a type not
+	// compiled into the game is skipped, and so is one the scene already holds (Lobby.map is the MiniMap).
+	// The pools make themselves on use.
+	public static class SceneTable
+	{
+		public const string TitleScene = "Title";
+
+		public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
+		{
+			[TitleScene] = new[]
+			{
+				"GameStart", "Version_TP", "Login", "ForceUpdatePopup", "LogInConnectionLostPopup",
+			},
+			["Lobby"] = new[]
+			{
+				"Lobby", "StageManager", "MiniMap", "TreasureboxManager", "ForceUpdatePopup",
+			},
+			["GamePlay"] = new[]
+			{
+				"GamePlay", "UIManager", "SlideManager", "TutorialManager", "ItemUsePopup", "GameManager", "MatchManager",
+				"MoveManager", "ScoreManager", "GoalManager", "CreateManager", "DestroyManager", "HintManager", "TimelineManager",
+				"ShuffleManager", "GlobalDataManager", "DataParsingManager", "OrderInLayerManager", "TweenManager",
+			},
+			// Developer map-tool scenes.
+			["Maptool"] = new[] { "HotKeyManager", "DontMaptool" },
+			["MapToolScene3"] = new[] { "HotKeyManager", "DontMaptool" },
+		};
+
+		static readonly Assembly game = Assembly.Load("Game");
+
+		/// <summary>A type of the game (or of the stand-ins) by its full name.</summary>
+		public static Type FindType(string name) => game.GetType(name) ?? typeof(GameObject).Assembly.GetType(name);
+
+		/// <summary>Registers the table with the engine (build order: the title scene first).</summary>
+		public static void Install()
+		{
+			SceneManager.BuildScenes.Clear();
+			SceneManager.BuildScenes.AddRange(Scenes.Keys);
+			SceneManager.SceneBuilder = Build;
+		}
+
+		// As a scene load does: every root is made and wired first, then all are active and they wake in order.
+		public static bool Build(string scene)
+		{
+			if (!Scenes.TryGetValue(scene, out string[] roots))
+				return false;
+			var made = new List<GameObject>();
+			foreach (string name in roots)
+			{
+				Type type = game.GetType(name);
+				if (type == null || UnityEngine.Object.FindObjectOfType(type) != null || made.Any(g => g.GetComponentsInChildren(type, true).Length > 0))
+					continue;
+				GameObject go = Engine.CreatePlaceholder(name);
+				go.SetActive(false);
+				go.AddComponent(type);
+				made.Add(go);
+			}
+			Engine.ActivateTogether(made);
+			return true;
+		}
+	}
+}

@@ -1,0 +1,176 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+
+namespace Host
+{
+	// One run of the game: the title scene built from the scene table over a data folder, driven by typed commands
+	// (what a player's finger and eyes do). The host feeds it standard input; tests call Run directly.
+	public sealed partial class Session
+	{
+		/// <summary>Steps at the wall clock's pace (the host); otherwise frames run back to back (tests).</summary>
+		public bool RealTime { get; set; }
+		public bool Quit => Engine.QuitRequested;
+		readonly Stopwatch clock = Stopwatch.StartNew();
+		double lastFrame;
+
+		public Session(string dataFolder, string scene = SceneTable.TitleScene)
+		{
+			Engine.Reset(dataFolder);
+			SceneTable.Install();
+			Engine.LoadScene(scene);
+		}
+
+		/// <summary>One frame: as long as the wall clock has moved since the last (RealTime), or 1/60 s.</summary>
+		public void Tick()
+		{
+			double now = clock.Elapsed.TotalSeconds;
+			Engine.Step(RealTime ? (float)Math.Max(now - lastFrame, 0.001) : Engine.FrameTime);
+			lastFrame = now;
+		}
+
+		/// <summary>Runs frames for that many seconds of game-clock time.</summary>
+		public void Wait(float seconds)
+		{
+			if (!RealTime)
+			{
+				Engine.RunFor(seconds);
+				return;
+			}
+			double end = clock.Elapsed.TotalSeconds + seconds;
+			while (!Quit && clock.Elapsed.TotalSeconds < end)
+			{
+				Tick();
+				Thread.Sleep(TimeSpan.FromSeconds(Math.Max(0, lastFrame + Engine.FrameTime - clock.Elapsed.TotalSeconds)));
+			}
+		}
+
+		/// <summary>Executes one command line and answers what it printed.</summary>
+		public string Run(string line)
+		{
+			string output = "";
+			Engine.Execute(() => output = Execute(line));
+			return output;
+		}
+
+		string Execute(string line)
+		{
+			string[] words = Split(line);
+			if (words.Length == 0)
+				return "";
+			string arg = words.Length > 1 ? string.Join(" ", words.Skip(1)) : "";
+			try
+			{
+				switch (words[0].ToLowerInvariant())
+				{
+					case "screen": return Screen();
+					case "call": return Call(words.Skip(1).ToArray());
+					case "click": return Click(arg);
+					case "type": return words.Length < 2 ? "usage: type <name> <text>\n" : Type(words[1], string.Join(" ", words.Skip(2)));
+					case "key": return Key(arg);
+					case "wait": Wait(float.Parse(arg, CultureInfo.InvariantCulture)); return "";
+					case "offline": Application.Online = false; return "";
+					case "online": Application.Online = true; return "";
+					case "quit": Engine.Quit(); return "";
+					default: return "commands: screen, call <Type>.<Method> [args], click <name>, key <KeyCode>, type <name> <text>, wait <seconds>, offline, online, quit\n";
+				}
+			}
+			catch (Exception e)
+			{
+				return $"error: {e.Message}\n";
+			}
+		}
+
+		// Words split on spaces; "double quotes" keep spaces.
+		static string[] Split(string line)
+		{
+			var words = new List<string>();
+			foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(line ?? "", "\"([^\"]*)\"|(\\S+)"))
+				words.Add(m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value);
+			return words.ToArray();
+		}
+
+		// The active objects of the loaded scenes as an indented tree, with what each UI component shows.
+		string Screen()
+		{
+			var sb = new StringBuilder();
+			sb.AppendLine($"scene {UnityEngine.SceneManagement.SceneManager.GetActiveScene().name}");
+			foreach (GameObject root in Engine.Roots())
+				Print(root, 0, sb);
+			return sb.ToString();
+		}
+		void Print(GameObject go, int depth, StringBuilder sb)
+		{
+			if (!go.activeInHierarchy || (go.hideFlags & HideFlags.HideInHierarchy) != 0)
+				return;
+			sb.Append(' ', depth * 2).Append(go.name).Append(Describe(go)).AppendLine();
+			foreach (Transform child in go.transform)
+				Print(child.gameObject, depth + 1, sb);
+		}
+
+		// call <Type>.<Method> [args]: as a button wired in the inspector would call it.
+		string Call(string[] args)
+		{
+			int dot = args.Length > 0 ? args[0].LastIndexOf('.') : -1;
+			if (dot < 0)
+				return "usage: call <Type>.<Method> [args]\n";
+			System.Type type = SceneTable.FindType(args[0].Substring(0, dot));
+			if (type == null)
+				return $"no type {args[0].Substring(0, dot)}\n";
+			string name = args[0].Substring(dot + 1);
+			MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy)
+				.Where(m => m.Name == name && m.GetParameters().Count(p => !p.IsOptional) <= args.Length - 1 && m.GetParameters().Length >= args.Length - 1)
+				.OrderBy(m => m.IsPublic ? 0 : 1).FirstOrDefault();
+			if (method == null)
+				return $"no method {type.Name}.{name} taking {args.Length - 1} argument(s)\n";
+			var target = UnityEngine.Object.FindObjectsOfType(type).OfType<Component>().FirstOrDefault(c => !(c is Behaviour b) || b.isActiveAndEnabled);
+			if (target == null && !method.IsStatic)
+				return $"no active {type.Name}\n";
+			ParameterInfo[] ps = method.GetParameters();
+			object[] values = ps.Select((p, i) => i + 1 < args.Length ? Convert(args[i + 1], p.ParameterType) : p.DefaultValue).ToArray();
+			object result;
+			try
+			{
+				result = method.Invoke(method.IsStatic ? null : target, values);
+			}
+			catch (TargetInvocationException e)
+			{
+				UnityEngine.Debug.LogException(e.InnerException);
+				return $"error: {e.InnerException.GetType().Name}: {e.InnerException.Message}\n";
+			}
+			return method.ReturnType == typeof(void) ? "" : $"{result}\n";
+		}
+
+		static object Convert(string s, System.Type t)
+		{
+			if (t == typeof(string))
+				return s;
+			if (t.IsEnum)
+				return Enum.Parse(t, s, true);
+			if (t == typeof(bool))
+				return s == "1" || bool.Parse(s);
+			return System.Convert.ChangeType(s, Nullable.GetUnderlyingType(t) ?? t, CultureInfo.InvariantCulture);
+		}
+
+		// key <KeyCode>: down for one frame (Escape is Android's back button), up on the next.
+		string Key(string name)
+		{
+			Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), name, true));
+			Tick();
+			Tick();
+			return "";
+		}
+
+		// The active object of that name (or path ending "Parent/Name"); the one made last when several are shown.
+		static IEnumerable<GameObject> Named(string name) =>
+			Engine.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject)
+				.Where(g => Path(g) == name || Path(g).EndsWith("/" + name)).Reverse();
+		static string Path(GameObject g) => g.transform.parent == null ? g.name : Path(g.transform.parent.gameObject) + "/" + g.name;
+	}
+}

@@ -1,0 +1,21 @@
+// Stand-in for Unity's Color.
+using System;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public struct Color : IEquatable<Color>
+	{
+		public float r, g, b, a;
+		public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+		public Color(float r, float g, float b) : this(r, g, b, 1) { }
+		public static Color white => new Color(1, 1, 1, 1);
+		public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1);
+		public static bool operator ==(Color x, Color y) => x.Equals(y);
+		public static bool operator !=(Color x, Color y) => !x.Equals(y);
+		public bool Equals(Color o) => r == o.r && g == o.g && b == o.b && a == o.a;
+		public override bool Equals(object o) => o is Color c && Equals(c);
+		public override int GetHashCode() => HashCode.Combine(r, g, b, a);
+		public override string ToString() => $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
+	}
+}
