@@ -251,7 +251,7 @@ public class Buy2Get1Popup : PopupSingleton<Buy2Get1Popup>
         purchaseInProgress = false;
         Singleton<NetworkManager>.Instance.ShowLoadingAnimation(false, false);
 
-        Ez.Singleton<Ez.FacebookManager>.Instance.SendAppEventIAPFail(r.ToString());
+        Singleton<FacebookManager>.Instance.SendAppEventIAPFail(r.ToString());
 
         // GameGlobalData.productID is read here but not set in this class. It is assumed to be
         // filled in by the earlier SetCoinPurchaseInfo or SetPackagePurchaseInfo call.

@@ -587,7 +587,7 @@ public class ComtinuePopup : PopupSingleton<ComtinuePopup>
     }
 
     /// <summary>
-    /// When the out of move ad popup is shown the fail result is only sent from its Callback; the
+    /// When the out of move ad popup is shown the fail result is only sent from its onFail; the
     /// other callback does nothing, so that path leaves the level unresolved here.
     /// </summary>
     private void gotoFail()
@@ -595,11 +595,11 @@ public class ComtinuePopup : PopupSingleton<ComtinuePopup>
         if (MetaContentsManager.IsOutOfMoveAdTarget())
         {
             PopupSingleton<OutOfMoveAdPopup>.Instance.ShowPopup(
-                        myCallback: () =>
+                        onContinue: () =>
                         {
                             return;
                         },
-                        Callback: () =>
+                        onFail: () =>
                         {
                             this.OnFailProcess();
                         }

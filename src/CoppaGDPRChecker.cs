@@ -9,7 +9,7 @@ using UniRx;
 /// Singleton that decides at startup whether the age prompt and the privacy consent screen must be
 /// shown. Call Initialize first, then CheckCoppaGDPR once both server checks can complete.
 /// </summary>
-public class CoppaGDPRChecker : Singleton<CoppaGDPRChecker>
+public partial class CoppaGDPRChecker : Singleton<CoppaGDPRChecker>
 {
     protected CoppaGDPRChecker() { }
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Facebook.Unity;
-using GameDataManager;
+using static GameDataManager;
 
 public partial class FacebookManager : Singleton<FacebookManager>
 {

@@ -7,7 +7,7 @@ using ICSharpCode.SharpZipLib.Zip;
 using UnityEngine.UI;
 using UnityEngine.Purchasing.Security;
 
-public class GameGlobalData
+public partial class GameGlobalData
 {
     public static List<List<int>> dropAbleColor;
     public static List<HexaObjectDefine.ColorType> randomColorList;
@@ -341,6 +341,8 @@ public class GameGlobalData
         EXCLUSIVE_PACK, //모바일 이벤트
         PIGGY_BANK, //모바일 이벤트
         ETC, // 기타 = 라이브에서 오는거 없음??
+        REGULAR_COIN_PACK = COIN_PACK,
+        DEFAULT = COIN_PACK,
     };
 
     public enum eSpecialPkgWhere

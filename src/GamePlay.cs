@@ -10,7 +10,7 @@ using UnityEngine.Purchasing;
 using UniRx;
 using DG.Tweening;
 using JsonFx.Json;
-using HexaObjectDefine;
+using static HexaObjectDefine;
 
 public class GamePlay : Singleton<GamePlay> {
 	private Dictionary<string, string> gameData;	// 맵툴 연동시 사용하는 변수들

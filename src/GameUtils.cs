@@ -9,7 +9,7 @@ using UnityEngine.UI;
 
 using TPObject;
 
-public class GameUtils : Singleton<GameUtils>
+public partial class GameUtils : Singleton<GameUtils>
 {
     #region EffectBlockType
     #endregion

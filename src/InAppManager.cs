@@ -6,7 +6,7 @@ using System;
 /// Single store listener for the game. Only one purchase is in flight at a time, because each
 /// Purchase call overwrites the shared callbacks below.
 /// </summary>
-public class InAppManager : Singleton<InAppManager>, IStoreListener
+public partial class InAppManager : Singleton<InAppManager>, IStoreListener
 {
 	public System.Action<PurchaseEventArgs> OnPurchased;
 	public System.Action<Product, PurchaseFailureReason> purchaseFailedHandler;

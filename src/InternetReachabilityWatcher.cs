@@ -17,7 +17,7 @@ public class InternetReachabilityWatcher : Singleton<InternetReachabilityWatcher
         ONLINE
     }
 
-    private static readonly string VERIFY_URL = "https://www.google.com/blank.html";
+    private static readonly string VERIFY_URL = NetworkManager.ServerSetting.Current.verifyURL;
 
     private StateMachine.FSM fsm = new StateMachine.FSM();
     private eState currentState = eState.UNKNOWN;

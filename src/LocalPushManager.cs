@@ -237,7 +237,7 @@ public class LocalPushManager : Singleton<LocalPushManager>
             // The pause menu opens only during active play in-game, with no popup open and no item
             // in use.
             if (GameGlobalData.CURRENT_SCENE == GameGlobalData.INGAME_SCENE             
-                && POPUP_DEFINE.GetNowPopupState() == POPUP_STATE.DEFAULT
+                && POPUP_DEFINE.GetNowPopupState() == POPUP_DEFINE.POPUP_STATES.NONE
                 && GameGlobalData.INGAME_STATE == GameGlobalData.GAME_PLAY
                 && !GameGlobalData.isUseInGameItem 
                 && PopupSingleton<InGameOptionPopup>.Instance != null)

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 /// Out-of-moves popup that offers three extra moves for a reward video and shows which goals are
 /// still open; the caller gets exactly one of its two callbacks when the popup closes.
 /// </summary>
-public class OutOfMoveAdPopup : PopupSingleton<OutOfMoveAdPopup>
+public partial class OutOfMoveAdPopup : PopupSingleton<OutOfMoveAdPopup>
 {
     public GameObject Switch;
     public GameObject Main;

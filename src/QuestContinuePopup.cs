@@ -277,16 +277,16 @@ public class QuestContinuePopup : PopupSingleton<QuestContinuePopup>
         if (this.continueType == ContinueType.GAME_FAIL)
         {
             Singleton<SlideManager>.Instance.ShowFailEffect();
-            SendLevelFailResult((int)GameContants.LevelFailReason.OUT_OF_MOVE);
+            SendLevelFailResult((int)GameConstant.LevelFailReason.OUT_OF_MOVE);
         }
         else if (this.continueType == ContinueType.RESTART)
         {
-            SendLevelFailResult((int)GameContants.LevelFailReason.QUIT);
+            SendLevelFailResult((int)GameConstant.LevelFailReason.QUIT);
             POPUP_DEFINE.Add(POPUP_DEFINE._POPUP_1);
         }
         else if (this.continueType == ContinueType.QUIT)
         {
-            SendLevelFailResult((int)GameContants.LevelFailReason.QUIT);
+            SendLevelFailResult((int)GameConstant.LevelFailReason.QUIT);
 
             if (GameGlobalData.isChampLeagueLevel)
             {

@@ -145,7 +145,7 @@ public class RankingPopup : PopupSingleton<RankingPopup>
 
         Switch.SetActive(true);
 
-        POPUP_DEFINE.POPUP_STATE = POPUP_STATES.RANKING_POPUP;
+        POPUP_DEFINE.POPUP_STATE = POPUP_DEFINE.POPUP_STATES.RANKING_POPUP;
 
         GetComponent<PopupTween>().ShowPopup(OnTweenShowComplete);
 
@@ -192,7 +192,7 @@ public class RankingPopup : PopupSingleton<RankingPopup>
                     OnClose();
 
                     // to connection
-                    POPUP_DEFINE.Add((int)POPUP_TYPES.NETWORK_CONNECTION);
+                    POPUP_DEFINE.Add((int)POPUP_DEFINE.POPUP_STATES.NETWORK_CONNECTION);
                 }));
         }
 
@@ -269,7 +269,7 @@ public class RankingPopup : PopupSingleton<RankingPopup>
         uiRanking.notifySubToggleOn -= OnUISubToggleChange;
 
         Switch.SetActive(false);
-        POPUP_DEFINE.POPUP_STATE = POPUP_STATES.NONE;
+        POPUP_DEFINE.POPUP_STATE = POPUP_DEFINE.POPUP_STATES.NONE;
 
         if (POPUP_DEFINE.IsEmpty())
             Singleton<Lobby>.Instance.PopupBlocker.SetActive(false);
@@ -516,8 +516,8 @@ public class RankingPopup : PopupSingleton<RankingPopup>
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
             OnClose(false);
-            POPUP_DEFINE.Add((int)POPUP_TYPES.RANKING_POPUP);
-            POPUP_DEFINE.Add((int)POPUP_TYPES.NETWORK_CONNECTION);
+            POPUP_DEFINE.Add((int)POPUP_DEFINE.POPUP_STATES.RANKING_POPUP);
+            POPUP_DEFINE.Add((int)POPUP_DEFINE.POPUP_STATES.NETWORK_CONNECTION);
             return;
         }
         else
@@ -819,8 +819,8 @@ public class RankingPopup : PopupSingleton<RankingPopup>
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
             OnClose(false);
-            POPUP_DEFINE.Add((int)POPUP_TYPES.RANKING_POPUP);
-            POPUP_DEFINE.Add((int)POPUP_TYPES.NETWORK_CONNECTION);
+            POPUP_DEFINE.Add((int)POPUP_DEFINE.POPUP_STATES.RANKING_POPUP);
+            POPUP_DEFINE.Add((int)POPUP_DEFINE.POPUP_STATES.NETWORK_CONNECTION);
             return;
         }
         else
@@ -838,13 +838,13 @@ public class RankingPopup : PopupSingleton<RankingPopup>
     {
         if (Singleton<FacebookManager>.Instance.isFBLogin)
         {
-            GameGlobalData.showPopup_after_FBLogin = (int)POPUP_TYPES.RANKING_POPUP;
+            GameGlobalData.showPopup_after_FBLogin = (int)POPUP_DEFINE.POPUP_STATES.RANKING_POPUP;
         }
         else
         {
             OnClose(false);
-            POPUP_DEFINE.Add((int)POPUP_TYPES.RANKING_POPUP);
-            POPUP_DEFINE.Add((int)POPUP_TYPES.NETWORK_CONNECTION);
+            POPUP_DEFINE.Add((int)POPUP_DEFINE.POPUP_STATES.RANKING_POPUP);
+            POPUP_DEFINE.Add((int)POPUP_DEFINE.POPUP_STATES.NETWORK_CONNECTION);
         }
     }
 }

@@ -41,7 +41,7 @@ public class StageManager : Singleton<StageManager>, IEventDynamicScrollRect
     public void CheckMyCostumeType()
     {
         CostumeInfo costumeInfo = null;
-        if (Singleton<NetworkManager>.Instance.TryToGetCostumeData(out costumeInfo))
+        if (Singleton<NetworkManager>.Instance.TryToGetCostumeData(ref costumeInfo))
         {
             MyCostumeType = costumeInfo.GetCurrentCostumeIID();
         }
@@ -63,7 +63,7 @@ public class StageManager : Singleton<StageManager>, IEventDynamicScrollRect
 
         CostumeInfo costumeInfo = null;
         int temp = 0;
-        if (Singleton<NetworkManager>.Instance.TryToGetCostumeData(out costumeInfo))
+        if (Singleton<NetworkManager>.Instance.TryToGetCostumeData(ref costumeInfo))
         {
             temp = costumeInfo.GetCurrentCostumeIID();
         }

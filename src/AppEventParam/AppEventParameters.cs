@@ -458,7 +458,7 @@ namespace AppEventParam
 
 			case ParamType.PLAYER_WHICH_LEAGUE:
 				{
-                    string leagueType = Singleton<NetworkManager>.Instance.userInfo.league_type;                    
+                    string leagueType = Singleton<NetworkManager>.Instance.userInfo.league_type.ToString();                    
                     dicParam[strParam_Key]= leagueType;
 				}
 				break;

@@ -8,7 +8,7 @@ using UnityEngine;
 /// Drives the daily event through a finite state machine; every state is registered in Awake and
 /// Init re-runs the current state's OnState, so repeated Init calls poll for transitions.
 /// </summary>
-public class STMManger : MonoBehaviour
+public partial class STMManger : MonoBehaviour
 {
     /// <summary>
     /// The numeric values double as FSM state IDs, so UNKNOWN must stay -1 to match fsm.Start(-1).
@@ -45,7 +45,11 @@ public class STMManger : MonoBehaviour
         ANGRY,
         BORING,
         JOYFUL,
-        HAPPIEST
+        HAPPIEST,
+        SAD = ANGRY,
+        BAD = ANGRY,
+        HAPPY = BORING,
+        LOVE = JOYFUL,
     }
 
 

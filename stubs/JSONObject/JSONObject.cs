@@ -56,6 +56,7 @@ public class JSONObject
 	}
 
 	public bool IsNull => type == Type.NULL;
+	public int Count => list == null ? 0 : list.Count;
 	public JSONObject this[int index] => list[index];
 	public JSONObject this[string name] => GetField(name);
 	public static explicit operator bool(JSONObject o) => o.b;

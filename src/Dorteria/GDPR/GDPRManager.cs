@@ -37,18 +37,18 @@ namespace Dorteria.GDPR
         {
             // The shared builder is reset before use so text from an earlier caller does not leak
             // into this log.
-            DorteRia.GameUtils.tempStringBuilder.Length = 0;
+            GameUtils.tempStringBuilder.Length = 0;
             
-            DorteRia.GameUtils.tempStringBuilder.Append("<<< GDPR INFO >>>\n");
+            GameUtils.tempStringBuilder.Append("<<< GDPR INFO >>>\n");
             // Throws if gdpr_dorteria is missing from the JSON and left null.
-            DorteRia.GameUtils.tempStringBuilder.AppendFormat("Company GDPR Status : {0}\n", gdpr_dorteria.status.ToString());
-            DorteRia.GameUtils.tempStringBuilder.AppendFormat("GDPR Status : {0}\n", gdpr_status.ToString());
-            DorteRia.GameUtils.tempStringBuilder.AppendFormat("GDPR Policy : {0}\n", gdpr_policy.ToString());
-            DorteRia.GameUtils.tempStringBuilder.AppendFormat("Coppa Policy : {0}\n", coppa_policy.ToString());
-            DorteRia.GameUtils.tempStringBuilder.AppendFormat("Coppa Birthday : {0}\n", coppa_birth);
-            DorteRia.GameUtils.tempStringBuilder.AppendFormat("Coppa infoShutdown : {0}\n", info_shutdown);
+            GameUtils.tempStringBuilder.AppendFormat("Company GDPR Status : {0}\n", gdpr_dorteria.status.ToString());
+            GameUtils.tempStringBuilder.AppendFormat("GDPR Status : {0}\n", gdpr_status.ToString());
+            GameUtils.tempStringBuilder.AppendFormat("GDPR Policy : {0}\n", gdpr_policy.ToString());
+            GameUtils.tempStringBuilder.AppendFormat("Coppa Policy : {0}\n", coppa_policy.ToString());
+            GameUtils.tempStringBuilder.AppendFormat("Coppa Birthday : {0}\n", coppa_birth);
+            GameUtils.tempStringBuilder.AppendFormat("Coppa infoShutdown : {0}\n", info_shutdown);
 
-            UnityEngine.Debug.Log(DorteRia.GameUtils.tempStringBuilder.ToString());
+            global::UnityEngine.Debug.Log(GameUtils.tempStringBuilder.ToString());
         }
     }
 

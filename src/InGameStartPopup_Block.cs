@@ -1,0 +1,7 @@
+/// <summary>
+/// Level start goal slide for a level with a lego-block collect goal; it behaves as InGameStartPopup and differs
+/// only in its art.
+/// </summary>
+public class InGameStartPopup_Block : InGameStartPopup
+{
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Parameter of a launch-funnel step that has none.
+/// </summary>
+public enum InitialLaunchFunnelParameter
+{
+	Null,
+}
