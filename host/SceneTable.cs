@@ -23,7 +23,8 @@ namespace Host
 			},
 			["Lobby"] = new[]
 			{
-				"Lobby", "StageManager", "MiniMap", "TreasureboxManager", "ForceUpdatePopup",
+				// StageManager starts first: its Start sets the visible stage count that Lobby.Start's mini map reads.
+				"StageManager", "Lobby", "MiniMap", "TreasureboxManager", "ForceUpdatePopup",
 			},
 			["GamePlay"] = new[]
 			{
@@ -36,6 +37,26 @@ namespace Host
 			["MapToolScene3"] = new[] { "HotKeyManager", "DontMaptool" },
 		};
 
+		// Values the inspector held that the code relies on but never sets (a placeholder keeps Unity's defaults).
+		static void Inspector(Component c)
+		{
+			switch (c)
+			{
+				// The age slider runs 1..100 years (the popup starts it at 30).
+				case PrivacyPopup p:
+					(p.sliderAge.minValue, p.sliderAge.maxValue) = (1, 100);
+					break;
+				// The mini map slides in from x 400 and out again in 0.3 s.
+				case MiniMap m:
+					m.curveShow = new AnimationCurve(new Keyframe(0, 400), new Keyframe(0.3f, 0));
+					m.curveHide = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.3f, 400));
+					break;
+			}
+			// A popup's Switch (the part it shows) is saved off; ShowPopup turns it on.
+			if (c.GetType().GetMember("ShowPopup").Length > 0 && c.GetType().GetField("Switch")?.GetValue(c) is GameObject shown)
+				shown.SetActive(false);
+		}
+
 		static readonly Assembly game = Assembly.Load("Game");
 
 		/// <summary>A type of the game (or of the stand-ins) by its full name.</summary>
@@ -47,6 +68,7 @@ namespace Host
 			SceneManager.BuildScenes.Clear();
 			SceneManager.BuildScenes.AddRange(Scenes.Keys);
 			SceneManager.SceneBuilder = Build;
+			Engine.PlaceholderFilled = Inspector;
 		}
 
 		// As a scene load does: every root is made and wired first, then all are active and they wake in order.

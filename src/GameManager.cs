@@ -262,12 +262,12 @@ public class GameManager : Singleton<GameManager>
 		}
 
 		Singleton<HintManager>.Instance.StopHint();
-		Singleton<GamePlay>.Instance.StopHint();
 		board.SwapBlocks(a, b, true);
 		bool special = IsSpecialSwap(a, b);
 		if (!special && !Singleton<MatchManager>.Instance.HasMatchAt(x1, y1) && !Singleton<MatchManager>.Instance.HasMatchAt(x2, y2))
 		{
 			board.SwapBlocks(a, b, true);
+			Singleton<HintManager>.Instance.StartHintTimer();
 			GameGlobalData.missCount++;
 			if (missCount > 0 && GameGlobalData.missCount >= missCount)
 			{
@@ -279,6 +279,7 @@ public class GameManager : Singleton<GameManager>
 		}
 
 		GameGlobalData.missCount = 0;
+		Singleton<GamePlay>.Instance.StopHint();
 		GameGlobalData.isCheckingTurn = true;
 		Singleton<MoveManager>.Instance.MoveCount();
 		Singleton<TimelineManager>.Instance.SetEventType(TimelineManager.EventType.PlayTurn);

@@ -26,11 +26,23 @@ public class HintManager : Singleton<HintManager>
 
 	void OnTimeline(TimelineManager.EventType eventType)
 	{
-		StopHint();
 		if (eventType == TimelineManager.EventType.ReadyInput)
 		{
-			coroutineWait = StartCoroutine(WaitAndShow());
+			StartHintTimer();
 		}
+		else
+		{
+			StopHint();
+		}
+	}
+
+	/// <summary>
+	/// The idle wait starts over.
+	/// </summary>
+	public void StartHintTimer()
+	{
+		StopHint();
+		coroutineWait = StartCoroutine(WaitAndShow());
 	}
 
 	IEnumerator WaitAndShow()

@@ -485,11 +485,9 @@ public class PopupManager : Singleton<PopupManager>
 		}
 		if (popupID == 3)
 		{
-			// The showNewCoinShop 0 path closes InGameCoinShopPopup, although Showpopup opened
-			// CoinShopPopup for that id.
 			if (GameGlobalData.showNewCoinShop == 0)
 			{
-				PopupSingleton<InGameCoinShopPopup>.Instance.Close();
+				PopupSingleton<CoinShopPopup>.Instance.Close();
 			}
 			else
 			{

@@ -24,6 +24,8 @@ namespace UnityEngine
 		/// <summary>Runs work on the main thread during the next frame (network replies, awaited continuations).</summary>
 		public static void Post(Action action) => mainQueue.Enqueue(action);
 		public static SynchronizationContext MainContext => context;
+		/// <summary>Called for each component added to a placeholder once it is filled (the host sets what the inspector held).</summary>
+		public static Action<Component> PlaceholderFilled;
 
 		/// <summary>A fresh run: every object gone, clocks at zero, settings read from this data folder.</summary>
 		public static void Reset(string persistentDataPath)

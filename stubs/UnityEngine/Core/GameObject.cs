@@ -67,7 +67,10 @@ namespace UnityEngine
 			c.gameObject_ = this;
 			components.Add(c);
 			if (isPlaceholder)
+			{
 				Placeholders.Fill(c);
+				Engine.PlaceholderFilled?.Invoke(c);
+			}
 			if (c is Behaviour b)
 			{
 				Engine.behaviours.Add(b);

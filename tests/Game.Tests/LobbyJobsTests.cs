@@ -1,0 +1,99 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Xunit;
+using static Game.Tests.TitleJobsTests;
+
+namespace Game.Tests
+{
+	// Lobby and map (jobs L) with no game server, for a returning player who has cleared level 1: the lobby opens on the
+	// saved data after the title's 20 s wait for the server, with the level-info popup of level 2 on top.
+	public class LobbyJobsTests
+	{
+		static readonly Lazy<string> returning = new Lazy<string>(() =>
+		{
+			// Level 1 cleared as a new guest (the developer panel's clear), back to the lobby, quit; an account id from an
+			// earlier sign-in (what the server's auth leaves) makes the next start a returning player's.
+			string data = HostProcess.NewDataFolder();
+			HostProcess.Run(data, Agree + "call Login.LoginWithGuest\nwait 25\ncall GamePlay.ClearBtn 3\nwait 5\ncall LevelClearPopup.Close\nwait 10");
+			JsonObject prefs = HostProcess.Prefs(data);
+			prefs["ints"]["FirstTitleShow"] = 1;
+			prefs["strings"]["CAUID"] = "1001";
+			File.WriteAllText(Path.Combine(data, "playerprefs.json"), prefs.ToJsonString());
+			return data;
+		});
+
+		/// <summary>A fresh copy of the returning player's data folder.</summary>
+		internal static string Returning()
+		{
+			string data = HostProcess.NewDataFolder();
+			foreach (string file in Directory.GetFiles(returning.Value))
+				File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
+			return data;
+		}
+
+		// The lobby with its start-up level popup closed, then the commands.
+		static string[] InLobby(string commands, string data = null) =>
+			HostProcess.Screens(HostProcess.Run(data ?? Returning(), "wait 25\nkey Escape\nwait 1\n" + commands));
+
+		[Fact] // L1
+		public void LobbyShowsLivesCoinsAndTheMap()
+		{
+			string lobby = InLobby("screen").Single();
+			Assert.True(Child(Under(lobby, "Lobby"), "textLifeCount \"5\"") && Child(Under(lobby, "Lobby"), "textCoin \"0\""));
+			string map = Under(lobby, "StageManager");
+			Assert.All(Enumerable.Range(1, 15), level => Assert.Contains($"txt \"{level}\"", map));
+			Assert.True(Child(map, "myPicture"));
+		}
+
+		[Fact] // L2: one popup at a time, the last queued on top; Back closes the top one; with none open Back asks to quit
+		public void PopupsOpenOneAtATimeAndBackClosesTheTopOne()
+		{
+			string[] s = HostProcess.Screens(HostProcess.Run(Returning(), "wait 25\ncall POPUP_DEFINE.Add 7\nwait 1\nscreen\nkey Escape\nwait 1\nscreen\n"
+				+ "key Escape\nwait 1\nscreen\nkey Escape\nwait 1\nscreen"));
+			Assert.True(Shown(s[0], "LevelInfoPopup") && !Shown(s[0], "LifeShopPopup"));
+			Assert.True(Shown(s[1], "LifeShopPopup") && !Shown(s[1], "LevelInfoPopup"));
+			Assert.False(Shown(s[2], "LifeShopPopup") || Shown(s[2], "QuitPopup"));
+			Assert.True(Shown(s[3], "QuitPopup"));
+		}
+
+		[Fact] // L3: away from home the mini map offers the way back; the home jump takes it away
+		public void MapJumpsToAStageAndHome()
+		{
+			string[] s = InLobby("call StageManager.JumpToStage 2 false\ncall Lobby.OnMapShowButtonClick\nwait 1\nscreen\ncall MiniMap.OnCloseButtonClick\nwait 1\n"
+				+ "call StageManager.JumpToHome\ncall Lobby.OnMapShowButtonClick\nwait 1\nscreen");
+			Assert.True(Child(Under(s[0], "map"), "goHomeButton"));
+			Assert.False(Child(Under(s[1], "map"), "goHomeButton"));
+		}
+
+		[Fact] // L4
+		public void MiniMapOpensAndJumpsToAStage()
+		{
+			string[] s = InLobby("call Lobby.OnMapShowButtonClick\nwait 1\nscreen\ncall MiniMapSlot.OnMoveToClick\nwait 1\nscreen");
+			string map = Under(s[0], "map");
+			Assert.True(Child(map, "switch") && Child(map, "blocker"));
+			Assert.Contains("txtStage \"1\"", map);
+			Assert.Contains("txtGold \"1/15\"", map);
+			Assert.False(Child(Under(s[1], "map"), "switch"));
+		}
+
+		[Fact] // L5
+		public void TappingALevelOpensItsInfo()
+		{
+			string info = Under(InLobby("call Lobby.GameStart 2\nwait 1\nscreen").Single(), "LevelInfoPopup");
+			Assert.True(Child(info, "Switch") && Child(info, "txtLevel \"Level 2\""));
+			Assert.Contains("txtMoves \"20\"", info);
+		}
+
+		[Fact] // L6: play spends a life and loads level 2 through the loading popup
+		public void PlayLoadsTheLevelThroughTheLoadingPopup()
+		{
+			string data = Returning();
+			string game = InLobby("call Lobby.GameStart 2\nwait 1\ncall LevelInfoPopup.OnClickPlay\nwait 3\nscreen", data).Single();
+			Assert.StartsWith("scene GamePlay", game);
+			Assert.Contains("txtLevel \"Level 2\"", game);
+			Assert.Equal(4, Int(data, "HeartCount"));
+		}
+	}
+}
