@@ -112,7 +112,7 @@ static partial class GameServer
 	{
 		HttpListenerRequest request = context.Request;
 		int status = 200;
-		string body = string.Empty;
+		string body = string.Empty, names = string.Empty;
 		try
 		{
 			if (request.HttpMethod == "GET" && request.Url.AbsolutePath == VerifyPath)
@@ -127,7 +127,9 @@ static partial class GameServer
 					status = 400;
 				else
 				{
-					body = Answer(JToken.Parse(commands)).ToString(Formatting.None);
+					JToken parsed = JToken.Parse(commands);
+					names = "[" + string.Join(",", (parsed as JArray ?? new JArray(parsed)).Select(c => (string)(c as JObject)?["cmd"])) + "] ";
+					body = Answer(parsed).ToString(Formatting.None);
 					Save();
 				}
 			}
@@ -137,7 +139,7 @@ static partial class GameServer
 			status = 400;
 			body = e.Message;
 		}
-		Console.WriteLine("{0} {1} -> {2} {3}", request.HttpMethod, request.Url.AbsolutePath, status, body.Length > 300 ? body.Substring(0, 300) + "…" : body);
+		Console.WriteLine("{0} {1} {2}-> {3} {4}", request.HttpMethod, request.Url.AbsolutePath, names, status, body.Length > 300 ? body.Substring(0, 300) + "…" : body);
 		byte[] bytes = Encoding.UTF8.GetBytes(body);
 		context.Response.StatusCode = status;
 		context.Response.ContentType = status == 200 && bytes.Length > 0 ? "application/json; charset=utf-8" : "text/plain";
