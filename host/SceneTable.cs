@@ -52,9 +52,13 @@ namespace Host
 					m.curveHide = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.3f, 400));
 					break;
 			}
-			// A popup's Switch (the part it shows) is saved off; ShowPopup turns it on.
-			if (c.GetType().GetMember("ShowPopup").Length > 0 && c.GetType().GetField("Switch")?.GetValue(c) is GameObject shown)
-				shown.SetActive(false);
+			// A popup's Switch (the part it shows) is saved off; ShowPopup turns it on. So is every tutorial object
+			// (a field named for a tutorial): the code turns it on when its step comes.
+			bool popup = c.GetType().GetMember("ShowPopup").Length > 0;
+			foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+				if (popup && f.Name == "Switch" || f.Name.Contains("tuto", StringComparison.OrdinalIgnoreCase))
+					foreach (GameObject g in f.GetValue(c) as GameObject[] ?? new[] { f.GetValue(c) as GameObject })
+						g?.SetActive(false);
 		}
 
 		static readonly Assembly game = Assembly.Load("Game");

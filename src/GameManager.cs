@@ -74,7 +74,8 @@ public class GameManager : Singleton<GameManager>
 	}
 
 	/// <summary>
-	/// Opens the next queued popup when none is on screen.
+	/// Opens the next queued popup when none is on screen: the in-game popup of an in-game id, any other
+	/// through PopupManager.
 	/// </summary>
 	void Update()
 	{
@@ -83,25 +84,23 @@ public class GameManager : Singleton<GameManager>
 			return;
 		}
 		int popupID = POPUP_DEFINE.GetNextPopup();
-		if (popupID == POPUP_DEFINE.POPUP.CONTINUE)
+		switch (popupID)
 		{
-			PopupSingleton<ComtinuePopup>.Instance.ShowPopup();
-		}
-		else if (popupID == POPUP_DEFINE.POPUP.QUEST_CONTINUE)
-		{
-			PopupSingleton<QuestContinuePopup>.Instance.ShowPopup();
-		}
-		else if (popupID == POPUP_DEFINE.POPUP.TREASURE_CONTINUE)
-		{
-			PopupSingleton<TreasureContinuePopup>.Instance.ShowPopup();
-		}
-		else if (popupID == POPUP_DEFINE.POPUP_EnumDefine.ITEM_SHOP)
-		{
-			PopupSingleton<ItemShopPopup>.Instance.ShowPopup();
-		}
-		else
-		{
-			Singleton<PopupManager>.Instance.Showpopup(popupID);
+			case POPUP_DEFINE.POPUP.CONTINUE: PopupSingleton<ComtinuePopup>.Instance.ShowPopup(); break;
+			case POPUP_DEFINE.POPUP.QUEST_CONTINUE: PopupSingleton<QuestContinuePopup>.Instance.ShowPopup(); break;
+			case POPUP_DEFINE.POPUP.TREASURE_CONTINUE: PopupSingleton<TreasureContinuePopup>.Instance.ShowPopup(); break;
+			case POPUP_DEFINE.POPUP_EnumDefine.ITEM_SHOP: PopupSingleton<ItemShopPopup>.Instance.ShowPopup(); break;
+			case POPUP_DEFINE.POPUP.PACKAGECOIN: PopupSingleton<PackageCoinShop>.Instance.ShowPopup(); break;
+			case POPUP_DEFINE.POPUP.NETWORK_RETRY: PopupSingleton<TreasureConnectionPopup>.Instance.ShowPopup(); break;
+			case POPUP_DEFINE.POPUP_LIST.LifeShop: PopupSingleton<InGameLifeShopPopup>.Instance.ShowPopup(); break;
+			case POPUP_DEFINE.INGAME_MESSAGE: PopupSingleton<InGameMessagePopup>.Instance.ShowPopup(); break;
+			case POPUP_DEFINE.POPUP_LIST.LevelFail: PopupSingleton<LevelFailPopup>.Instance.ShowPopup(); break;
+			case POPUP_DEFINE.POPUP_LIST.InGamFreeLife: PopupSingleton<InGameFreeLifePopup>.Instance.ShowPopup(); break;
+			case POPUP_DEFINE.POPUP_TYPE.INGAME_STARTERPACK: PopupSingleton<InGameStarterPackPopup>.Instance.ShowPopup(); break;
+			case POPUP_DEFINE.POPUP_LIST.RecommedItem: PopupSingleton<InGameItemRecommedPopup>.Instance.ShowPopup(); break;
+			case POPUP_DEFINE.POPUP_LIST.LevelTreasureClear: PopupSingleton<LevelTreasureClearPopup>.Instance.ShowPopup(); break;
+			case POPUP_DEFINE.POPUP_LIST.LevelTreasureFail: PopupSingleton<LevelTreasureFailPopup>.Instance.ShowPopup(); break;
+			default: Singleton<PopupManager>.Instance.Showpopup(popupID); break;
 		}
 	}
 

@@ -64,6 +64,16 @@ public class LocaleManager : Singleton<LocaleManager>
 		TextAsset table = Resources.Load<TextAsset>(STRINGS_PATH);
 		strings = table != null ? JsonConvert.DeserializeObject<Dictionary<string, string>>(table.text) : new Dictionary<string, string>();
 		localeFont = Resources.Load<Font>("Locale/Font_" + code);
+		// The mascot's lines of each mood are numbered from 1 (GameUtils.GetWelrolinFeelingDescKey).
+		for (int i = 0; i < GameConstant.WELROLIN_MENTS.Length; i++)
+		{
+			int count = 0;
+			while (strings.ContainsKey(GameConstant.WELROLIN_MENTS[i] + (count + 1)))
+			{
+				count++;
+			}
+			GameGlobalData.welrolinFeelingDescCount[i] = count;
+		}
 		LocaleCode = code;
 		Loaded = true;
 

@@ -110,7 +110,8 @@ public partial class NetworkManager : Singleton<NetworkManager>
     public int gacha_free_since_ago = 0;
     public GachRewardAllList myAllRewardList = null;
     public List<GachRewardList> myGachaRewardList = null;
-    public GachaList gachaRewardItemList = null;
+    // The machines show no preview items until get_spec_gacha answers.
+    public GachaList gachaRewardItemList = new GachaList { result = new List<GachaList.GachaItem>() };
     public CostumeInfo costuemSpecList = null;
     public string history_claim_str = string.Empty;
     #endregion

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -27,8 +28,7 @@ namespace Game.Tests
 		/// <summary>The PlayerPrefs saved in a data folder ({"ints": {...}, "strings": {...}}).</summary>
 		public static JsonObject Prefs(string data) => JsonNode.Parse(File.ReadAllText(Path.Combine(data, "playerprefs.json"))).AsObject();
 
-		/// <summary>Runs the host on the data folder with the commands (one a line) and returns its output.</summary>
-		public static string Run(string data, string commands, string server = null, bool fast = true, int timeoutSeconds = 180)
+		static Process Start(string data, string server, bool fast)
 		{
 			string host = Path.Combine(AppContext.BaseDirectory, "Host.dll");
 			var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false, WorkingDirectory = data };
@@ -41,7 +41,13 @@ namespace Game.Tests
 			}
 			if (fast)
 				psi.ArgumentList.Add("--fast");
-			using var process = Process.Start(psi);
+			return Process.Start(psi);
+		}
+
+		/// <summary>Runs the host on the data folder with the commands (one a line) and returns its output.</summary>
+		public static string Run(string data, string commands, string server = null, bool fast = true, int timeoutSeconds = 180)
+		{
+			using var process = Start(data, server, fast);
 			var stderr = process.StandardError.ReadToEndAsync();
 			var stdout = process.StandardOutput.ReadToEndAsync();
 			process.StandardInput.Write(commands.Replace("\r", "") + "\nquit\n");
@@ -52,6 +58,48 @@ namespace Game.Tests
 				throw new TimeoutException("host did not quit:\n" + stdout.Result);
 			}
 			return stdout.Result + stderr.Result;
+		}
+
+		/// <summary>The host kept running, to answer each batch of commands as it comes (quits on Dispose).</summary>
+		public sealed class Live : IDisposable
+		{
+			readonly Process process;
+
+			public Live(string data, string server = null, bool fast = true)
+			{
+				process = Start(data, server, fast);
+				process.ErrorDataReceived += (s, e) => { };
+				process.BeginErrorReadLine();
+			}
+
+			/// <summary>Sends the commands and returns what they printed; an unknown command's usage line marks the end.</summary>
+			public string Do(string commands, int timeoutSeconds = 120)
+			{
+				process.StandardInput.Write(commands.Replace("\r", "") + "\nend\n");
+				process.StandardInput.Flush();
+				var sb = new StringBuilder();
+				for (var read = process.StandardOutput.ReadLineAsync(); ; read = process.StandardOutput.ReadLineAsync())
+				{
+					if (!read.Wait(TimeSpan.FromSeconds(timeoutSeconds)) || read.Result == null)
+						throw new TimeoutException("host stopped answering:\n" + sb);
+					if (read.Result.StartsWith("commands:"))
+						return sb.ToString();
+					sb.AppendLine(read.Result);
+				}
+			}
+
+			public void Dispose()
+			{
+				try
+				{
+					process.StandardInput.Write("quit\n");
+					process.StandardInput.Close();
+				}
+				catch (IOException) { }
+				if (!process.WaitForExit(20000))
+					process.Kill(true);
+				process.Dispose();
+			}
 		}
 	}
 }

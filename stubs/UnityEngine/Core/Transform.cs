@@ -65,14 +65,18 @@ namespace UnityEngine
 				Engine.ActiveChanged(gameObject_, !wasActive);
 		}
 
+		// On a placeholder, a child the missing prefab would have carried is made when asked for: blank, named as asked.
 		public Transform Find(string path)
 		{
 			Transform t = this;
 			foreach (string part in path.Split('/'))
 			{
-				t = t.children.FirstOrDefault(c => c.gameObject_.name == part);
-				if (t is null)
+				Transform child = t.children.FirstOrDefault(c => c.gameObject_.name == part);
+				if (child is null && t.gameObject_.isPlaceholder && !t.gameObject_.destroyed)
+					(child = new GameObject(part, true, true, t.gameObject_.isAsset).transform).SetParent(t, false);
+				if (child is null)
 					return null;
+				t = child;
 			}
 			return t;
 		}

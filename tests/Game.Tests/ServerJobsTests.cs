@@ -1,0 +1,170 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Game.Tests
+{
+	// Jobs that talk to the game server (T4, T6, P8/L7, L1/L2, P13): the game-server stand-in on a free port and the
+	// program at the wall clock's pace, as its replies come in real time.
+	public class ServerJobsTests
+	{
+		const string Agree = "wait 3\nclick btnAgreed\nwait 1\n";
+
+		// A finger tries every pair of neighbouring cells of the 5×6 board of level 1: a swap that matches is taken.
+		static readonly string Sweep = string.Join("\n", from x in Enumerable.Range(0, 5) from y in Enumerable.Range(0, 6)
+			from d in new[] { (0, 1), (1, -1), (1, 0), (1, 1) } where x + d.Item1 < 5 && y + d.Item2 >= 0 && y + d.Item2 < 6
+			select $"call GameManager.SwapBlock {x} {y} {x + d.Item1} {y + d.Item2}");
+
+		// Sends the commands again until what they print passes (at most tries times); returns the last print.
+		static string Until(HostProcess.Live game, string commands, Func<string, bool> done, int tries = 40)
+		{
+			string output = "";
+			for (int i = 0; i < tries && !done(output = game.Do(commands)); i++) { }
+			return output;
+		}
+
+		// The popup on screen (0: none) and whether others wait in the queue, a second on.
+		static (int, bool) Popups(HostProcess.Live game)
+		{
+			string[] lines = game.Do("wait 1\ncall POPUP_DEFINE.GetNowPopupState\ncall POPUP_DEFINE.IsEmpty").Trim().Split('\n');
+			return (int.Parse(lines[^2]), lines[^1].Trim() == "False");
+		}
+
+		static string Text(string screen, string name) => Regex.Match(screen, "\\b" + Regex.Escape(name) + " \"([^\"]*)\"").Groups[1].Value;
+
+		// A new guest, past the privacy popup and the guest button, in level 1.
+		static HostProcess.Live NewGuestInLevel1(string data, GameServerProcess server)
+		{
+			var game = new HostProcess.Live(data, server.Url, fast: false);
+			game.Do(Agree + "call Login.LoginWithGuest");
+			Assert.Contains("scene GamePlay", Until(game, "wait 1\nscreen", s => s.Contains("txtLevel \"Level 1\"")));
+			return game;
+		}
+
+		[Fact]
+		public void T4_T6_GuestLogInMakesAnAccountThatTheNextStartFindsAgain()
+		{
+			using var server = new GameServerProcess();
+			string data = HostProcess.NewDataFolder();
+			NewGuestInLevel1(data, server).Dispose();
+
+			// One account for this device; the game keeps its id and the game init the server sent (500 coins;
+			// the bundled first-run data has none).
+			JsonObject state = server.State;
+			string caUID = HostProcess.Prefs(data)["strings"]["CAUID"].ToString();
+			Assert.Single(state["players"].AsObject());
+			Assert.Equal(caUID, state["devices"][File.ReadAllText(Path.Combine(data, "device_id")).Trim()].ToString());
+			string init = Encoding.UTF8.GetString(ZipUtil.DecompressBytesFromFile(Path.Combine(data, "gameinit.z")));
+			Assert.Contains($"\"ca_uid\":\"{caUID}\"", init);
+			Assert.Contains("\"coin\":500,", init);
+			Assert.Matches("\\[auth\\] -> 200 .*\"ca_uid\":\"" + caUID, server.Log);
+			Assert.Contains("[game_init] -> 200", server.Log);
+			Assert.Contains("[game_start] -> 200", server.Log);
+
+			// The next start shows no log-in buttons: the same account signs in again and level 1 goes on.
+			using (var game = new HostProcess.Live(data, server.Url, fast: false))
+				Assert.Contains("scene GamePlay", Until(game, "wait 1\nscreen", s => s.Contains("txtLevel \"Level 1\"")));
+			state = server.State;
+			Assert.Single(state["players"].AsObject());
+			Assert.Equal(2, (int)state["players"][caUID]["connect_count"]);
+			Assert.Equal(2, Regex.Matches(server.Log, "\\[auth\\] -> 200 .*\"ca_uid\":\"" + caUID).Count);
+			Assert.Equal(caUID, HostProcess.Prefs(data)["strings"]["CAUID"].ToString());
+		}
+
+		[Fact]
+		public void P8_L7_Level1StartAndResultReachTheServerAndTheMapMovesOn()
+		{
+			using var server = new GameServerProcess();
+			using var game = NewGuestInLevel1(HostProcess.NewDataFolder(), server);
+			// Swaps until the goal is met and the clear popup shows; its Next button leads back to the map.
+			Until(game, Sweep + "\nwait 0.5\ncall LevelClearPopup.NextButton", s => s.Contains("no active GameManager"), 120);
+			const string Open2 = "imgBall \\[levelballSpriteList\\[1\\]\\]\\s+txt \"2\"";
+			string lobby = Until(game, "wait 1\nscreen", s => Regex.IsMatch(s, Open2));
+
+			JsonObject player = server.State["players"].AsObject().Single().Value.AsObject();
+			Assert.Equal(2, (int)player["game_level"]);
+			Assert.Equal(1, (int)player["game_success_count"]);
+			Assert.InRange((int)player["best"]["1"]["star"], 1, 3);
+			Assert.Contains("[game_start] -> 200", server.Log);
+			Assert.Contains("[game_result,quest_process] -> 200", server.Log);
+			// On the map level 1 wears its trophy, level 2 is open, level 3 still locked; coins as the server keeps them.
+			Assert.Matches("imgBall \\[levelballSpriteList\\[[3-6]\\]\\]\\s+txt \"1\"", lobby);
+			Assert.Matches(Open2, lobby);
+			Assert.Matches("imgBall \\[levelballSpriteList\\[0\\]\\]\\s+txt \"3\"", lobby);
+			Assert.Equal(player["coin"].ToString(), Text(lobby, "textCoin"));
+		}
+
+		[Fact]
+		public void L1_L2_LobbyStartUpRequestsAreAnsweredAndItsPopupsRunThrough()
+		{
+			// An account this device played before, made by the server at auth: every level (1–15) cleared, gacha tried.
+			string device = Guid.NewGuid().ToString("N"), stateFile;
+			using (var first = new GameServerProcess())
+			{
+				first.Post($"{{\"cmd\":\"auth\",\"id\":0,\"params\":{{\"ca_uid\":\"none\",\"device_id\":\"{device}\",\"app_version\":\"1.0.0\"}}}}");
+				stateFile = first.StateFile;
+			}
+			JsonObject state = JsonNode.Parse(File.ReadAllText(stateFile)).AsObject();
+			JsonObject player = state["players"].AsObject().Single().Value.AsObject();
+			player["game_level"] = 16;
+			player["coin"] = 1234;
+			player["gacha"]["draws"] = 1;
+			for (int gid = 1; gid <= 15; gid++)
+				player["best"][gid.ToString()] = new JsonObject { ["score"] = 5000, ["star"] = 3 };
+			File.WriteAllText(stateFile, state.ToJsonString());
+
+			using var server = new GameServerProcess(stateFile);
+			string data = HostProcess.NewDataFolder();
+			File.WriteAllText(Path.Combine(data, "device_id"), device);
+			using var game = new HostProcess.Live(data, server.Url, fast: false);
+			game.Do(Agree + "call Login.LoginWithGuest");
+			Assert.Equal("1234", Text(Until(game, "wait 1\nscreen", s => s.Contains("scene Lobby")), "textCoin"));
+
+			// Once every start-up reply is in, the start-up popups come one at a time; each is closed with Back (the
+			// gacha popup, which Back leaves open, with its close button) until none is open or queued.
+			var shown = new List<int>();
+			for (int i = 0, idle = 0; i < 40 && idle < 3; i++)
+			{
+				var (popup, queued) = Popups(game);
+				idle = popup == 0 && !queued && shown.Count > 0 ? idle + 1 : 0;
+				if (popup != 0 && !shown.Contains(popup))
+					shown.Add(popup);
+				if (popup != 0)
+					game.Do(popup == POPUP_DEFINE.POPUP__GACHA ? "call GachaPopup.Close" : "key Escape");
+			}
+			// The champion league's news, then its level offer: this player has cleared every level.
+			Assert.Contains(POPUP_DEFINE.POPUP_CHAMPLEAGUE_INFO, shown);
+			Assert.Equal(POPUP_DEFINE.POPUP_LEVELINFO, shown.Last());
+			Assert.Equal((0, false), Popups(game));
+			foreach (string request in new[] { "get_costume_info", "get_gacha_info,get_spec_gacha", "league_check", "get_dormant_info", "champ_check", "get_piggy_info", "get_welrolin_happiness" })
+				Assert.Matches("\\[" + request + "\\] -> 200 \\[\\{\"id\":0", server.Log);
+		}
+
+		[Fact]
+		public void P13_BoosterUsedOfflineMidLevelIsSyncedBackOnline()
+		{
+			using var server = new GameServerProcess();
+			string data = HostProcess.NewDataFolder();
+			using (var game = NewGuestInLevel1(data, server))
+			{
+				string caUID = server.State["players"].AsObject().Single().Key;
+				// Offline: the punch gun breaks a block; the game counts it down and keeps the use for later.
+				Until(game, "offline\nwait 1\ncall UIManager.UseItem 2\nwait 0.5\ncall GameManager.TouchBlock 2 2", s => Regex.IsMatch(s, "(?m)^True\r?$"), 20);
+				Assert.Equal("2", Text(game.Do("wait 2\nscreen"), "Item1Text"));
+				Assert.Equal(3, (int)server.State["players"][caUID]["items"]["2"]);
+				Assert.DoesNotContain("item_use", server.Log);
+
+				// Back online: the connection check passes and the kept use is synced.
+				Until(game, "online\nwait 1", s => server.Log.Contains("[game_offline_sync] -> 200 [{\"id\":0,\"success\":true"), 20);
+				Assert.Contains("GET /blank.html -> 200", server.Log);
+				Assert.Equal(2, (int)server.State["players"][caUID]["items"]["2"]);
+			}
+			Assert.Equal("none", HostProcess.Prefs(data)["strings"]["offlineData"].ToString());
+		}
+	}
+}
