@@ -52,11 +52,14 @@ namespace Host
 					m.curveHide = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.3f, 400));
 					break;
 			}
-			// A popup's Switch (the part it shows) is saved off; ShowPopup turns it on. So is every tutorial object
-			// (a field named for a tutorial): the code turns it on when its step comes.
-			bool popup = c.GetType().GetMember("ShowPopup").Length > 0;
+			// A popup's Switch (the part it shows) is saved off; ShowPopup turns it on (TutorialManager's, when a
+			// tutorial shows). So is every tutorial object (a field named for a tutorial): the code turns it on when
+			// its step comes. The level label's string id is the one every level title formats ("Level {0}").
+			bool popup = c.GetType().GetMember("ShowPopup").Length > 0 || c is TutorialManager;
 			foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-				if (popup && f.Name == "Switch" || f.Name.Contains("tuto", StringComparison.OrdinalIgnoreCase))
+				if (f.Name == "strID_Level" && f.FieldType == typeof(string))
+					f.SetValue(c, "Popup_Title_Level_Info");
+				else if (popup && f.Name == "Switch" || f.Name.Contains("tuto", StringComparison.OrdinalIgnoreCase))
 					foreach (GameObject g in f.GetValue(c) as GameObject[] ?? new[] { f.GetValue(c) as GameObject })
 						g?.SetActive(false);
 		}

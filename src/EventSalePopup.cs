@@ -97,7 +97,9 @@ public class EventSalePopup : PopupSingleton<EventSalePopup>
 			{
 				UIEventSaleBundlePackage bundleView = pivot.GetComponentInChildren<UIEventSaleBundlePackage>();
 				bundleView.SetPrice(price);
-				bundleView.SetPackageIcon(GameUtils.GetPackageImage(package.pid));
+				// The shop's package pictures cover pids 12..16; other bundles keep the prefab's own icon.
+				if (package.pid >= 12 && package.pid <= 16)
+					bundleView.SetPackageIcon(GameUtils.GetPackageImage(package.pid));
 				int[,] bundles = {
 					{ package.bundle_1_id, package.bundle_1_cnt }, { package.bundle_2_id, package.bundle_2_cnt },
 					{ package.bundle_3_id, package.bundle_3_cnt }, { package.bundle_4_id, package.bundle_4_cnt },

@@ -18,6 +18,8 @@ public class GameStart : Singleton<GameStart>
 	void Awake()
 	{
 		DontDestroyOnLoad(gameObject);
+		// The play session, timed by the app events, starts with the app.
+		GameGlobalData.SessionStartTime = System.DateTime.Now;
 
 		// Made now rather than on first use: the store starts up, stashed receipts load, play
 		// queued offline syncs once online, and local pushes start.

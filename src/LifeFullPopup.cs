@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Lives-full notice; shows and hides with the shared popup tween and keeps the lobby blocker up
-/// while open.
+/// Lives-full notice (lobby, or in game after a life arrives in the inbox); shows and hides with the
+/// shared popup tween and keeps the scene's blocker up while open.
 /// </summary>
 public class LifeFullPopup : PopupSingleton<LifeFullPopup>
 {
@@ -22,7 +22,7 @@ public class LifeFullPopup : PopupSingleton<LifeFullPopup>
 		// Ignore repeat taps while the open or close tween is still running.
 		if(isTween == true) return;
 
-        Singleton<Lobby>.Instance.PopupBlocker.SetActive(true);
+        GameUtils.ShowPopupBlocker(true);
         InitPopup();
 
         isTween = true;
@@ -54,7 +54,7 @@ public class LifeFullPopup : PopupSingleton<LifeFullPopup>
         POPUP_DEFINE.POPUP_STATE = GameConstant.POPUP_STATE_NONE;
         if (POPUP_DEFINE.IsEmpty())
         {
-            Singleton<Lobby>.Instance.PopupBlocker.SetActive(false);
+            GameUtils.ShowPopupBlocker(false);
         }
 	}
 }

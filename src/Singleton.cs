@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// Finds the object of type T in the loaded scenes or, if none exists, creates a GameObject named
 /// after T that carries T and outlives scene loads. Duplicates are tolerated: the first one found
-/// is used. After OnApplicationQuit, Instance returns null.
+/// is used. After OnApplicationQuit, Instance makes none and returns null once the object is gone.
 /// </summary>
 public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 {
@@ -21,14 +21,6 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 	{
 		get
 		{
-			if (applicationIsQuitting)
-			{
-				Debug.LogWarning("[Singleton] Instance '" + typeof(T) +
-				   "' already destroyed on application quit." +
-				   " Won't create again - returning null.");
-				return null;
-			}
-
 			lock (_lock)
 			{
 				// A destroyed object compares equal to null, so after a scene change the new
@@ -36,6 +28,16 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 				if (_instance == null)
 				{
 					_instance = (T)FindObjectOfType(typeof(T));
+
+					// Objects live until every OnApplicationQuit has run; once quitting, a missing
+					// one is not made again.
+					if (_instance == null && applicationIsQuitting)
+					{
+						Debug.LogWarning("[Singleton] Instance '" + typeof(T) +
+						   "' already destroyed on application quit." +
+						   " Won't create again - returning null.");
+						return null;
+					}
 
 					if (_instance == null)
 					{

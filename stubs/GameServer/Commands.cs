@@ -44,7 +44,7 @@ static partial class GameServer
 			["coppa_policy"] = catalogue["gdpr"]["coppa_policy"], ["coppa_birth"] = (string)r.Player?["coppa"] ?? "", ["info_shutdown"] = 0,
 		};
 		h["set_gdpr"] = r => { if (r.Player != null) r.Player["gdpr"] = r.Int("status"); return Ok(); };
-		h["set_coppa"] = r => { if (r.Player != null) r.Player["coppa"] = r.Int("year") + "-" + r.Int("month"); return Ok(); };
+		h["set_coppa"] = r => { if (r.Player != null) r.Player["coppa"] = r.Int("year") + "," + r.Int("month"); return Ok(); };
 		h["set_tutorial"] = r => { r.Player["flags"][r.Int("type").ToString()] = r.Int("flag"); return Ok(); };
 		h["get_aws_reward"] = r => Ok(new JObject { ["reward_notification_url"] = "" });
 		h["game_offline_sync"] = OfflineSync;

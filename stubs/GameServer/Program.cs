@@ -7,7 +7,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 /// <summary>
-/// Usage: GameServer [port (8642)] [state file (gameserver-state.json)]. POST: form field "commands" holding one
+/// Usage: GameServer [port (8642)] [state file (gameserver-state.json)] [catalogue (catalogue.json beside it)]. POST: form field "commands" holding one
 /// command {cmd, id, params} or an array of them; the reply is an array with one element per command.
 /// GET /blank.html: the internet check, an empty page. Stops on Ctrl+C, SIGTERM, a "quit" line or a closed stdin pipe.
 /// </summary>
@@ -28,7 +28,7 @@ static partial class GameServer
 	{
 		int port = args.Length > 0 ? int.Parse(args[0]) : 8642;
 		statePath = Path.GetFullPath(args.Length > 1 ? args[1] : "gameserver-state.json");
-		LoadData();
+		LoadData(args.Length > 2 ? Path.GetFullPath(args[2]) : Path.Combine(AppContext.BaseDirectory, "catalogue.json"));
 		state = File.Exists(statePath) ? JObject.Parse(File.ReadAllText(statePath)) : new JObject();
 		foreach (string key in new[] { "players", "devices", "facebook", "receipts" })
 			if (state[key] == null)
@@ -68,10 +68,10 @@ static partial class GameServer
 		return 0;
 	}
 
-	static void LoadData()
+	static void LoadData(string cataloguePath)
 	{
 		string folder = AppContext.BaseDirectory;
-		catalogue = JObject.Parse(File.ReadAllText(Path.Combine(folder, "catalogue.json")));
+		catalogue = JObject.Parse(File.ReadAllText(cataloguePath));
 		init = (JObject)catalogue["init"];
 		string data = Path.Combine(folder, "InitData");
 		string first = Directory.Exists(data) ? Directory.GetFiles(data, "HexaGameInit_first*").FirstOrDefault() : null;

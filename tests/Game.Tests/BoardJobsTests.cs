@@ -9,11 +9,14 @@ namespace Game.Tests
 	// Level play (jobs P): a new guest lands straight in level 1 — a 5×6 board, 20 moves, goal: 12 red blocks.
 	public class BoardJobsTests
 	{
-		// The host kept running on a fresh data folder, with the new guest in level 1.
+		// The host kept running on a fresh data folder, with the new guest in level 1. With a game server the host keeps
+		// the clock's pace (the title's 20 s wait for the server's reply is real time) until level 1 shows.
 		static HostProcess.Live Level1(string server = null)
 		{
-			var game = new HostProcess.Live(HostProcess.NewDataFolder(), server);
-			game.Do("wait 3\nclick btnAgreed\nwait 2\ncall Login.LoginWithGuest\nwait 25\nwait 3");
+			var game = new HostProcess.Live(HostProcess.NewDataFolder(), server, fast: server == null);
+			game.Do("wait 3\nclick btnAgreed\nwait 2\ncall Login.LoginWithGuest" + (server == null ? "\nwait 25" : ""));
+			for (int i = 0; server != null && i < 40 && !game.Do("wait 1\nscreen").Contains("txtLevel \"Level 1\""); i++) { }
+			game.Do("wait 3");
 			return game;
 		}
 

@@ -6,29 +6,43 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Threading;
 
 namespace Game.Tests
 {
 	// The game-server stand-in (stubs/GameServer) run from its build output on a free port of 127.0.0.1, with its
-	// own state file; stopped on Dispose (standard input closed, else its process tree killed).
+	// own state file and, when a test changes its data, its own copy of the catalogue; stopped on Dispose (standard input
+	// closed, else its process tree killed).
 	public sealed class GameServerProcess : IDisposable
 	{
 		public readonly string Url, StateFile;
 		readonly Process process;
 		readonly StringBuilder log = new StringBuilder();
 
-		public GameServerProcess(string stateFile = null)
+		/// <param name="catalogue">Changes to the server's catalogue.json (its policies, versions, prices…) for this run.</param>
+		public GameServerProcess(string stateFile = null, Action<JsonObject> catalogue = null)
 		{
 			StateFile = stateFile ?? Path.Combine(HostProcess.NewDataFolder(), "state.json");
+			string server = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "gameserver.path")).Trim();
+			var args = new List<string> { server, null, StateFile };
+			if (catalogue != null)
+			{
+				var data = JsonNode.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(server), "catalogue.json")), null,
+					new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip }).AsObject();
+				catalogue(data);
+				args.Add(Path.Combine(Path.GetDirectoryName(StateFile), "catalogue.json"));
+				File.WriteAllText(args[3], data.ToJsonString());
+			}
 			var probe = new TcpListener(IPAddress.Loopback, 0);
 			probe.Start();
 			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 			probe.Stop();
 			Url = $"http://127.0.0.1:{port}/";
 			var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false, WorkingDirectory = Path.GetDirectoryName(StateFile) };
-			foreach (string arg in new[] { File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "gameserver.path")).Trim(), port.ToString(), StateFile })
+			args[1] = port.ToString();
+			foreach (string arg in args)
 				psi.ArgumentList.Add(arg);
 			var listening = new ManualResetEventSlim();
 			process = Process.Start(psi);

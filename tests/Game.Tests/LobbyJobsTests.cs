@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text.Json.Nodes;
 using Xunit;
 using static Game.Tests.TitleJobsTests;
 
@@ -13,14 +12,19 @@ namespace Game.Tests
 	{
 		static readonly Lazy<string> returning = new Lazy<string>(() =>
 		{
-			// Level 1 cleared as a new guest (the developer panel's clear), back to the lobby, quit; an account id from an
-			// earlier sign-in (what the server's auth leaves) makes the next start a returning player's.
+			// A new guest signs in with the game-server stand-in (its account id marks the device as a returning player's),
+			// clears level 1 (the developer panel's clear), goes back to the lobby and quits. Later starts have no server.
 			string data = HostProcess.NewDataFolder();
-			HostProcess.Run(data, Agree + "call Login.LoginWithGuest\nwait 25\ncall GamePlay.ClearBtn 3\nwait 5\ncall LevelClearPopup.Close\nwait 10");
-			JsonObject prefs = HostProcess.Prefs(data);
-			prefs["ints"]["FirstTitleShow"] = 1;
-			prefs["strings"]["CAUID"] = "1001";
-			File.WriteAllText(Path.Combine(data, "playerprefs.json"), prefs.ToJsonString());
+			using var server = new GameServerProcess();
+			using (var game = new HostProcess.Live(data, server.Url, fast: false))
+			{
+				game.Do(Agree + "call Login.LoginWithGuest");
+				for (int i = 0; i < 60 && !game.Do("wait 1\nscreen").Contains("txtLevel \"Level 1\""); i++) { }
+				game.Do("wait 3\ncall GamePlay.ClearBtn 3\nwait 5\ncall LevelClearPopup.Close");
+				for (int i = 0; i < 60 && !game.Do("wait 1\nscreen").Contains("scene Lobby"); i++) { }
+				game.Do("wait 3");
+			}
+			Assert.Equal(2, (int)server.State["players"][HostProcess.Prefs(data)["strings"]["CAUID"].ToString()]["game_level"]);
 			return data;
 		});
 
@@ -37,11 +41,11 @@ namespace Game.Tests
 		static string[] InLobby(string commands, string data = null) =>
 			HostProcess.Screens(HostProcess.Run(data ?? Returning(), "wait 25\nkey Escape\nwait 1\n" + commands));
 
-		[Fact] // L1
+		[Fact] // L1: the coins are the 500 the server's account gave (saved with its game init)
 		public void LobbyShowsLivesCoinsAndTheMap()
 		{
 			string lobby = InLobby("screen").Single();
-			Assert.True(Child(Under(lobby, "Lobby"), "textLifeCount \"5\"") && Child(Under(lobby, "Lobby"), "textCoin \"0\""));
+			Assert.True(Child(Under(lobby, "Lobby"), "textLifeCount \"5\"") && Child(Under(lobby, "Lobby"), "textCoin \"500\""));
 			string map = Under(lobby, "StageManager");
 			Assert.All(Enumerable.Range(1, 15), level => Assert.Contains($"txt \"{level}\"", map));
 			Assert.True(Child(map, "myPicture"));

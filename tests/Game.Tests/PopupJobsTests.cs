@@ -1,4 +1,7 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -55,5 +58,83 @@ namespace Game.Tests
 		// A new guest plays level 1.
 		[Fact]
 		public void EachInGamePopupOpensFromItsQueuedIdAndCloses() => Walk("wait 3\n", InGamePopups, "POPUP_DEFINE.Add", "GamePlay");
+
+		// Opened only when the account or the server's data makes them active (the AWS challenge 79/81, restored purchases
+		// 94 and buy-2-get-1 99 need data no code path here makes: a challenge no request fetches, a paid purchase).
+		const string ServerPopups = "50 CoinSaleInfoPopup,68 NoticePopup,83 EventSalePopup,85 OptimoveTargetingPopup,95 TelviLixCrossPromotionPopup,"
+			+ "97 PiggyBankPopup,98 EventMissionPopup,100 RemoveAdPopup";
+
+		// A player at level 46 (the levels before cleared) and, for this run, a catalogue with a coin sale, a notice, an event
+		// sale of three packages, a targeted plus pack, the studio cross promotion (its pictures as files) and the remove-ads
+		// products; the piggy bank and the event mission are the server's own at this level. The start-up popups are closed
+		// first; then each id opens and closes in the lobby, and in a treasure level the life-full notice (23) and the
+		// treasure clear (104).
+		[Fact]
+		public void EachServerActivatedPopupOpensFromItsIdAndCloses()
+		{
+			string device = Guid.NewGuid().ToString("N"), data = HostProcess.NewDataFolder(), pictures = Path.Combine(data, "pictures"), stateFile;
+			Directory.CreateDirectory(pictures);
+			foreach (string name in new[] { "promo", "title", "bg", "btn" })
+				File.WriteAllBytes(Path.Combine(pictures, name + ".png"), Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR4nGP4z8DwHwAFAAH/iZk9HQAAAABJRU5ErkJggg=="));
+			using (var first = new GameServerProcess())
+			{
+				first.Post($"{{\"cmd\":\"auth\",\"id\":0,\"params\":{{\"ca_uid\":\"none\",\"device_id\":\"{device}\",\"app_version\":\"1.0.0\"}}}}");
+				stateFile = first.StateFile;
+			}
+			JsonObject state = JsonNode.Parse(File.ReadAllText(stateFile)).AsObject();
+			JsonObject player = state["players"].AsObject().Single().Value.AsObject();
+			player["game_level"] = 46;
+			player["gacha"]["draws"] = 1;
+			for (int gid = 1; gid <= 45; gid++)
+				player["best"][gid.ToString()] = new JsonObject { ["score"] = 5000, ["star"] = 3 };
+			File.WriteAllText(stateFile, state.ToJsonString());
+			File.WriteAllText(Path.Combine(data, "device_id"), device);
+
+			string url = new Uri(pictures).AbsoluteUri;
+			using var server = new GameServerProcess(stateFile, c =>
+			{
+				JsonObject init = c["init"].AsObject();
+				foreach (var (id, value) in new[] { ("common_sale_img_url", url), ("common_sale_img_title_name", "title.png"), ("common_sale_img_bg_name", "bg.png"),
+					("common_sale_img_btn_name", "btn.png"), ("pc_crosspromotion_show", "1"), ("pc_crosspromotion_img", url + "/promo.png"),
+					("pc_crosspromotion_url_aos", "http://127.0.0.1/promo"), ("pc_crosspromotion_level", "1"), ("remove_ad_pid", "12"), ("remove_ad_cid", "1") })
+					init["optionList"].AsArray().Add(new JsonObject { ["oid"] = 100, ["option_id"] = id, ["option_value"] = value });
+				init["coinSaleInfo"] = JsonNode.Parse("""{"subject_text":"Coin sale","cont_imgsrc":"","content_text":"More coins","content_value":"+50%","btn_text":"Shop","remain_time":86400}""");
+				init["notice"] = JsonNode.Parse("""[{"nid":1,"is_activate":1,"is_force":0,"reward_1":9,"reward_1_num":10,"remain_time":86400,"top_title":"Notice","desc_title":"News","desc":"Hello","desc_img_src":""}]""");
+				init["ev_labor_expose_info"] = JsonNode.Parse("""{"pack_remain_time":86400,"group":"a"}""");
+				init["ev_labor_expose_list"] = JsonNode.Parse("""[{"pid":17,"package_type":4,"name":"tp_exclusive_199","coin":300,"price":199,"unlimit_life_time":3600,"bundle_1_id":2,"bundle_1_cnt":1},"""
+					+ """{"pid":18,"package_type":4,"name":"tp_exclusive_399","coin":700,"price":399,"bundle_1_id":0,"discountrate_tag":30},"""
+					+ """{"pid":27,"package_type":4,"name":"free","coin":0,"price":0,"unlimit_life_time":3600,"bundle_1_id":2,"bundle_1_cnt":1}]""");
+				init["ev_optimove_expose_info"] = JsonNode.Parse("""{"pack_remain_time":86400,"is_view":0,"is_once":0,"is_before_coinshop":0,"show_playcount":0}""");
+				init["ev_optimove_expose_list"] = new JsonArray(init["packageList"].AsArray().Single(p => (int)p["pid"] == 12).DeepClone());
+			});
+			using var game = new HostProcess.Live(data, server.Url, fast: false);
+			game.Do("wait 3\nclick btnAgreed\nwait 1\ncall Login.LoginWithGuest");
+			for (int i = 0; i < 40 && !game.Do("wait 1\nscreen").Contains("scene Lobby"); i++) { }
+			for (int i = 0, idle = 0; i < 40 && idle < 3; i++)
+			{
+				string[] now = game.Do("wait 1\ncall POPUP_DEFINE.GetNowPopupState\ncall POPUP_DEFINE.IsEmpty").Trim().Split('\n');
+				idle = now[^2].Trim() == "0" && now[^1].Trim() == "True" ? idle + 1 : 0;
+				if (now[^2].Trim() != "0")
+					game.Do("key Escape");
+			}
+
+			string[][] ps = ServerPopups.Split(',').Select(p => p.Split(' ')).ToArray();
+			foreach (string[] p in ps)
+			{
+				string open = game.Do($"call PopupManager.Showpopup {p[0]}\nwait 1\nscreen"), closed = game.Do($"call PopupManager.ClosePopup {p[0]}\nwait 1\nscreen");
+				Assert.True(open.Contains("scene Lobby") && Shown(open, p[1]), $"id {p[0]}: {p[1]} did not open");
+				Assert.False(Shown(closed, p[1]), $"id {p[0]}: {p[1]} did not close");
+			}
+
+			// The treasure level, started from its level popup as the lobby does.
+			game.Do("call PopupManager.Showpopup 51\nwait 1\ncall TreasureBoxLevelInfoPopup.OnClickPlay");
+			for (int i = 0; i < 40 && !game.Do("wait 1\nscreen").Contains("scene GamePlay"); i++) { }
+			string life = game.Do("wait 2\ncall POPUP_DEFINE.Add 23\nwait 1\nscreen");
+			Assert.True(Shown(life, "LifeFullPopup") && !Regex.IsMatch(life, "(?m)^Lobby\\r?$"), "id 23: LifeFullPopup did not open in game");
+			Assert.False(Shown(game.Do("call PopupManager.ClosePopup 23\nwait 1\nscreen"), "LifeFullPopup"), "id 23: LifeFullPopup did not close");
+			Assert.True(Shown(game.Do("call POPUP_DEFINE.Add 104\nwait 1\nscreen"), "LevelTreasureClearPopup"), "id 104: LevelTreasureClearPopup did not open");
+			Assert.False(Shown(game.Do("call LevelTreasureClearPopup.Close\nwait 1\nscreen"), "LevelTreasureClearPopup"), "id 104: LevelTreasureClearPopup did not close");
+			Assert.Contains("[game_tbox_start] -> 200", server.Log);
+		}
 	}
 }

@@ -92,6 +92,9 @@ namespace Game.Tests
 			Assert.InRange((int)player["best"]["1"]["star"], 1, 3);
 			Assert.Contains("[game_start] -> 200", server.Log);
 			Assert.Contains("[game_result,quest_process] -> 200", server.Log);
+			// The lobby sends the age agreed at the privacy popup (30 years: this month's date 30 years back) as the
+			// birth year and month that the consent check reads back from get_gdpr ("year,month").
+			Assert.Equal($"{DateTime.Now.Year - 30},{DateTime.Now.Month}", (string)player["coppa"]);
 			// On the map level 1 wears its trophy, level 2 is open, level 3 still locked; coins as the server keeps them.
 			Assert.Matches("imgBall \\[levelballSpriteList\\[[3-6]\\]\\]\\s+txt \"1\"", lobby);
 			Assert.Matches(Open2, lobby);
@@ -155,7 +158,7 @@ namespace Game.Tests
 				string caUID = server.State["players"].AsObject().Single().Key;
 				// Offline: the punch gun breaks a block; the game counts it down and keeps the use for later.
 				Until(game, "offline\nwait 1\ncall UIManager.UseItem 2\nwait 0.5\ncall GameManager.TouchBlock 2 2", s => Regex.IsMatch(s, "(?m)^True\r?$"), 20);
-				Assert.Equal("2", Text(game.Do("wait 2\nscreen"), "Item1Text"));
+				Assert.Equal("2", Text(Until(game, "wait 1\nscreen", o => Text(o, "Item1Text") == "2", 10), "Item1Text"));
 				Assert.Equal(3, (int)server.State["players"][caUID]["items"]["2"]);
 				Assert.DoesNotContain("item_use", server.Log);
 
@@ -165,6 +168,37 @@ namespace Game.Tests
 				Assert.Equal(2, (int)server.State["players"][caUID]["items"]["2"]);
 			}
 			Assert.Equal("none", HostProcess.Prefs(data)["strings"]["offlineData"].ToString());
+		}
+
+		[Fact]
+		public void T7_TheServersNewerVersionForcesOrOffersTheUpdate()
+		{
+			// The version check tells of version 2 (this build is 1): the returning player's title shows the update prompt.
+			foreach (int force in new[] { 1, 0 })
+			{
+				using var server = new GameServerProcess(catalogue: c => c["version"] = new JsonObject
+					{ ["version"] = 2, ["force"] = force, ["title"] = "Update", ["message"] = "Version 2 is out", ["link"] = "market://details" });
+				using var game = new HostProcess.Live(LobbyJobsTests.Returning(), server.Url, fast: false);
+				string title = Until(game, "wait 1\nscreen", s => TitleJobsTests.Shown(s, "ForceUpdatePopup"), 20);
+				string popup = TitleJobsTests.Under(title, "ForceUpdatePopup");
+				Assert.True(TitleJobsTests.Child(popup, "desText \"Version 2 is out\""));
+				Assert.Equal(force == 0, TitleJobsTests.Child(popup, "CloseObject"));
+				if (force == 1)
+				{
+					// Forced: no close, Back leaves it open, and the player stays on the title past the 20 s wait.
+					title = game.Do("key Escape\nwait 25\nscreen");
+					Assert.True(title.Contains("scene Title") && !title.Contains("scene Lobby"));
+					Assert.True(TitleJobsTests.Shown(title, "ForceUpdatePopup"));
+				}
+				else
+				{
+					// Optional: closed, the player goes on (this server makes the device a new account: level 1) and is not
+					// offered the update again.
+					game.Do("wait 1\ncall ForceUpdatePopup.Close");
+					Assert.Contains("scene GamePlay", Until(game, "wait 1\nscreen", s => s.Contains("txtLevel \"Level 1\""), 40));
+					Assert.False(TitleJobsTests.Shown(game.Do("wait 3\nscreen"), "ForceUpdatePopup"));
+				}
+			}
 		}
 	}
 }

@@ -77,7 +77,7 @@ namespace Game.Tests
 			Assert.StartsWith("scene GamePlay", s[2]);
 		}
 
-		[Fact] // T6
+		[Fact] // T6: the account id the game server gave at the first run marks the player; this start has no server
 		public void ReturningPlayerEntersTheLobbyOnSavedDataAfterTheServerWait()
 		{
 			string[] s = Screens(LobbyJobsTests.Returning(), "wait 3\nscreen\nwait 12\nscreen\nwait 10\nscreen");

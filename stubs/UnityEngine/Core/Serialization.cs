@@ -196,6 +196,9 @@ namespace UnityEngine
 				return new Material { name = name };
 			if (t == typeof(Font))
 				return new Font { name = name };
+			// A component the filled one requires ([RequireComponent]) is on the same object: the inspector pointed the field at it.
+			if (filling.Count > 0 && filling[^1].GetCustomAttributes<RequireComponent>(true).Any(r => r.m_Type0 == t || r.m_Type1 == t || r.m_Type2 == t))
+				return owner.GetComponentNoAdd(t);
 			if (t != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract || filling.Contains(t) || filling.Count >= MaxDepth
 				|| !typeof(Transform).IsAssignableFrom(t) && InParents(owner.transform, t)))
 				return null;
