@@ -20,7 +20,7 @@ namespace Host
 				else if (args[i] == "--server")
 					server = args[i + 1].TrimEnd('/') + "/";
 			if (server != null)
-				NetworkManager.ServerSetting.Current = new NetworkManager.ServerSetting { serverURL = server, verifyURL = server + "blank.html" };
+				NetworkManager.ServerSetting.Current = new NetworkManager.ServerSetting { serverURL = server, verifyURL = server + "blank.html", ipApiURL = server + "ip-api/json" };
 
 			var lines = new BlockingCollection<string>();
 			var reader = new Thread(() =>

@@ -46,6 +46,10 @@ namespace Host
 				case PrivacyPopup p:
 					(p.sliderAge.minValue, p.sliderAge.maxValue) = (1, 100);
 					break;
+				// The age wheels' slots are 60 units tall.
+				case CoppaPopup2 w:
+					w.itemHeight = 60;
+					break;
 				// The mini map slides in from x 400 and out again in 0.3 s.
 				case MiniMap m:
 					m.curveShow = new AnimationCurve(new Keyframe(0, 400), new Keyframe(0.3f, 0));

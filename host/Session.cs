@@ -121,6 +121,9 @@ namespace Host
 			if (dot < 0)
 				return "usage: call <Type>.<Method> [args]\n";
 			System.Type type = SceneTable.FindType(args[0].Substring(0, dot));
+			// The store stand-in answers unpaid; its test hook is for a test's own call, never a typed command.
+			if (type == typeof(UnityEngine.Purchasing.StoreStandIn))
+				type = null;
 			if (type == null)
 				return $"no type {args[0].Substring(0, dot)}\n";
 			string name = args[0].Substring(dot + 1);

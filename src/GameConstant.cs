@@ -189,7 +189,7 @@ public static class GameConstant
 	public const string urlTiltingPP = "https://policy.example/privacy";
 	public const string urlTiltinTerms = "https://policy.example/terms";
 
-	// The country lookup's address. No outside lookup is made: unset, it fails at once and the
+	// The country lookup's address, from the server setting. Unset, it fails at once and the
 	// country stays unknown, as when offline.
-	public static string IP_API_URL = string.Empty;
+	public static string IP_API_URL { get { return NetworkManager.ServerSetting.Current.ipApiURL ?? string.Empty; } }
 }

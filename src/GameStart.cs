@@ -32,6 +32,8 @@ public class GameStart : Singleton<GameStart>
 	void Start()
 	{
 		Singleton<CoppaGDPRChecker>.Instance.Initialize();
+		// The title's consent step (Login) waits for this answer.
+		Singleton<NetworkManager>.Instance.ReqTiltingPP(value => CoppaGDPRChecker.tiltingPP = value);
 		Singleton<LocaleManager>.Instance.Initialize();
 		// FacebookManager starts Facebook's init in its Awake.
 		_ = Singleton<FacebookManager>.Instance;

@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 public partial class NetworkManager : Singleton<NetworkManager>
 {
     /// <summary>
-    /// The game server's address and the page the internet check asks for, read from
+    /// The game server's address, the page the internet check asks for and the country lookup's address, read from
     /// Resources/Settings/server.json. Current may be replaced before the first request.
     /// </summary>
     [Serializable]
@@ -15,6 +15,7 @@ public partial class NetworkManager : Singleton<NetworkManager>
     {
         public string serverURL;
         public string verifyURL;
+        public string ipApiURL;
 
         static ServerSetting current;
         public static ServerSetting Current

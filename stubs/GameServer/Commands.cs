@@ -35,7 +35,6 @@ static partial class GameServer
 		h["user_info"] = r => Ok(Strings(UserInfo(r.Player)));
 		h["user_item"] = r => Ok(Items(r.Player, true));
 		h["user_reset"] = r => { NewPlayer((string)r.Player["device_id"], (string)r.Player["fb_uid"], (string)r.Player["ca_uid"]); return Ok(); };
-		h["get_tilting_pp"] = r => Ok("1");
 		h["get_push_setting"] = r => Ok(new JArray());
 		h["get_gdpr"] = r => new JObject
 		{

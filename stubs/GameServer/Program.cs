@@ -9,11 +9,12 @@ using Newtonsoft.Json.Linq;
 /// <summary>
 /// Usage: GameServer [port (8642)] [state file (gameserver-state.json)] [catalogue (catalogue.json beside it)]. POST: form field "commands" holding one
 /// command {cmd, id, params} or an array of them; the reply is an array with one element per command.
-/// GET /blank.html: the internet check, an empty page. Stops on Ctrl+C, SIGTERM, a "quit" line or a closed stdin pipe.
+/// GET /blank.html: the internet check, an empty page. GET /ip-api/json: the country lookup. Stops on Ctrl+C, SIGTERM, a "quit" line or a closed stdin pipe.
 /// </summary>
 static partial class GameServer
 {
 	const string VerifyPath = "/blank.html";
+	const string CountryPath = "/ip-api/json";
 	static string statePath;
 	static JObject state;       // players by ca_uid, the device and Facebook indexes, credited receipts, counters
 	static JObject catalogue;   // catalogue.json
@@ -117,6 +118,8 @@ static partial class GameServer
 		{
 			if (request.HttpMethod == "GET" && request.Url.AbsolutePath == VerifyPath)
 				body = string.Empty;
+			else if (request.HttpMethod == "GET" && request.Url.AbsolutePath == CountryPath)
+				body = Country(request.RemoteEndPoint.Address.ToString()).ToString(Formatting.None);
 			else if (request.HttpMethod != "POST")
 				status = 404;
 			else
@@ -147,6 +150,14 @@ static partial class GameServer
 		context.Response.OutputStream.Write(bytes, 0, bytes.Length);
 		context.Response.Close();
 	}
+
+	/// <summary>
+	/// Stand-in for the outside IP-location service the consent check asks: the caller's address looked up in
+	/// the catalogue's "countries" table; an address not in it has no country.
+	/// </summary>
+	static JObject Country(string address) => catalogue["countries"]?[address] is JToken code
+		? new JObject { ["status"] = "success", ["countryCode"] = code }
+		: new JObject { ["status"] = "fail", ["message"] = "no country for " + address };
 
 	/// <summary>A field of a url-encoded or multipart form body.</summary>
 	static string FormField(string contentType, string body, string name)
@@ -188,6 +199,13 @@ static partial class GameServer
 		{
 			JObject command = list[index];
 			string name = (string)command["cmd"] ?? string.Empty;
+			// get_tilting_pp's element is the bare value, a string the client parses: 0 skips the consent step,
+			// 1 asks, 2 and up accept for the player (catalogue "tiltingPP").
+			if (name == "get_tilting_pp")
+			{
+				reply.Add((string)catalogue["tiltingPP"] ?? "1");
+				continue;
+			}
 			Request r = new Request { Command = command, Params = command["params"] as JObject ?? new JObject() };
 			r.Player = FindPlayer((string)(r.Params["ca_uid"] ?? command["ca_uid"]));
 			JObject result;

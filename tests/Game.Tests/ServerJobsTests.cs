@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Jobs that talk to the game server (T4, T6, P8/L7, L1/L2, P13): the game-server stand-in on a free port and the
+	// Jobs that talk to the game server (T2/T3, T4, T6, T7, P8/L7, L1/L2, P13): the game-server stand-in on a free port and the
 	// program at the wall clock's pace, as its replies come in real time.
 	public class ServerJobsTests
 	{
@@ -198,6 +198,36 @@ namespace Game.Tests
 					Assert.Contains("scene GamePlay", Until(game, "wait 1\nscreen", s => s.Contains("txtLevel \"Level 1\""), 40));
 					Assert.False(TitleJobsTests.Shown(game.Do("wait 3\nscreen"), "ForceUpdatePopup"));
 				}
+			}
+		}
+
+		[Fact]
+		public void T2_T3_WhereTheServerSkipsThePrivacyPopupTheAgeWheelAndTheGDPRConsentAsk()
+		{
+			// The server skips the privacy popup (tilting 0), asks the age at log-in, and places this machine in the
+			// country given: Germany asks GDPR consent of an adult; in the US a child of 8 is not asked it.
+			foreach (string country in new[] { "DE", "US" })
+			{
+				using var server = new GameServerProcess(catalogue: c =>
+				{
+					c["tiltingPP"] = "0";
+					c["countries"] = new JsonObject { ["127.0.0.1"] = country };
+					c["gdpr"]["coppa_policy"] = 1;
+				});
+				string data = HostProcess.NewDataFolder();
+				int years = country == "DE" ? 1 : 47;   // up from the wheel's "----": 1972 or 2018
+				string[] s = HostProcess.Screens(HostProcess.Run(data, "wait 4\nscreen\nclick btnMonthUp\nclick btnMonthUp\nclick btnDateUp\n"
+					+ string.Concat(Enumerable.Repeat("click btnYearUp\n", years)) + "call CoppaPopup2.OnClickOK\nwait 2\nscreen\n"
+					+ "click _btnOK_On\nclick _btnAccpet\nclick _btnOK_On\nwait 2\nscreen", server.Url, fast: false));
+				Assert.True(TitleJobsTests.Shown(s[0], "CoppaPopup2") && !s[0].Contains("prefabPrivacyPopup(Clone)"));
+				Assert.False(TitleJobsTests.Shown(s[1], "CoppaPopup2"));
+				Assert.Equal(country == "DE" ? 1972 : 2018, TitleJobsTests.Int(data, "COPPA_YEAR"));
+				Assert.Equal(2, TitleJobsTests.Int(data, "COPPA_MONTH"));
+				Assert.Equal(country == "DE", TitleJobsTests.Shown(s[1], "GDPR_Popup"));
+				Assert.False(TitleJobsTests.Shown(s[2], "GDPR_Popup"));
+				Assert.True(TitleJobsTests.Child(TitleJobsTests.Under(s[2], "Login"), "GuestButton"));
+				Assert.Equal(country == "DE", TitleJobsTests.Child(TitleJobsTests.Under(s[2], "Login"), "LoginButton"));
+				Assert.Equal(country == "DE" ? 1 : 0, (int?)HostProcess.Prefs(data)["ints"]["PPAgree"] ?? 0);
 			}
 		}
 	}
