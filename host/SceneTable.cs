@@ -50,6 +50,16 @@ namespace Host
 				case CoppaPopup2 w:
 					w.itemHeight = 60;
 					break;
+				// The restored-purchase popup has nine icon slots: the coins and up to eight bundles.
+				case RestorePurchasePopup r:
+					var icons = (List<UIImageTextPair>)typeof(RestorePurchasePopup).GetField("listIcons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(r);
+					while (icons.Count < 9)
+					{
+						UIImageTextPair slot = UnityEngine.Object.Instantiate(icons[0], icons[0].transform.parent);
+						slot.name = $"listIcons[{icons.Count}]";
+						icons.Add(slot);
+					}
+					break;
 				// The mini map slides in from x 400 and out again in 0.3 s.
 				case MiniMap m:
 					m.curveShow = new AnimationCurve(new Keyframe(0, 400), new Keyframe(0.3f, 0));

@@ -59,9 +59,20 @@ namespace Game.Tests
 		[Fact]
 		public void EachInGamePopupOpensFromItsQueuedIdAndCloses() => Walk("wait 3\n", InGamePopups, "POPUP_DEFINE.Add", "GamePlay");
 
-		// Opened only when the account or the server's data makes them active (the AWS challenge 79/81, restored purchases
-		// 94 and buy-2-get-1 99 need data no code path here makes: a challenge no request fetches, a paid purchase).
-		const string ServerPopups = "50 CoinSaleInfoPopup,68 NoticePopup,83 EventSalePopup,85 OptimoveTargetingPopup,95 TelviLixCrossPromotionPopup,"
+		// Id 73 is the gacha tutorial's pointer over the lobby, with no Back: it ends when the gacha it points at opens.
+		[Fact]
+		public void TheGachaTutorialOpensFromItsIdAndEndsWhenTheGachaOpens()
+		{
+			string[] s = HostProcess.Screens(HostProcess.Run(LobbyJobsTests.Returning(), "wait 25\nkey Escape\nwait 1\ncall PopupManager.Showpopup 73\nwait 1\n"
+				+ "screen\ncall PopupManager.Showpopup 71\nwait 1\nscreen"));
+			Assert.Matches("(?m)^  GachaTutorialObject\r?$", s[0]);
+			Assert.True(!s[1].Contains("GachaTutorialObject") && Shown(s[1], "GachaPopup"));
+		}
+
+		// Opened only when the account or the server's data makes them active (restored purchases 94 and buy-2-get-1 99 follow
+		// a paid purchase: PurchaseJobsTests; the AWS challenge's 79/81 need a running challenge, and the lobby no longer
+		// starts one). The update prompt (46) has only its own close.
+		const string ServerPopups = "46 ForceUpdatePopup.Close,50 CoinSaleInfoPopup,68 NoticePopup,83 EventSalePopup,85 OptimoveTargetingPopup,95 TelviLixCrossPromotionPopup,"
 			+ "97 PiggyBankPopup,98 EventMissionPopup,100 RemoveAdPopup";
 
 		// A player at level 46 (the levels before cleared) and, for this run, a catalogue with a coin sale, a notice, an event
@@ -121,9 +132,10 @@ namespace Game.Tests
 			string[][] ps = ServerPopups.Split(',').Select(p => p.Split(' ')).ToArray();
 			foreach (string[] p in ps)
 			{
-				string open = game.Do($"call PopupManager.Showpopup {p[0]}\nwait 1\nscreen"), closed = game.Do($"call PopupManager.ClosePopup {p[0]}\nwait 1\nscreen");
-				Assert.True(open.Contains("scene Lobby") && Shown(open, p[1]), $"id {p[0]}: {p[1]} did not open");
-				Assert.False(Shown(closed, p[1]), $"id {p[0]}: {p[1]} did not close");
+				string name = p[1].Split('.')[0], open = game.Do($"call PopupManager.Showpopup {p[0]}\nwait 1\nscreen");
+				string closed = game.Do((p[1].Contains('.') ? "call " + p[1] : "call PopupManager.ClosePopup " + p[0]) + "\nwait 1\nscreen");
+				Assert.True(open.Contains("scene Lobby") && Shown(open, name), $"id {p[0]}: {name} did not open");
+				Assert.False(Shown(closed, name), $"id {p[0]}: {name} did not close");
 			}
 
 			// The treasure level, started from its level popup as the lobby does.

@@ -1,0 +1,89 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.Json.Nodes;
+using System.Threading;
+using Xunit;
+
+namespace Game.Tests
+{
+	// Paid purchases (S1, S4, S6): the store stand-in pays only when a test itself says so, so the paid part runs the host's
+	// session in this process; the restore at the next start runs as the host does, unpaid.
+	public class PurchaseJobsTests
+	{
+		// Runs the commands (one a line) and returns what they printed.
+		static string Do(Host.Session session, string commands)
+		{
+			var output = new StringBuilder();
+			foreach (string line in commands.Split('\n'))
+				output.Append(session.Run(line));
+			return output.ToString();
+		}
+
+		// Runs the commands and "screen" again until the screen passes (at most 40 times); returns the last screen.
+		static string Until(Host.Session session, string commands, Func<string, bool> done)
+		{
+			string screen = "";
+			for (int i = 0; i < 40 && !done(screen); i++)
+				screen = Do(session, commands + "\nscreen");
+			return screen;
+		}
+
+		[Fact]
+		public void S1_S4_S6_PaidCoinsAreCreditedOfferBuy2Get1AndAreRestoredWhenTheServerMissedThem()
+		{
+			// The server's buy-2-get-1 event is on, with coin pack 1 paired to pack 2.
+			string data = HostProcess.NewDataFolder();
+			var server = new GameServerProcess(catalogue: c =>
+			{
+				c["init"]["payExtraInfo"] = new JsonObject { ["code"] = 200, ["popCoolTime"] = 0 };
+				c["init"]["optionList"].AsArray().Add(new JsonObject { ["oid"] = 100, ["option_id"] = "buy2get1_coin", ["option_value"] = "1-2" });
+			});
+			string stateFile = server.StateFile;
+			SynchronizationContext.SetSynchronizationContext(UnityEngine.Engine.MainContext);
+			NetworkManager.ServerSetting.Current = new NetworkManager.ServerSetting { serverURL = server.Url, verifyURL = server.Url + "blank.html" };
+			UnityEngine.Purchasing.StoreStandIn.PayForTests(true);
+			try
+			{
+				// A new guest clears level 1 and is in the lobby with the 500 coins of a new account.
+				var session = new Host.Session(data) { RealTime = true };
+				Do(session, "wait 3\nclick btnAgreed\nwait 1\ncall Login.LoginWithGuest");
+				Until(session, "wait 1", s => s.Contains("txtLevel \"Level 1\""));
+				Do(session, "call GamePlay.ClearBtn 3\nwait 5\ncall LevelClearPopup.Close");
+				string lobby = Until(session, "wait 1\nkey Escape", s => s.StartsWith("scene Lobby") && s.Contains("textCoin \"500\""));
+				Assert.Contains("textCoin \"500\"", lobby);
+
+				// Coin pack 1 (60 coins) bought in the coin shop: the server credits it, and the offer follows.
+				string paid = Do(session, "call PopupManager.Showpopup 3\nwait 1\ncall CoinItem.ClickBuyButton\nwait 2\nscreen");
+				Assert.Contains("textCoin \"560\"", paid);
+				Assert.Contains("[buy_coin,user_info] -> 200", server.Log);
+				Assert.True(TitleJobsTests.Shown(Do(session, "call PopupManager.Showpopup 99\nwait 1\nscreen"), "Buy2Get1Popup"));
+				Assert.False(TitleJobsTests.Shown(Do(session, "call PopupManager.ClosePopup 99\nwait 1\nscreen"), "Buy2Get1Popup"));
+
+				// With the server gone the store's receipt waits on the device.
+				server.Dispose();
+				Do(session, "call PopupManager.Showpopup 3\nwait 1\ncall CoinItem.ClickBuyButton");
+				Assert.True(TitleJobsTests.Shown(Until(session, "wait 2", s => TitleJobsTests.Shown(s, "IAPFailPopup")), "IAPFailPopup"));
+				Assert.Contains("\"receipts\":[{", File.ReadAllText(Path.Combine(data, "receipt.json")));
+				session.Run("quit");
+			}
+			finally
+			{
+				UnityEngine.Purchasing.StoreStandIn.PayForTests(false);
+			}
+
+			// The next start, server back: the lobby restores the purchase and shows it (id 94); Back closes it.
+			using var again = new GameServerProcess(stateFile);
+			using var game = new HostProcess.Live(data, again.Url, fast: false);
+			string restored = "";
+			for (int i = 0; i < 40 && !TitleJobsTests.Shown(restored, "RestorePurchasePopup"); i++)
+				restored = game.Do("wait 1\nscreen");
+			Assert.True(TitleJobsTests.Child(TitleJobsTests.Under(restored, "RestorePurchasePopup"), "listIcons[0]"));
+			Assert.Contains("txtCount \"x60\"", TitleJobsTests.Under(restored, "RestorePurchasePopup"));
+			Assert.False(TitleJobsTests.Shown(game.Do("key Escape\nwait 2\nscreen"), "RestorePurchasePopup"));
+			Assert.Equal("620", again.State["players"].AsObject().Single().Value["coin"].ToString());
+			Assert.Equal("{\"receipts\":[]}", File.ReadAllText(Path.Combine(data, "receipt.json")).Trim());
+		}
+	}
+}
