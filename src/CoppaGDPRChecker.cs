@@ -204,8 +204,6 @@ public partial class CoppaGDPRChecker : Singleton<CoppaGDPRChecker>
     private void CheckCoppa(System.Action<bool> OnFinishCoppa)
     {
         Debug.Log("[GDPR_COPPA] [5. Coppa 정책 확인]");
-        // No policy came from the server (offline, or consent and age already stored): the serialized default, OFF.
-        if (gdprData == null) gdprData = new GDPR_Json();
         Debug.Log("[GDPR_COPPA] Coppa 정책 타입 : " + gdprData.coppa_policy);
 
         // COPPA 정책 - OFF

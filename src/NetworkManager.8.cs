@@ -68,7 +68,7 @@ public partial class NetworkManager : Singleton<NetworkManager>
     public bool InitialVersionCheckSuccessed = false;
     public bool CheckAuthSuccessed = false;
     public bool downloadGameInitCompleted = false;
-    public ForceUpdateInfo forceUpdate = null;
+    [NonSerialized] public ForceUpdateInfo forceUpdate = null;
     public string mapVersionStr = string.Empty;
     public bool isShowSuccessLogin = false;
     public bool fbLogoutFlag = false;
@@ -109,11 +109,11 @@ public partial class NetworkManager : Singleton<NetworkManager>
     public int paidGachaCount = 0;
     public int is_tutorial = 0;
     public int gacha_free_since_ago = 0;
-    public GachRewardAllList myAllRewardList = null;
+    [NonSerialized] public GachRewardAllList myAllRewardList = null;
     public List<GachRewardList> myGachaRewardList = null;
     // The machines show no preview items until get_spec_gacha answers.
     public GachaList gachaRewardItemList = new GachaList { result = new List<GachaList.GachaItem>() };
-    public CostumeInfo costuemSpecList = null;
+    [NonSerialized] public CostumeInfo costuemSpecList = null;
     public string history_claim_str = string.Empty;
     #endregion
 
@@ -128,14 +128,14 @@ public partial class NetworkManager : Singleton<NetworkManager>
     public bool renewalRankData = false;
     #endregion
 
-    #region Replies kept for their readers
-    public CoinSaleResult_Json coinSaleResult = null;
-    public QuestResult_Json gameResultQuest = null;
-    public ExtraQuestResult_Json extraQuestreward = null;
-    public TreasureCheckInfo treasureCheckInfo = null;
-    public TreasureResult_Json treasureResult = null;
+    #region Replies kept for their readers (null until they come: not serialized)
+    [NonSerialized] public CoinSaleResult_Json coinSaleResult = null;
+    [NonSerialized] public QuestResult_Json gameResultQuest = null;
+    [NonSerialized] public ExtraQuestResult_Json extraQuestreward = null;
+    [NonSerialized] public TreasureCheckInfo treasureCheckInfo = null;
+    [NonSerialized] public TreasureResult_Json treasureResult = null;
     public bool isSuceesTreasureResult = false;
-    public WelcomebackRewardInfo welcomebackOver7DaysRewardInfo = null;
+    [NonSerialized] public WelcomebackRewardInfo welcomebackOver7DaysRewardInfo = null;
     public Network.contents.Respnse_Welcomeback welcomeback { get { return GameDataManager.GameData.welcomeback; } }
     public Dictionary<string, Texture2D> userPictureDictionary = new Dictionary<string, Texture2D>();
 

@@ -64,6 +64,7 @@ namespace UnityEngine
 					if (req != null && GetComponentNoAdd(req) == null)
 						AddComponent(req);
 			var c = (Component)Activator.CreateInstance(type, true);
+			Serialization.InitDefaults(type, c);
 			c.gameObject_ = this;
 			components.Add(c);
 			if (isPlaceholder)

@@ -40,6 +40,22 @@ namespace UnityEngine
 			catch (MissingMethodException) { return RuntimeHelpers.GetUninitializedObject(t); }
 		}
 
+		// As the engine's serializer does for a new component: a serialized field of a [Serializable] class of the game is
+		// never null, but an instance with its own defaults (and theirs, a few levels down).
+		internal static void InitDefaults(Type type, object target, int depth = 0)
+		{
+			if (IsEngineType(type) || depth > 3)
+				return;
+			foreach (FieldInfo f in Fields(type))
+				if (!IsEngineType(f.FieldType) && IsSerializableClass(f.FieldType) && f.FieldType != type)
+				{
+					object v = f.GetValue(target);
+					if (v == null)
+						f.SetValue(target, v = New(f.FieldType));
+					InitDefaults(f.FieldType, v, depth + 1);
+				}
+		}
+
 		// ---- Instantiate: deep copy of serialized values, references inside the original re-pointed at their clones ----
 		internal static void CopyFields(Type type, object from, object to, Dictionary<Object, Object> map, int depth)
 		{
