@@ -52,13 +52,20 @@ namespace Host
 					break;
 				// The restored-purchase popup has nine icon slots: the coins and up to eight bundles.
 				case RestorePurchasePopup r:
-					var icons = (List<UIImageTextPair>)typeof(RestorePurchasePopup).GetField("listIcons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(r);
-					while (icons.Count < 9)
-					{
-						UIImageTextPair slot = UnityEngine.Object.Instantiate(icons[0], icons[0].transform.parent);
-						slot.name = $"listIcons[{icons.Count}]";
-						icons.Add(slot);
-					}
+					Slots((List<UIImageTextPair>)typeof(RestorePurchasePopup).GetField("listIcons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(r), "listIcons", 9);
+					break;
+				// The language menu offers every language of the game: a toggle, lock, check and background each.
+				case OptionPopup o:
+					o.langCodes = Enum.GetValues<LocaleManager.LOCALE_CODE>().ToList();
+					Slots(o.langToggles, "langToggles", o.langCodes.Count);
+					Slots(o.listLocks, "listLocks", o.langCodes.Count);
+					Slots(o.listCheck, "listCheck", o.langCodes.Count);
+					Slots(o.listLanguageBG, "listLanguageBG", o.langCodes.Count);
+					break;
+				// The welcome-back box effects hold five (A) or seven (B) reward slots.
+				case FXWelcomebackRewardBox box:
+					while (box.listImgTxtPair.Count < (box.name.Contains("OpenB") ? 7 : 5))
+						box.listImgTxtPair.Add(Engine.FillPlaceholder(new ImageTextPair(), box.gameObject));
 					break;
 				// The mini map slides in from x 400 and out again in 0.3 s.
 				case MiniMap m:
@@ -76,6 +83,18 @@ namespace Host
 				else if (popup && f.Name == "Switch" || f.Name.Contains("tuto", StringComparison.OrdinalIgnoreCase))
 					foreach (GameObject g in f.GetValue(c) as GameObject[] ?? new[] { f.GetValue(c) as GameObject })
 						g?.SetActive(false);
+		}
+
+		// A list of slots the prefab held that many of: the missing ones made like the first.
+		static void Slots<T>(List<T> list, string name, int count) where T : UnityEngine.Object
+		{
+			Transform parent = list[0] is GameObject g ? g.transform.parent : (list[0] as Component).transform.parent;
+			while (list.Count < count)
+			{
+				T slot = UnityEngine.Object.Instantiate(list[0], parent);
+				slot.name = $"{name}[{list.Count}]";
+				list.Add(slot);
+			}
 		}
 
 		static readonly Assembly game = Assembly.Load("Game");

@@ -437,7 +437,8 @@ public partial class NetworkManager : Singleton<NetworkManager>
     }
 
     /// <summary>
-    /// Claims the share reward; both callbacks get the server code (or the transport error).
+    /// Claims the share reward; both callbacks get the server code (or the transport error). The
+    /// reward's coins are the player's once the server gives them.
     /// </summary>
     public void ClaimShareReward(Action<int> OnSuccess, Action<int> OnFail)
     {
@@ -446,7 +447,10 @@ public partial class NetworkManager : Singleton<NetworkManager>
             JSONObject element = json.list[0];
             int code = element.HasField("code") ? (int)element["code"].i : 0;
             if (json.HasSuccess())
+            {
+                userInfo.coin += GameGlobalData.share_function_coin_reward;
                 OnSuccess(code);
+            }
             else
                 OnFail(code);
         }, OnFail, "set_share_reward");

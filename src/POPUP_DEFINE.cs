@@ -263,9 +263,13 @@ public class POPUP_DEFINE
 		return listPopup.Count > 0 ? listPopup[listPopup.Count - 1] : NONE;
 	}
 
+	/// <summary>
+	/// Before a scene change: no popup waits and none is on screen any more.
+	/// </summary>
 	public static void Clear()
 	{
 		listPopup.Clear();
+		POPUP_STATE = NONE;
 	}
 
 	public static void Print()

@@ -154,6 +154,9 @@ namespace Game.Tests
 			screen = game.Do("call ComtinuePopup.Close\nwait 6\nscreen");
 			Assert.False(Shown(screen, "ComtinuePopup"));
 			AssertShown(screen, "LevelFailPopup");
+			// Retry: the level popup, then the level again, which runs out of moves as the first try did.
+			screen = game.Do("call LevelFailPopup.RetryButton\nwait 3\ncall LevelInfoPopup.OnClickPlay\nwait 15\ncall GamePlay.CHEAT_ClickMove0\nwait 3\nscreen");
+			AssertShown(screen, "ComtinuePopup");
 		}
 
 		[Fact]

@@ -99,5 +99,16 @@ namespace Game.Tests
 			Assert.Contains("txtLevel \"Level 2\"", game);
 			Assert.Equal(4, Int(data, "HeartCount"));
 		}
+
+		[Fact] // O1, O2: the options turn the music off and change the language, both kept on the device
+		public void OptionsTurnTheMusicOffAndChangeTheLanguage()
+		{
+			string data = Returning();
+			string options = InLobby("call PopupManager.Showpopup 11\nwait 1\ncall OptionPopup.SoundOnButton\ncall OptionPopup.OnLanguageButtonClick\nwait 1\n"
+				+ "call OptionPopup.OnLanguageSelect 1\nwait 2\nscreen", data).Single();
+			Assert.Contains("langToggles[1] (toggle on)", options);
+			Assert.Equal("ko", (string)HostProcess.Prefs(data)["strings"]["LocaleCode"]);
+			Assert.Equal(1, Int(data, "BgmData"));
+		}
 	}
 }

@@ -72,7 +72,7 @@ namespace Game.Tests
 		// Opened only when the account or the server's data makes them active (restored purchases 94 and buy-2-get-1 99 follow
 		// a paid purchase: PurchaseJobsTests; the AWS challenge's 79/81 need a running challenge, and the lobby no longer
 		// starts one). The update prompt (46) has only its own close.
-		const string ServerPopups = "46 ForceUpdatePopup.Close,50 CoinSaleInfoPopup,68 NoticePopup,83 EventSalePopup,85 OptimoveTargetingPopup,95 TelviLixCrossPromotionPopup,"
+		const string ServerPopups = "46 ForceUpdatePopup.Close,50 CoinSaleInfoPopup,67 OneClearPopup,68 NoticePopup,83 EventSalePopup,85 OptimoveTargetingPopup,95 TelviLixCrossPromotionPopup,"
 			+ "97 PiggyBankPopup,98 EventMissionPopup,100 RemoveAdPopup";
 
 		// A player at level 46 (the levels before cleared) and, for this run, a catalogue with a coin sale, a notice, an event
@@ -95,6 +95,7 @@ namespace Game.Tests
 			JsonObject state = JsonNode.Parse(File.ReadAllText(stateFile)).AsObject();
 			JsonObject player = state["players"].AsObject().Single().Value.AsObject();
 			player["game_level"] = 46;
+			player["last_login"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 10 * 86400;
 			player["gacha"]["draws"] = 1;
 			for (int gid = 1; gid <= 45; gid++)
 				player["best"][gid.ToString()] = new JsonObject { ["score"] = 5000, ["star"] = 3 };
@@ -116,18 +117,26 @@ namespace Game.Tests
 					+ """{"pid":18,"package_type":4,"name":"tp_exclusive_399","coin":700,"price":399,"bundle_1_id":0,"discountrate_tag":30},"""
 					+ """{"pid":27,"package_type":4,"name":"free","coin":0,"price":0,"unlimit_life_time":3600,"bundle_1_id":2,"bundle_1_cnt":1}]""");
 				init["ev_optimove_expose_info"] = JsonNode.Parse("""{"pack_remain_time":86400,"is_view":0,"is_once":0,"is_before_coinshop":0,"show_playcount":0}""");
+				init["oneClearInfo"]["oneClearStep"] = 1;
+				init["oneClearInfo"]["oneClearReainTime"] = 86400;
+				init["oneClearRewardInfo"] = JsonNode.Parse("""[{"step":1,"reward_ids":"2","reward_values":"1"},{"step":2,"reward_ids":"3","reward_values":"1"},{"step":3,"reward_ids":"4","reward_values":"1"}]""");
 				init["ev_optimove_expose_list"] = new JsonArray(init["packageList"].AsArray().Single(p => (int)p["pid"] == 12).DeepClone());
 			});
 			using var game = new HostProcess.Live(data, server.Url, fast: false);
 			game.Do("wait 3\nclick btnAgreed\nwait 1\ncall Login.LoginWithGuest");
 			for (int i = 0; i < 40 && !game.Do("wait 1\nscreen").Contains("scene Lobby"); i++) { }
+			// Ten days away: the welcome-back box (74, closed by its own button) is among them, with its five rewards.
+			string box = null;
 			for (int i = 0, idle = 0; i < 40 && idle < 3; i++)
 			{
 				string[] now = game.Do("wait 1\ncall POPUP_DEFINE.GetNowPopupState\ncall POPUP_DEFINE.IsEmpty").Trim().Split('\n');
 				idle = now[^2].Trim() == "0" && now[^1].Trim() == "True" ? idle + 1 : 0;
-				if (now[^2].Trim() != "0")
+				if (now[^2].Trim() == "74")
+					box = game.Do("screen\ncall WelcomeBackOver7DaysRewardPopup.Close");
+				else if (now[^2].Trim() != "0")
 					game.Do("key Escape");
 			}
+			Assert.Equal(5, Regex.Matches(TitleJobsTests.Under(box ?? "", "FX_WelcomeBoxOpenA(Clone)") ?? "", "(?m)^imgIcon ").Count);
 
 			string[][] ps = ServerPopups.Split(',').Select(p => p.Split(' ')).ToArray();
 			foreach (string[] p in ps)
@@ -137,6 +146,11 @@ namespace Game.Tests
 				Assert.True(open.Contains("scene Lobby") && Shown(open, name), $"id {p[0]}: {name} did not open");
 				Assert.False(Shown(closed, name), $"id {p[0]}: {name} did not close");
 			}
+
+			// The share reward (F5): its coins are the player's once the server gives them.
+			int Coins(string screen) => int.Parse(Regex.Match(screen, "textCoin \"(\\d+)\"").Groups[1].Value);
+			int coins = Coins(game.Do("screen"));
+			Assert.Equal(coins + 30, Coins(game.Do("call PopupManager.Showpopup 78\nwait 1\ncall ShareRewardPopup.OnClickClaimButton\nwait 4\nscreen")));
 
 			// The treasure level, started from its level popup as the lobby does.
 			game.Do("call PopupManager.Showpopup 51\nwait 1\ncall TreasureBoxLevelInfoPopup.OnClickPlay");

@@ -51,6 +51,13 @@ namespace UnityEngine
 		/// <summary>Makes a placeholder object (what a scene or prefab would have held) in the active scene.</summary>
 		public static GameObject CreatePlaceholder(string name) => new GameObject(name, true, true, false);
 
+		/// <summary>A list entry the inspector held (a [Serializable] object): its fields wired as a placeholder's are.</summary>
+		public static T FillPlaceholder<T>(T target, GameObject owner) where T : class
+		{
+			Placeholders.FillObject(target, owner);
+			return target;
+		}
+
 		/// <summary>The root objects of the loaded scenes (the active one and DontDestroyOnLoad), in creation order.</summary>
 		public static List<GameObject> Roots() => gameObjects.Where(g => !g.destroyed && !g.isAsset && g.transform.parent is null).ToList();
 

@@ -112,7 +112,7 @@ namespace UnityEngine
 	// Nested components are filled up to MaxDepth deep; a field of a type being filled, or carried by an ancestor, stays null.
 	internal static class Placeholders
 	{
-		const int MaxDepth = 4, Entries = 8;
+		const int MaxDepth = 6, Entries = 8;
 		static readonly List<Type> filling = new List<Type>();
 
 		internal static void Fill(Component c)
@@ -130,6 +130,9 @@ namespace UnityEngine
 				filling.RemoveAt(filling.Count - 1);
 			}
 		}
+
+		// A plain [Serializable] object's fields, as the inspector would have wired them on owner.
+		internal static void FillObject(object target, GameObject owner) => FillFields(target.GetType(), target, owner, 0);
 
 		static void FillFields(Type type, object target, GameObject owner, int depth)
 		{
