@@ -75,15 +75,23 @@ namespace Host
 			}
 			// A popup's Switch (the part it shows) is saved off; ShowPopup turns it on (TutorialManager's, when a
 			// tutorial shows). So is every tutorial object (a field named for a tutorial): the code turns it on when
-			// its step comes. The level label's string id is the one every level title formats ("Level {0}").
+			// its step comes. String ids set in the inspector: the one every level title formats ("Level {0}"), the
+			// purchase-failed notices'.
 			bool popup = c.GetType().GetMember("ShowPopup").Length > 0 || c is TutorialManager;
 			foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-				if (f.Name == "strID_Level" && f.FieldType == typeof(string))
-					f.SetValue(c, "Popup_Title_Level_Info");
+				if (f.FieldType == typeof(string) && StringIds.TryGetValue(f.Name, out string id))
+					f.SetValue(c, id);
 				else if (popup && f.Name == "Switch" || f.Name.Contains("tuto", StringComparison.OrdinalIgnoreCase))
 					foreach (GameObject g in f.GetValue(c) as GameObject[] ?? new[] { f.GetValue(c) as GameObject })
 						g?.SetActive(false);
 		}
+
+		static readonly Dictionary<string, string> StringIds = new Dictionary<string, string>
+		{
+			["strID_Level"] = "Popup_Title_Level_Info",
+			["strID_IAP"] = "Popup_Description_IAP_Fail",
+			["strID_GameServer"] = "Popup_Description_IAP_Server_Fail",
+		};
 
 		// A list of slots the prefab held that many of: the missing ones made like the first.
 		static void Slots<T>(List<T> list, string name, int count) where T : UnityEngine.Object

@@ -178,17 +178,17 @@ public class EventSalePopup : PopupSingleton<EventSalePopup>
 		PackageList_Json package = packages[index];
 		EventSaleManager manager = Singleton<EventSaleManager>.Instance;
 
+		manager.RegistPurchasedItem(package.pid);
+		List<EventSalePurchasedInfo> purchased = null;
+		manager.TryToGetPurchasedInfo(ref purchased);
+		// A paid pack (a free one has no purchase info) is reported with its coins and price.
 		if (GameGlobalData.coinPurchaseInfo != null)
 		{
 			GameGlobalData.coinPurchaseInfo.purchaseStep = GameConstant.PURCHASE_COIN_PURCHASE_SUCCESS;
 			Singleton<FacebookManager>.Instance.SendAppEventPlayerCoinPurchase(false);
+			Singleton<FacebookManager>.Instance.SendAppEventSpecialPackPurchased(index, purchased.Count);
 			GameGlobalData.coinPurchaseInfo = null;
 		}
-
-		manager.RegistPurchasedItem(package.pid);
-		List<EventSalePurchasedInfo> purchased = null;
-		manager.TryToGetPurchasedInfo(ref purchased);
-		Singleton<FacebookManager>.Instance.SendAppEventSpecialPackPurchased(index, purchased.Count);
 
 		ui.SetActiveComplteMark(index, true);
 		Transform pivot = ui.PivotSlot(index);

@@ -152,6 +152,11 @@ namespace Game.Tests
 			int coins = Coins(game.Do("screen"));
 			Assert.Equal(coins + 30, Coins(game.Do("call PopupManager.Showpopup 78\nwait 1\ncall ShareRewardPopup.OnClickClaimButton\nwait 4\nscreen")));
 
+			// The event sale's free package (S11): taken from the server and marked bought.
+			string sale = game.Do("call PopupManager.Showpopup 83\nwait 1\ncall EventSalePopup.Buy 2\nwait 3\nscreen\ncall PopupManager.ClosePopup 83\nwait 1");
+			Assert.Matches("(?m)^ *listCompleteMark\\[2\\]\\r?$", sale);
+			Assert.Contains("[buy_labor_package,user_info,user_item] -> 200", server.Log);
+
 			// The treasure level, started from its level popup as the lobby does.
 			game.Do("call PopupManager.Showpopup 51\nwait 1\ncall TreasureBoxLevelInfoPopup.OnClickPlay");
 			for (int i = 0; i < 40 && !game.Do("wait 1\nscreen").Contains("scene GamePlay"); i++) { }
