@@ -163,6 +163,9 @@ public partial class FacebookManager : Singleton<FacebookManager>
             bool sent = string.IsNullOrEmpty(result.Error) && !result.Cancelled;
             if (sent)
                 network.FaceBookAppRequestServer(result.RawResult, sendType, 0);
+            // Asking friends for lives counts for the event missions.
+            if (sent && sendType == GameConstant.FB_SENDTYPE_REQUEST_LIFE)
+                EventMission.Notifier.LifeRequest();
             if (callback != null)
                 callback(sent);
         });

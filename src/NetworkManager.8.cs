@@ -277,6 +277,12 @@ public partial class NetworkManager : Singleton<NetworkManager>
             GameDataManager.Instance.SetAllGameData(response.DataAsText, false);
             CheckAuthSuccessed = true;
             downloadGameInitCompleted = true;
+            // Consent given on the title goes to the server once the player has an account.
+            if (GameGlobalData.UploadGDPR)
+            {
+                GameGlobalData.UploadGDPR = false;
+                UploadGDPRStatus(GameGlobalData.uploadGDPR_Status);
+            }
             if (onComplete != null)
                 onComplete();
         }, errorCode =>

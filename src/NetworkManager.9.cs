@@ -81,6 +81,9 @@ public partial class NetworkManager : Singleton<NetworkManager>
         if (IsOffLine || !HasCAUID())
             return;
 
+        // A level cleared for the first time counts for the event missions.
+        if (isClear && level == userInfo.game_level)
+            EventMission.Notifier.NewLevelClear();
         JSONObject param = GameResultParams(isClear, score, level, moves, addMoveCnt, item1, item2, item3, item4, item5, continueType);
         param.AddField("extra", extra);
         param.AddField("quest_cnt_1", Singleton<GameManager>.Instance.quest_cnt_1);
@@ -108,6 +111,8 @@ public partial class NetworkManager : Singleton<NetworkManager>
         if (IsOffLine || !HasCAUID())
             return;
 
+        if (isClear)
+            EventMission.Notifier.TreasureClear(level);
         JSONObject param = GameResultParams(isClear, score, level, moves, addMoveCnt, item1, item2, item3, item4, item5, continueType);
         param.AddField("tbox_id", tboxID);
         param.AddField("timeout", isTimeOut ? 1 : 0);
@@ -126,6 +131,8 @@ public partial class NetworkManager : Singleton<NetworkManager>
         if (IsOffLine || !HasCAUID())
             return;
 
+        if (isClear)
+            EventMission.Notifier.ChampLevelClear();
         JSONObject param = GameResultParams(isClear, score, level, moves, addMoveCnt, item1, item2, item3, item4, item5, continueType);
         param.AddField("extra", extra);
         Send(Command("champ_game_result", 0, param), null, null, "champ_game_result");

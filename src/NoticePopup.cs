@@ -75,6 +75,10 @@ public class NoticePopup : PopupSingleton<NoticePopup>
 			isRequesting = false;
 			if (success)
 			{
+				// Coins and items came back with the refresh; timed rewards (unlimited lives, buffs) run on the device.
+				foreach (int[] reward in new[] { new[] { claimed.reward_1, claimed.reward_1_num }, new[] { claimed.reward_2, claimed.reward_2_num }, new[] { claimed.reward_3, claimed.reward_3_num } })
+					if (reward[0] >= 10 && reward[0] <= 12 || reward[0] >= 16 && reward[0] <= 22)
+						GameUtils.EarnItemByIID(reward[0], reward[1]);
 				var list = GameGlobalData.noticeInfo.listNoticeInfos;
 				list.Remove(claimed);
 				GameGlobalData.noticeInfo.noticeExist.Value = list.Count > 0;

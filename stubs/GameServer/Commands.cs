@@ -260,6 +260,9 @@ static partial class GameServer
 		result["starPointList"] = new JArray(Enumerable.Range(1, top).Select(gid => I(p["best"][gid.ToString()]?["star"])));
 		result["gameLevelRankingList"] = new JArray();
 		result["messageInfo"] = p["messages"].DeepClone();
+		// A notice whose reward this player took is not shown again.
+		if (result["notice"] is JArray notices && p["notices"] is JArray taken)
+			notices.Children<JObject>().Where(n => taken.Any(t => (int)t == I(n["nid"]))).ToList().ForEach(n => n.Remove());
 		result["friendsList"] = new JArray(Friends(p).Select(f => { JObject u = UserInfo(f); u["myItemList"] = new JArray(); return u; }));
 		JObject quests = QuestState(p);
 		result["questProcessList"] = quests["questProcessInfo"];

@@ -79,11 +79,12 @@ static partial class GameServer
 		if (first != null && JToken.Parse(File.ReadAllText(first)) is JArray firstInit && firstInit.Count > 0 && firstInit[0]["result"] is JObject bundled)
 			foreach (JProperty property in bundled.Properties())
 			{
-				// Option lists merge by option_id (the bundled value wins); other keys are replaced.
-				if (property.Name.EndsWith("ptionList") && init[property.Name] is JArray options)
+				// Option lists merge by option_id and the package list by pid (the bundled entry wins); other keys are replaced.
+				string key = property.Name.EndsWith("ptionList") ? "option_id" : property.Name == "packageList" ? "pid" : null;
+				if (key != null && init[property.Name] is JArray options)
 					foreach (JObject option in property.Value.Children<JObject>())
 					{
-						options.Children<JObject>().Where(o => (string)o["option_id"] == (string)option["option_id"]).ToList().ForEach(o => o.Remove());
+						options.Children<JObject>().Where(o => (string)o[key] == (string)option[key]).ToList().ForEach(o => o.Remove());
 						options.Add(option);
 					}
 				else
