@@ -166,6 +166,13 @@ namespace Game.Tests
 			Assert.True(Shown(game.Do("call POPUP_DEFINE.Add 104\nwait 1\nscreen"), "LevelTreasureClearPopup"), "id 104: LevelTreasureClearPopup did not open");
 			Assert.False(Shown(game.Do("call LevelTreasureClearPopup.Close\nwait 1\nscreen"), "LevelTreasureClearPopup"), "id 104: LevelTreasureClearPopup did not close");
 			Assert.Contains("[game_tbox_start] -> 200", server.Log);
+
+			// Back in the lobby, an event mission's Go (M3) plays the crown level, whose clear advances the mission.
+			for (int i = 0; i < 40 && !game.Do("wait 1\nscreen").Contains("scene Lobby"); i++) { }
+			game.Do("wait 2\nkey Escape\nwait 1\ncall PopupManager.Showpopup 98\nwait 1\ncall EventMissionSlot.OnClickGo\nwait 2\ncall LevelInfoPopup.OnClickPlay");
+			for (int i = 0; i < 40 && !game.Do("wait 1\nscreen").Contains("scene GamePlay"); i++) { }
+			game.Do("call GamePlay.ClearBtn 3\nwait 5");
+			Assert.Contains("[set_event_mission_progress] -> 200", server.Log);
 		}
 	}
 }

@@ -37,12 +37,13 @@ namespace Game.Tests
 
 		static string Text(string screen, string name) => Regex.Match(screen, "\\b" + Regex.Escape(name) + " \"([^\"]*)\"").Groups[1].Value;
 
-		// A new guest, past the privacy popup and the guest button, in level 1.
+		// A new guest, past the privacy popup and the guest button, in level 1 once its start slide has passed.
 		static HostProcess.Live NewGuestInLevel1(string data, GameServerProcess server)
 		{
 			var game = new HostProcess.Live(data, server.Url, fast: false);
 			game.Do(Agree + "call Login.LoginWithGuest");
 			Assert.Contains("scene GamePlay", Until(game, "wait 1\nscreen", s => s.Contains("txtLevel \"Level 1\"")));
+			game.Do("wait 3");
 			return game;
 		}
 
