@@ -76,7 +76,7 @@ namespace Host
 			// A popup's Switch (the part it shows) is saved off; ShowPopup turns it on (TutorialManager's, when a
 			// tutorial shows). So is every tutorial object (a field named for a tutorial): the code turns it on when
 			// its step comes. String ids set in the inspector: the one every level title formats ("Level {0}"), the
-			// purchase-failed notices'.
+			// purchase-failed notices', the inbox rows'.
 			bool popup = c.GetType().GetMember("ShowPopup").Length > 0 || c is TutorialManager;
 			foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 				if (f.FieldType == typeof(string) && StringIds.TryGetValue(f.Name, out string id))
@@ -91,6 +91,8 @@ namespace Host
 			["strID_Level"] = "Popup_Title_Level_Info",
 			["strID_IAP"] = "Popup_Description_IAP_Fail",
 			["strID_GameServer"] = "Popup_Description_IAP_Server_Fail",
+			["strID_LifeReceive"] = "Popup_Description_Message_Life_Receive",
+			["strID_LifeRequest"] = "Popup_Description_Message_Life_Request",
 		};
 
 		// A list of slots the prefab held that many of: the missing ones made like the first.
