@@ -32,9 +32,9 @@ namespace Host
 				"MoveManager", "ScoreManager", "GoalManager", "CreateManager", "DestroyManager", "HintManager", "TimelineManager",
 				"ShuffleManager", "GlobalDataManager", "DataParsingManager", "OrderInLayerManager", "TweenManager",
 			},
-			// Developer map-tool scenes.
-			["Maptool"] = new[] { "HotKeyManager", "DontMaptool" },
-			["MapToolScene3"] = new[] { "HotKeyManager", "DontMaptool" },
+			// Developer map-tool scenes (MapToolManager holds the board).
+			["Maptool"] = new[] { "HotKeyManager", "DontMaptool", "MapToolManager" },
+			["MapToolScene3"] = new[] { "HotKeyManager", "DontMaptool", "MapToolManager" },
 		};
 
 		// Values the inspector held that the code relies on but never sets (a placeholder keeps Unity's defaults).
@@ -71,6 +71,23 @@ namespace Host
 				case MiniMap m:
 					m.curveShow = new AnimationCurve(new Keyframe(0, 400), new Keyframe(0.3f, 0));
 					m.curveHide = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.3f, 400));
+					break;
+				// The map tool's board: a row of drop cells (Drop_x), then a cell a place of the game board (Tile_x_y),
+				// five columns of seven rows, as deep as the deepest level.
+				case MapToolManager t:
+					for (int x = 0; x < ObjectUtils.BoardWidth; x++)
+					{
+						MapBoardDropInput drop = new GameObject($"Drop_{x}").AddComponent<MapBoardDropInput>();
+						drop.x = x;
+						drop.transform.SetParent(t.transform, false);
+					}
+					for (int y = 0; y < 7; y++)
+						for (int x = 0; x < ObjectUtils.BoardWidth; x++)
+						{
+							MapBoardInput cell = new GameObject($"Tile_{x}_{y}").AddComponent<MapBoardInput>();
+							(cell.x, cell.y) = (x, y);
+							cell.transform.SetParent(t.transform, false);
+						}
 					break;
 			}
 			// A popup's Switch (the part it shows) is saved off; ShowPopup turns it on (TutorialManager's, when a

@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace Host
 {
@@ -74,11 +75,12 @@ namespace Host
 					case "click": return Click(arg);
 					case "type": return words.Length < 2 ? "usage: type <name> <text>\n" : Type(words[1], string.Join(" ", words.Skip(2)));
 					case "key": return Key(arg);
+					case "press": return Press(words.Skip(1).ToArray());
 					case "wait": Wait(float.Parse(arg, CultureInfo.InvariantCulture)); return "";
 					case "offline": Application.Online = false; return "";
 					case "online": Application.Online = true; return "";
 					case "quit": Engine.Quit(); return "";
-					default: return "commands: screen, call <Type>.<Method> [args], click <name>, key <KeyCode>, type <name> <text>, wait <seconds>, offline, online, quit\n";
+					default: return "commands: screen, call <Type>.<Method> [args], click <name>, press [right] <name>..., key [<KeyCode>+]<KeyCode>, type <name> <text>, wait <seconds>, offline, online, quit\n";
 				}
 			}
 			catch (Exception e)
@@ -161,11 +163,44 @@ namespace Host
 			return System.Convert.ChangeType(s, Nullable.GetUnderlyingType(t) ?? t, CultureInfo.InvariantCulture);
 		}
 
-		// key <KeyCode>: down for one frame (Escape is Android's back button), up on the next.
+		// key <KeyCode>: down for one frame (Escape is Android's back button), up on the next; key LeftControl+S holds
+		// the keys before the last while it is pressed.
 		string Key(string name)
 		{
-			Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), name, true));
+			KeyCode[] keys = name.Split('+').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k, true)).ToArray();
+			foreach (KeyCode k in keys.SkipLast(1))
+				Input.Hold(k, true);
+			Input.Press(keys[^1]);
 			Tick();
+			Tick();
+			foreach (KeyCode k in keys.SkipLast(1))
+				Input.Hold(k, false);
+			return "";
+		}
+
+		// press [right] <name> [<name>…]: the pointer enters the first object and the left (or right) mouse button goes
+		// down there; held, the pointer drags over the others (entering each), then the button comes up.
+		string Press(string[] words)
+		{
+			bool right = words.Length > 0 && words[0] == "right";
+			GameObject[] path = words.Skip(right ? 1 : 0).Select(n => Named(n).FirstOrDefault()).ToArray();
+			if (path.Length == 0 || path.Contains(null))
+				return path.Length == 0 ? "usage: press [right] <name> [<name>...]\n" : $"no active {words[Array.IndexOf(path, null) + (right ? 1 : 0)]}\n";
+			KeyCode button = right ? KeyCode.Mouse1 : KeyCode.Mouse0;
+			var data = new PointerEventData { button = right ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left };
+			for (int i = 0; i < path.Length; i++)
+			{
+				data.pointerCurrentRaycast = new RaycastResult { gameObject = path[i] };
+				foreach (IPointerEnterHandler h in path[i].GetComponents<IPointerEnterHandler>())
+					h.OnPointerEnter(data);
+				if (i > 0)
+					continue;
+				Input.Hold(button, true);
+				Tick();
+				foreach (IPointerDownHandler h in path[0].GetComponents<IPointerDownHandler>())
+					h.OnPointerDown(data);
+			}
+			Input.Hold(button, false);
 			Tick();
 			return "";
 		}

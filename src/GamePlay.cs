@@ -630,9 +630,8 @@ public class GamePlay : Singleton<GamePlay> {
 			accessData (jso);
 
 			// The indexer throws KeyNotFoundException for any key accessData did not capture.
-			// block_data, tile_data, is_drop, moves, star points, drop_rate, game_mode and
-			// collect_data must all be present. random_data is not captured by accessData, so that
-			// lookup also depends on the key being added some other way.
+			// block_data, tile_data, is_drop, moves, star points, drop_rate, random_data, game_mode
+			// and collect_data must all be present.
 			List<BlockDataObject> blockDataList = Singleton<DataParsingManager>.Instance.ConvertTextToBlockDataObjectList(gameData["block_data"]);
 			List<TileDataObject> tileDataList = Singleton<DataParsingManager>.Instance.ConvertTextToTileDataObjectList(gameData["tile_data"]);
 
@@ -1590,6 +1589,10 @@ public class GamePlay : Singleton<GamePlay> {
 					gameData.Add (key, j.str);
 				}
 				if(key == "drop_rate")
+				{
+					gameData.Add (key, j.str);
+				}
+				if(key == "random_data")
 				{
 					gameData.Add (key, j.str);
 				}

@@ -1,5 +1,6 @@
-// Stand-in for Unity's Input: keys and mouse buttons the host or a test presses for one frame.
+// Stand-in for Unity's Input: keys and mouse buttons the host or a test presses for one frame, or holds.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -16,7 +17,7 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		static readonly HashSet<KeyCode> queued = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>(), held = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> queued = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>(), held = new HashSet<KeyCode>(), kept = new HashSet<KeyCode>();
 		public static bool multiTouchEnabled { get; set; } = true;
 
 		public static bool GetKey(KeyCode key) => held.Contains(key);
@@ -27,6 +28,8 @@ namespace UnityEngine
 		/// <summary>The key goes down on the next frame, stays held that frame and comes up on the one after.</summary>
 		public static void Press(KeyCode key) { lock (queued) queued.Add(key); }
 		public static void PressMouseButton(int button) => Press(KeyCode.Mouse0 + button);
+		/// <summary>The key goes down on the next frame and stays held until let go; it comes up on the frame after.</summary>
+		public static void Hold(KeyCode key, bool hold) { lock (queued) if (hold) kept.Add(key); else kept.Remove(key); }
 
 		internal static void NextFrame()
 		{
@@ -38,12 +41,15 @@ namespace UnityEngine
 			{
 				down.UnionWith(queued);
 				queued.Clear();
+				down.UnionWith(kept.Except(up));
+				held.UnionWith(kept);
+				up.ExceptWith(kept);
 			}
 			held.UnionWith(down);
 		}
 		internal static void Reset()
 		{
-			lock (queued) queued.Clear();
+			lock (queued) { queued.Clear(); kept.Clear(); }
 			down.Clear(); up.Clear(); held.Clear();
 		}
 	}
