@@ -54,9 +54,11 @@ namespace Host
 				case RestorePurchasePopup r:
 					Slots((List<UIImageTextPair>)typeof(RestorePurchasePopup).GetField("listIcons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(r), "listIcons", 9);
 					break;
-				// The language menu offers every language of the game: a toggle, lock, check and background each.
+				// The language menu offers the languages that have a string table (English's is strings.json, the
+				// others' strings_<code>.json beside it): a toggle, lock, check and background each.
 				case OptionPopup o:
-					o.langCodes = Enum.GetValues<LocaleManager.LOCALE_CODE>().ToList();
+					o.langCodes = Enum.GetValues<LocaleManager.LOCALE_CODE>().Where(code => code == LocaleManager.LOCALE_CODE.en
+						|| Resources.Load<TextAsset>("Locale/strings_" + code) != null).ToList();
 					Slots(o.langToggles, "langToggles", o.langCodes.Count);
 					Slots(o.listLocks, "listLocks", o.langCodes.Count);
 					Slots(o.listCheck, "listCheck", o.langCodes.Count);
@@ -95,7 +97,7 @@ namespace Host
 			["strID_LifeRequest"] = "Popup_Description_Message_Life_Request",
 		};
 
-		// A list of slots the prefab held that many of: the missing ones made like the first.
+		// A list of slots the prefab held that many of: the missing ones made like the first, the extra ones dropped.
 		static void Slots<T>(List<T> list, string name, int count) where T : UnityEngine.Object
 		{
 			Transform parent = list[0] is GameObject g ? g.transform.parent : (list[0] as Component).transform.parent;
@@ -104,6 +106,11 @@ namespace Host
 				T slot = UnityEngine.Object.Instantiate(list[0], parent);
 				slot.name = $"{name}[{list.Count}]";
 				list.Add(slot);
+			}
+			while (list.Count > count)
+			{
+				UnityEngine.Object.Destroy(list[^1] is GameObject extra ? extra : (list[^1] as Component).gameObject);
+				list.RemoveAt(list.Count - 1);
 			}
 		}
 

@@ -431,11 +431,15 @@ public class Lobby : Singleton<Lobby>
     }
 
     /// <summary>
-    /// Refreshes the treasure texts after a language change. Font and text both change, because the
+    /// Refreshes the unlock labels after a language change. Font and text both change, because each
     /// unlock label is a formatted locale string.
     /// </summary>
     private void OnLocaleChange()
     {
+        Singleton<LocaleManager>.Instance.UpdateFont(questUnlockText);
+        questUnlockText.text = string.Format(Singleton<LocaleManager>.Instance.GetStr("Popup_Title_Level_Info"), "7");
+        Singleton<LocaleManager>.Instance.UpdateFont(legueUnlockText);
+        legueUnlockText.text = string.Format(Singleton<LocaleManager>.Instance.GetStr("Popup_Title_Level_Info"), GameGlobalData.leagueStartLevel.ToString());
         Singleton<LocaleManager>.Instance.UpdateFont(TboxTimeText);
         Singleton<LocaleManager>.Instance.UpdateFont(treasureUnlockText);
         treasureUnlockText.text = string.Format(Singleton<LocaleManager>.Instance.GetStr("Popup_Title_Level_Info"), GameGlobalData.treasure_start_level.ToString());

@@ -6,8 +6,9 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The game's strings by key, in the chosen language, and the font and line spacing that go with it.
-/// The string table is Resources/Locale/strings.json, one object of key to text; it holds English
-/// only, so every language shows the English text. A key the table lacks is shown as the key itself.
+/// The English table is Resources/Locale/strings.json, one object of key to text; each other language
+/// has its own table beside it (strings_ko.json …), and a key missing there shows the English text.
+/// A key no table has is shown as the key itself.
 /// </summary>
 public class LocaleManager : Singleton<LocaleManager>
 {
@@ -61,8 +62,11 @@ public class LocaleManager : Singleton<LocaleManager>
 	/// </summary>
 	public void ChangeLocale(LOCALE_CODE code, bool isInitialize)
 	{
-		TextAsset table = Resources.Load<TextAsset>(STRINGS_PATH);
-		strings = table != null ? JsonConvert.DeserializeObject<Dictionary<string, string>>(table.text) : new Dictionary<string, string>();
+		strings = LoadTable(STRINGS_PATH);
+		foreach (KeyValuePair<string, string> pair in LoadTable(STRINGS_PATH + "_" + code))
+		{
+			strings[pair.Key] = pair.Value;
+		}
 		localeFont = Resources.Load<Font>("Locale/Font_" + code);
 		// The mascot's lines of each mood are numbered from 1 (GameUtils.GetWelrolinFeelingDescKey).
 		for (int i = 0; i < GameConstant.WELROLIN_MENTS.Length; i++)
@@ -85,6 +89,12 @@ public class LocaleManager : Singleton<LocaleManager>
 		{
 			onLocaleChange();
 		}
+	}
+
+	static Dictionary<string, string> LoadTable(string path)
+	{
+		TextAsset table = Resources.Load<TextAsset>(path);
+		return table != null ? JsonConvert.DeserializeObject<Dictionary<string, string>>(table.text) : new Dictionary<string, string>();
 	}
 
 	public LOCALE_CODE LoadLocaleCode()

@@ -39,6 +39,24 @@ public class Stage : MonoBehaviour
 	private bool welrolinIdle;
 	private bool welrolinPending;
 
+	void Awake()
+	{
+		Singleton<LocaleManager>.Instance.SubscribeLocaleChange(OnLocaleChange);
+	}
+
+	void OnDestroy()
+	{
+		if (Singleton<LocaleManager>.Instance != null)
+			Singleton<LocaleManager>.Instance.UnsubscribeLocaleChange(OnLocaleChange);
+	}
+
+	// The crown button's label is a formatted locale string: a language change redoes it.
+	void OnLocaleChange()
+	{
+		if (goCrownStage.activeSelf)
+			UpdateChampPlayButtonText();
+	}
+
 	public void Refresh()
 	{
 		bool isCrown = currentStageNumber > GameGlobalData.GameMaxStage;

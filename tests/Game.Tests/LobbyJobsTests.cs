@@ -100,15 +100,24 @@ namespace Game.Tests
 			Assert.Equal(4, Int(data, "HeartCount"));
 		}
 
-		[Fact] // O1, O2: the options turn the music off and change the language, both kept on the device
+		[Fact] // O1, O2: the options turn the music off and change the language, both kept on the device; the menu offers the
+		// languages that have a table, and the lobby's and popups' texts take the chosen one at once and on the next start
 		public void OptionsTurnTheMusicOffAndChangeTheLanguage()
 		{
 			string data = Returning();
-			string options = InLobby("call PopupManager.Showpopup 11\nwait 1\ncall OptionPopup.SoundOnButton\ncall OptionPopup.OnLanguageButtonClick\nwait 1\n"
-				+ "call OptionPopup.OnLanguageSelect 1\nwait 2\nscreen", data).Single();
-			Assert.Contains("langToggles[1] (toggle on)", options);
+			string[] s = InLobby("call PopupManager.Showpopup 11\nwait 1\ncall OptionPopup.SoundOnButton\ncall OptionPopup.OnLanguageButtonClick\nwait 1\n"
+				+ "call OptionPopup.OnLanguageSelect 1\nwait 2\nscreen\ncall OptionPopup.Close\nwait 1\ncall Lobby.GameStart 2\nwait 1\nscreen", data);
+			Assert.True(Child(Under(s[0], "OptionPopup"), "langToggles[1] (toggle on)") && !s[0].Contains("langToggles[2]"));
+			Assert.True(Child(Under(s[0], "Lobby"), "questUnlockText \"레벨 7\"") && s[0].Contains("txtChampPlayButton \"레벨 1\""));
+			Assert.True(Child(Under(s[1], "LevelInfoPopup"), "txtLevel \"레벨 2\""));
 			Assert.Equal("ko", (string)HostProcess.Prefs(data)["strings"]["LocaleCode"]);
 			Assert.Equal(1, Int(data, "BgmData"));
+
+			s = HostProcess.Screens(HostProcess.Run(data, "wait 25\nscreen\nkey Escape\nwait 1\ncall PopupManager.Showpopup 11\nwait 1\n"
+				+ "call OptionPopup.OnLanguageButtonClick\nwait 1\ncall OptionPopup.OnLanguageSelect 0\nwait 2\nscreen"));
+			Assert.True(Child(Under(s[0], "LevelInfoPopup"), "txtLevel \"레벨 2\"") && Child(Under(s[0], "Lobby"), "treasureUnlockText \"레벨 10\""));
+			Assert.True(Child(Under(s[1], "Lobby"), "questUnlockText \"Level 7\"") && s[1].Contains("txtChampPlayButton \"Level 1\""));
+			Assert.Equal("en", (string)HostProcess.Prefs(data)["strings"]["LocaleCode"]);
 		}
 	}
 }
