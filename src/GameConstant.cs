@@ -52,7 +52,8 @@ public static class GameConstant
 	// LifeManager.isFreeLife and the buff flags: 1 while the timed effect runs.
 	public const int IS_FREE_LIFE = 1;
 	public const int IS_NO_FREE_LIFE = 0;
-	public const int TREASURE_LAST_LEVEL = 10;
+	// The treasure map's five levels (the five balls of every treasure popup).
+	public const int TREASURE_LAST_LEVEL = 5;
 	#endregion
 
 	#region Times in seconds

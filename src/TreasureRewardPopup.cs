@@ -3,8 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// In game, after clearing a treasure level that gives a reward (the 5th and 10th): shows what the
-/// level gave, from the game result or else from the map's reward table. Closing it goes back to
-/// the lobby, as closing the clear popup would.
+/// level gave, from the game result (paid on closing) or else from the map's reward table. Closing it
+/// goes back to the lobby, as closing the clear popup would.
 /// </summary>
 public class TreasureRewardPopup : PopupSingleton<TreasureRewardPopup>
 {
@@ -13,6 +13,8 @@ public class TreasureRewardPopup : PopupSingleton<TreasureRewardPopup>
 	public List<UIImageTextPair> rewardSlots;
 
 	private bool isTween;
+	// What the server gave, the player's once the popup closes.
+	private List<TreasureRewardsInfo> given;
 
 	protected TreasureRewardPopup() { }
 
@@ -24,7 +26,10 @@ public class TreasureRewardPopup : PopupSingleton<TreasureRewardPopup>
 		List<TreasureRewardsInfo> rewards = new List<TreasureRewardsInfo>();
 		TreasureResult_Json result = Singleton<NetworkManager>.Instance.treasureResult;
 		if (result != null && result.rewardInfo != null && result.rewardInfo.Count > 0)
+		{
 			rewards.AddRange(result.rewardInfo);
+			given = result.rewardInfo;
+		}
 		else if (Singleton<NetworkManager>.Instance.tBoxRewardList != null)
 			rewards.AddRange(Singleton<NetworkManager>.Instance.tBoxRewardList.FindAll(r => r.gid == GameGlobalData.NowPlayTreasureLevel));
 
@@ -61,6 +66,15 @@ public class TreasureRewardPopup : PopupSingleton<TreasureRewardPopup>
 	{
 		isTween = false;
 		Switch.SetActive(false);
+		// Coins (9) go to the coin count, the rest to the items.
+		foreach (TreasureRewardsInfo reward in given ?? new List<TreasureRewardsInfo>())
+		{
+			if (reward.reward_1 == 9)
+				Singleton<NetworkManager>.Instance.userInfo.coin += reward.reward_1_num;
+			else
+				GameUtils.EarnItemByIID(reward.reward_1, reward.reward_1_num);
+		}
+		given = null;
 		PopupSingleton<InGameLoadingPopup>.Instance.ShowPopup(false, true);
 	}
 }
