@@ -135,7 +135,16 @@ public partial class NetworkManager : Singleton<NetworkManager>
             EventMission.Notifier.ChampLevelClear();
         JSONObject param = GameResultParams(isClear, score, level, moves, addMoveCnt, item1, item2, item3, item4, item5, continueType);
         param.AddField("extra", extra);
-        Send(Command("champ_game_result", 0, param), null, null, "champ_game_result");
+        Send(Command("champ_game_result", 0, param), json =>
+        {
+            // A cleared crown level moves the league level on; the lobby then plays the crown clear (StageManager).
+            if (!isClear || !json.HasSuccess())
+                return;
+            GameGlobalData.isClearChampLevel = true;
+            ChampManager.SetUseClearFirstLevel(level == 1);
+            ChampManager.IncreaseLeagueLevel();
+            ChampManager.SetIsClearLastChampLevel(ChampManager.IsUserClearAllChampLevel());
+        }, null, "champ_game_result");
     }
 
     public void RefreshRankDataTbox(int level, int score)

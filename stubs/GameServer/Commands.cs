@@ -826,12 +826,14 @@ static partial class GameServer
 		}));
 	}
 
+	/// <summary>The season now; only a player past the last normal level (MAX_LEVEL) may join it.</summary>
 	static JObject ChampCheck(Request r)
 	{
 		bool joined = r.Player["champ"] is JObject c && (long)c["season"] == ChampSeason;
+		string joinable = I(r.Player["game_level"]) > OptionInt("MAX_LEVEL", int.MaxValue - 1) ? "Y" : "N";
 		return new JObject
 		{
-			["league_id"] = ChampSeason.ToString(), ["league_available"] = "Y", ["remain_time"] = (ChampSeason + 1) * ChampLength - Now, ["join_available"] = "Y",
+			["league_id"] = ChampSeason.ToString(), ["league_available"] = "Y", ["remain_time"] = (ChampSeason + 1) * ChampLength - Now, ["join_available"] = joinable,
 			["join_league_id"] = joined ? ChampSeason.ToString() : "", ["league_level"] = (joined ? I(r.Player["champ"]["level"]) + 1 : 1).ToString(),
 			["message"] = "", ["prev_rank_info"] = ChampRanking(ChampSeason - 1),
 		};

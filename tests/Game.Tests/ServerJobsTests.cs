@@ -106,7 +106,7 @@ namespace Game.Tests
 		[Fact]
 		public void L1_L2_LobbyStartUpRequestsAreAnsweredAndItsPopupsRunThrough()
 		{
-			// An account this device played before, made by the server at auth: every level (1–15) cleared, gacha tried.
+			// An account this device played before, made by the server at auth: every level (1–45) cleared, gacha tried.
 			string device = Guid.NewGuid().ToString("N"), stateFile;
 			using (var first = new GameServerProcess())
 			{
@@ -115,10 +115,10 @@ namespace Game.Tests
 			}
 			JsonObject state = JsonNode.Parse(File.ReadAllText(stateFile)).AsObject();
 			JsonObject player = state["players"].AsObject().Single().Value.AsObject();
-			player["game_level"] = 16;
+			player["game_level"] = 46;
 			player["coin"] = 1234;
 			player["gacha"]["draws"] = 1;
-			for (int gid = 1; gid <= 15; gid++)
+			for (int gid = 1; gid <= 45; gid++)
 				player["best"][gid.ToString()] = new JsonObject { ["score"] = 5000, ["star"] = 3 };
 			File.WriteAllText(stateFile, state.ToJsonString());
 
@@ -147,6 +147,81 @@ namespace Game.Tests
 			Assert.Equal((0, false), Popups(game));
 			foreach (string request in new[] { "get_costume_info", "get_gacha_info,get_spec_gacha", "league_check", "get_dormant_info", "champ_check", "get_piggy_info", "get_welrolin_happiness" })
 				Assert.Matches("\\[" + request + "\\] -> 200 \\[\\{\"id\":0", server.Log);
+		}
+
+		[Fact]
+		public void NewGuestPlaysLevel2AfterLevel1AsANormalLevel()
+		{
+			// Below the crown league's range: after level 1 the lobby offers level 2 (no crown popup, no join), on a map of
+			// three stages, and level 2 starts as itself.
+			using var server = new GameServerProcess();
+			using var game = NewGuestInLevel1(HostProcess.NewDataFolder(), server);
+			game.Do("call GamePlay.ClearBtn 3\nwait 5\ncall LevelClearPopup.NextButton");
+			string lobby = Until(game, "wait 1\nscreen", s => s.Contains("scene Lobby") && s.Contains("txtLevel \"Level 2\""));
+			Assert.Equal((POPUP_DEFINE.POPUP_LEVELINFO, false), Popups(game));
+			Assert.False(TitleJobsTests.Shown(lobby, "CrownInfoPopup"));
+			Assert.Matches("txt \"45\"[\\s\\S]*txtStage \"3\"", lobby);
+
+			game.Do("call LevelInfoPopup.OnClickPlay");
+			string level = Until(game, "wait 1\nscreen", s => s.Contains("scene GamePlay") && s.Contains("txtLevel \"Level 2\""));
+			Assert.Contains("moveText \"20\"", level);
+			Assert.Matches("goalCounts\\[0\\] \"10\"\\s+goalCounts\\[1\\] \"10\"", level);
+			Assert.Equal(2, Regex.Matches(server.Log, "\\[game_start\\] -> 200").Count);
+			Assert.DoesNotContain("champ_join", server.Log);
+			Assert.DoesNotContain("champ_game_start", server.Log);
+		}
+
+		[Fact]
+		public void PastTheLastLevelTheSeasonRewardArrivesAndACrownLevelIsPlayed()
+		{
+			// A player past the last level (45) who took part in last week's crown league (1 point).
+			string device = Guid.NewGuid().ToString("N"), stateFile;
+			using (var first = new GameServerProcess())
+			{
+				first.Post($"{{\"cmd\":\"auth\",\"id\":0,\"params\":{{\"ca_uid\":\"none\",\"device_id\":\"{device}\",\"app_version\":\"1.0.0\"}}}}");
+				stateFile = first.StateFile;
+			}
+			JsonObject state = JsonNode.Parse(File.ReadAllText(stateFile)).AsObject();
+			JsonObject player = state["players"].AsObject().Single().Value.AsObject();
+			player["game_level"] = 46;
+			player["gacha"]["draws"] = 1;
+			player["champ"] = new JsonObject { ["season"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() / (7 * 86400) - 1, ["seq"] = 1, ["level"] = 1, ["point"] = 1, ["rewarded"] = 0 };
+			File.WriteAllText(stateFile, state.ToJsonString());
+			int coins = (int)player["coin"];
+
+			using var server = new GameServerProcess(stateFile);
+			string data = HostProcess.NewDataFolder();
+			File.WriteAllText(Path.Combine(data, "device_id"), device);
+			using var game = new HostProcess.Live(data, server.Url, fast: false);
+			game.Do(Agree + "call Login.LoginWithGuest");
+			Until(game, "wait 1\nscreen", s => s.Contains("scene Lobby"));
+
+			// The start-up popups: the season's reward (88: first of 300 coins and 2 UFOs), then this season's join (87).
+			string reward = null;
+			for (int i = 0, idle = 0; i < 40 && idle < 3; i++)
+			{
+				var (popup, queued) = Popups(game);
+				idle = popup == 0 && !queued ? idle + 1 : 0;
+				if (popup == POPUP_DEFINE.POPUP_CHAMPLEAGUE_REWARD)
+					reward ??= game.Do("screen");
+				if (popup != 0)
+					game.Do("key Escape");
+			}
+			Assert.Matches("txtRank \"#1\"[\\s\\S]*txtCount \"x300\"[\\s\\S]*txtCount \"x2\"", TitleJobsTests.Under(reward ?? "", "CrownRewardPopup") ?? "");
+			Assert.Equal((coins + 300).ToString(), Text(game.Do("screen"), "textCoin"));
+			Assert.Contains("[champ_join] -> 200", server.Log);
+			Assert.Matches("\\[get_champ_map\\] -> 200 .*\"gid\":1,", server.Log);
+
+			// The champion stage's play button offers crown level 1; it loads, is cleared and reported.
+			game.Do("call Stage.OnClickCrownPlayButton\nwait 2\ncall LevelInfoPopup.OnClickPlay");
+			Assert.Contains("moveText \"20\"", Until(game, "wait 1\nscreen", s => s.Contains("scene GamePlay") && s.Contains("moveText")));
+			game.Do("wait 3\ncall GamePlay.ClearBtn 3");
+			Until(game, "wait 1", s => server.Log.Contains("[champ_game_result] -> 200"), 10);
+			Assert.Contains("[champ_game_start] -> 200", server.Log);
+			Assert.Equal(1, (int)server.State["players"].AsObject().Single().Value["champ"]["point"]);
+			// Back on the map, the champion stage offers the next crown level.
+			Until(game, "wait 1\ncall LevelClearPopup.NextButton\nwait 1\nscreen", s => s.Contains("scene Lobby") && s.Contains("txtChampPlayButton \"Level 2\""));
+			Assert.Contains("txtChampPlayButton \"Level 2\"", game.Do("screen"));
 		}
 
 		[Fact]
