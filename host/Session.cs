@@ -77,8 +77,9 @@ namespace Host
 					case "wait": Wait(float.Parse(arg, CultureInfo.InvariantCulture)); return "";
 					case "offline": Application.Online = false; return "";
 					case "online": Application.Online = true; return "";
+					case "tap": return Tap();
 					case "quit": Engine.Quit(); return "";
-					default: return "commands: screen, call <Type>.<Method> [args], click <name>, key <KeyCode>, type <name> <text>, wait <seconds>, offline, online, quit\n";
+					default: return "commands: screen, call <Type>.<Method> [args], click <name>, key <KeyCode>, type <name> <text>, wait <seconds>, offline, online, tap, quit\n";
 				}
 			}
 			catch (Exception e)
@@ -159,6 +160,23 @@ namespace Host
 			if (t == typeof(bool))
 				return s == "1" || bool.Parse(s);
 			return System.Convert.ChangeType(s, Nullable.GetUnderlyingType(t) ?? t, CultureInfo.InvariantCulture);
+		}
+
+		// tap: the player leaves the game (focus and pause lost: it schedules its reminders), the device sleeps until the
+		// first reminder shows, and the player taps it: the game comes back and hears of the tap.
+		string Tap()
+		{
+			Engine.SendApplicationFocus(false);
+			Engine.SendApplicationPause(true);
+			float away = UTNotifications.Manager.Instance.SecondsToNext;
+			if (away > 0)
+				Engine.Sleep(away);
+			UTNotifications.ReceivedNotification tapped = UTNotifications.Manager.Instance.Tap();
+			Engine.SendApplicationPause(false);
+			Engine.SendApplicationFocus(true);
+			Tick();
+			Tick();
+			return tapped == null ? "no reminder scheduled\n" : $"tapped reminder #{tapped.id} after {away:0} s: {tapped.title} / {tapped.text}\n";
 		}
 
 		// key <KeyCode>: down for one frame (Escape is Android's back button), up on the next.

@@ -95,7 +95,11 @@ public partial class FacebookManager : Singleton<FacebookManager>
             Singleton<NetworkManager>.Instance.proxy.SetGameInitDataAfterSendAuth(() =>
             {
                 if (GameGlobalData.CURRENT_SCENE == GameGlobalData.LOBBY_SCENE)
+                {
+                    // The popup the log-in came from goes with the old lobby: none is open in the new one.
+                    POPUP_DEFINE.POPUP_STATE = POPUP_DEFINE.NONE;
                     SceneManager.LoadScene("Lobby");
+                }
             });
         });
     }

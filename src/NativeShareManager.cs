@@ -73,8 +73,8 @@ public sealed class NativeShareManager : Singleton<NativeShareManager>
 
     public void ShareTexture(Action<NativeShare.SharingResult> completeAction, Texture2D texture, string keyTitle, string keyMsg)
     {
-        string strSocialTitle = "";
-        string strSMSTitle = "";
+        string strSocialTitle = MakeMessageContext(keyMsg);
+        string strSMSTitle = strSocialTitle;
 
         onComplete = completeAction;
 

@@ -153,7 +153,7 @@ public class UIShareButton : MonoBehaviour
                 Debug.Log("공유 성공");
 				
 				// Puts the current popup back in the queue so it shows again after the share
-				// sheet, except for the take-photo test popup.
+				// reward, queued on top, except for the take-photo test popup.
 				if (POPUP_DEFINE.POPUP_STATE != POPUP_DEFINE.E_POPUP.NONE)
 				{
 					if (POPUP_DEFINE.POPUP_STATE != POPUP_DEFINE.E_POPUP.TEST_POPUP_TAKEPHOTO)
@@ -161,6 +161,7 @@ public class UIShareButton : MonoBehaviour
 						POPUP_DEFINE.Add(POPUP_DEFINE.POPUP_STATE);
 					}
 				}
+				POPUP_DEFINE.Add(78);
 				
 				ret = NativeShare.SharingResult.Claimed;
 			}

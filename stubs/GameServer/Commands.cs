@@ -276,9 +276,21 @@ static partial class GameServer
 		return result;
 	}
 
-	/// <summary>Friends: the other accounts signed in with Facebook, when this one is.</summary>
-	static IEnumerable<JObject> Friends(JObject p) => (string)p["fb_uid"] == "" ? Enumerable.Empty<JObject>()
-		: state["players"].Children<JProperty>().Select(x => (JObject)x.Value).Where(o => o != p && (string)o["fb_uid"] != "");
+	// Who is whose Facebook friend, as Facebook answers for a player's access token: the Facebook stand-in's account
+	// (its fb-account.json, copied beside the server) and the friends it lists, each of them a friend of it.
+	static readonly JObject facebook = File.Exists(Path.Combine(AppContext.BaseDirectory, "fb-account.json"))
+		? JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "fb-account.json"))) : new JObject();
+
+	static bool FacebookFriends(string a, string b)
+	{
+		string account = (string)facebook["id"] ?? "";
+		bool listed(string id) => facebook["friends"]?.Any(f => (string)f["id"] == id) == true;
+		return account != "" && (a == account && listed(b) || b == account && listed(a));
+	}
+
+	/// <summary>Friends: the accounts of this player's Facebook friends.</summary>
+	static IEnumerable<JObject> Friends(JObject p) => state["players"].Children<JProperty>().Select(x => (JObject)x.Value)
+		.Where(o => o != p && FacebookFriends((string)p["fb_uid"], (string)o["fb_uid"]));
 
 	/// <summary>Queued offline play: each game_start and item_use entry is applied as if it had been sent then.</summary>
 	static JObject OfflineSync(Request r)
@@ -719,16 +731,15 @@ static partial class GameServer
 		return Ok();
 	}
 
-	/// <summary>Accepting a gift gives a life; accepting a request sends a life back to the friend who asked.</summary>
+	/// <summary>Accepting a gift gives a life; an answered request only leaves the inbox (the client's app request,
+	/// message_send, sends the life to the friend who asked).</summary>
 	static JObject ReceiveMessage(Request r)
 	{
 		JToken message = r.Player["messages"].FirstOrDefault(m => I(m["mid"]) == r.Int("mid"));
 		if (message == null)
 			return Fail("no such message");
 		message.Remove();
-		if (I(message["message_form"]) == 2)
-			SendMessage(r.Player, FindPlayer((string)message["sender"]), 1);
-		else
+		if (I(message["message_form"]) != 2)
 			Add(r.Player, "life", 1);
 		return Ok();
 	}

@@ -150,6 +150,8 @@ namespace UnityEngine
 				if (!b.destroyed && !b.gameObject.isAsset)
 					Call(b, "OnApplicationQuit");
 		}
+		/// <summary>The app is away for that long (the device suspends it): no frames, Time.realtimeSinceStartup goes on.</summary>
+		public static void Sleep(float seconds) => Time.Sleep(seconds);
 		public static void SendApplicationPause(bool paused) => Broadcast("OnApplicationPause", paused);
 		public static void SendApplicationFocus(bool focused) => Broadcast("OnApplicationFocus", focused);
 		static void Broadcast(string message, object arg)

@@ -19,6 +19,8 @@ namespace UnityEngine
 			timeScale = 1;
 			frameCount = 0;
 		}
+		// The app away (suspended): no frame runs, the real-time clock goes on.
+		internal static void Sleep(float seconds) => realtimeSinceStartup += seconds;
 		internal static void Advance(float realDelta)
 		{
 			frameCount++;

@@ -27,6 +27,10 @@ namespace UnityEngine.Networking
 		// addresses): the request fails at once with an error, as when offline.
 		public WebRequestCore(string url, byte[] body, IDictionary<string, string> requestHeaders)
 		{
+			// The Android package's assets (jar:file://<dataPath>!/assets/…) are the build's streaming-assets folder.
+			string assets = "jar:file://" + Application.dataPath + "!/assets/";
+			if (url != null && url.StartsWith(assets))
+				url = new Uri(Path.Combine(Application.streamingAssetsPath, url.Substring(assets.Length))).AbsoluteUri;
 			string fail = null;
 			Uri uri = Uri.TryCreate(url, UriKind.Absolute, out Uri u) ? u : null;
 			if (Application.internetReachability == NetworkReachability.NotReachable && !(uri?.IsFile ?? false))
