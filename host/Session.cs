@@ -168,7 +168,8 @@ namespace Host
 		{
 			Engine.SendApplicationFocus(false);
 			Engine.SendApplicationPause(true);
-			float away = UTNotifications.Manager.Instance.SecondsToNext;
+			// A second more than the wait, for the tap: the reminder has shown by then.
+			float away = UTNotifications.Manager.Instance.SecondsToNext + 1;
 			if (away > 0)
 				Engine.Sleep(away);
 			UTNotifications.ReceivedNotification tapped = UTNotifications.Manager.Instance.Tap();
