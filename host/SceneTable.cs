@@ -75,11 +75,12 @@ namespace Host
 			}
 			// A popup's Switch (the part it shows) is saved off; ShowPopup turns it on (TutorialManager's, when a
 			// tutorial shows). So is every tutorial object (a field named for a tutorial): the code turns it on when
-			// its step comes. String ids set in the inspector: the one every level title formats ("Level {0}"), the
-			// purchase-failed notices', the inbox rows'.
+			// its step comes. String ids set in the inspector (by class and field, or by field alone): the one every
+			// level title formats ("Level {0}"), the purchase-failed notices', the inbox rows', the update button's, the
+			// life shops', the option popup's Facebook button's, the item shop's item names, the tutorial characters'.
 			bool popup = c.GetType().GetMember("ShowPopup").Length > 0 || c is TutorialManager;
 			foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-				if (f.FieldType == typeof(string) && StringIds.TryGetValue(f.Name, out string id))
+				if (f.FieldType == typeof(string) && (StringIds.TryGetValue(c.GetType().Name + "." + f.Name, out string id) || StringIds.TryGetValue(f.Name, out id)))
 					f.SetValue(c, id);
 				else if (popup && f.Name == "Switch" || f.Name.Contains("tuto", StringComparison.OrdinalIgnoreCase))
 					foreach (GameObject g in f.GetValue(c) as GameObject[] ?? new[] { f.GetValue(c) as GameObject })
@@ -93,6 +94,24 @@ namespace Host
 			["strID_GameServer"] = "Popup_Description_IAP_Server_Fail",
 			["strID_LifeReceive"] = "Popup_Description_Message_Life_Receive",
 			["strID_LifeRequest"] = "Popup_Description_Message_Life_Request",
+			["strID_Button"] = "Popup_Button_Update",
+			["strID_Rank"] = "Popup_Description_League_Reward_Rank",
+			["strID_ASK"] = "Popup_Button_Ask_Friends_Life",
+			["strID_FBLogin"] = "Popup_Description_Life_Shop_Facebook_Login",
+			["strID_NextLife"] = "Popup_Description_Next_Life",
+			["strID_Full"] = "Popup_Description_Life_Full",
+			["OptionPopup.strID_FBLogin"] = "Popup_Button_Facebook_Login",
+			["OptionPopup.strID_FBLogout"] = "Popup_Button_Facebook_Logout",
+			["strID_Move_Name"] = "add_move_3",
+			["strID_UFO_Name"] = "ufo",
+			["strID_TURTLE_Name"] = "turtle",
+			["strID_PUNCH_Name"] = "punch_gun",
+			["strID_SHOVEL_Name"] = "shovel",
+			["strID_DART_Name"] = "dart",
+			["strID_NETGUN_Name"] = "net_gun",
+			["strID_SCISSORS_Name"] = "scissors",
+			["strID_Bunny"] = "Tutorial_Name_Bunny",
+			["strID_Teddy"] = "Tutorial_Name_Teddy",
 		};
 
 		// A list of slots the prefab held that many of: the missing ones made like the first.

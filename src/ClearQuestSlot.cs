@@ -33,7 +33,7 @@ public class ClearQuestSlot : MonoBehaviour
 		after = Mathf.Min(quest.process_value, goal);
 		before = Mathf.Max(0, after - earned);
 
-		txtDesc.text = quest.q_script;
+		txtDesc.text = Singleton<LocaleManager>.Instance.GetStr(quest.q_script);
 		SetProgress(before);
 	}
 

@@ -156,6 +156,7 @@ public class GameManager : Singleton<GameManager>
 		{
 			GameGlobalData.isTutorial = false;
 		}
+		Singleton<GamePlay>.Instance.CheckObstacleTutorialButton();
 		initGames();
 	}
 

@@ -231,5 +231,76 @@ namespace Game.Tests
 				Assert.Equal(country == "DE" ? 1 : 0, (int?)HostProcess.Prefs(data)["ints"]["PPAgree"] ?? 0);
 			}
 		}
+
+		[Fact]
+		public void P5_TheLevelTutorialAsksItsMovesAndTheObstacleButtonOpensItsTutorial()
+		{
+			// A player past level 11 who has tried the gacha: the quests, a treasure level and level 2 are open to him.
+			string device = Guid.NewGuid().ToString("N"), stateFile;
+			using (var first = new GameServerProcess())
+			{
+				first.Post($"{{\"cmd\":\"auth\",\"id\":0,\"params\":{{\"ca_uid\":\"none\",\"device_id\":\"{device}\",\"app_version\":\"1.0.0\"}}}}");
+				stateFile = first.StateFile;
+			}
+			JsonObject state = JsonNode.Parse(File.ReadAllText(stateFile)).AsObject();
+			JsonObject player = state["players"].AsObject().Single().Value.AsObject();
+			player["game_level"] = 12;
+			player["gacha"]["draws"] = 1;
+			for (int gid = 1; gid <= 11; gid++)
+				player["best"][gid.ToString()] = new JsonObject { ["score"] = 5000, ["star"] = 3 };
+			File.WriteAllText(stateFile, state.ToJsonString());
+			using var server = new GameServerProcess(stateFile);
+			string data = HostProcess.NewDataFolder();
+			File.WriteAllText(Path.Combine(data, "device_id"), device);
+			using var game = new HostProcess.Live(data, server.Url, fast: false);
+			game.Do(Agree + "call Login.LoginWithGuest");
+			// The lobby's start-up popups, closed one by one until the level popup, the last, has been closed.
+			void CloseStartUpPopups()
+			{
+				Until(game, "wait 1\nscreen", s => s.Contains("scene Lobby"));
+				for (int i = 0, idle = 0, level = 0; i < 40 && idle < 2; i++)
+				{
+					var (popup, queued) = Popups(game);
+					level |= popup == POPUP_DEFINE.POPUP_LEVELINFO ? 1 : 0;
+					idle = level == 1 && popup == 0 && !queued ? idle + 1 : 0;
+					if (popup != 0)
+						game.Do(popup == POPUP_DEFINE.POPUP__GACHA ? "call GachaPopup.Close" : "key Escape");
+				}
+			}
+			CloseStartUpPopups();
+
+			// The quest popup shows each quest's text.
+			string quests = game.Do("call PopupManager.Showpopup 36\nwait 1\nscreen\ncall PopupManager.ClosePopup 36\nwait 1");
+			Assert.Equal(new[] { "Clear 30 levels", "Pop 30 red blocks", "Play 3 levels" }, new[] { 0, 1, 2 }.Select(i => Text(quests, $"txtDesc[{i}]")));
+
+			// The first treasure map has colour paper: its tutorial opens by itself once; closed, the obstacle button
+			// stays and opens it again.
+			game.Do("call PopupManager.Showpopup 51\nwait 1\ncall TreasureBoxLevelInfoPopup.OnClickPlay");
+			string paper = Until(game, "wait 1\nscreen", s => TitleJobsTests.Shown(s, "TutorialPlayPopup"));
+			Assert.True(TitleJobsTests.Child(TitleJobsTests.Under(paper, "TutorialPlayPopup"), "tutoPages[4]"));
+			Assert.False(TitleJobsTests.Child(TitleJobsTests.Under(paper, "GamePlay"), "ObstacleTutorialButtonObject"));
+			string button = game.Do("call TutorialPlayPopup.Close\nwait 1\nscreen");
+			Assert.False(TitleJobsTests.Shown(button, "TutorialPlayPopup"));
+			Assert.True(TitleJobsTests.Child(TitleJobsTests.Under(button, "GamePlay"), "ObstacleTutorialButtonObject"));
+			Assert.True(TitleJobsTests.Shown(game.Do("call UIManager.ClickObstacleTutorialButton\nwait 1\nscreen"), "TutorialPlayPopup"));
+			game.Do("call TutorialPlayPopup.Close\nwait 1\ncall GamePlay.ClearBtn 3\nwait 5\ncall LevelTreasureClearPopup.Close");
+			CloseStartUpPopups();
+
+			// Level 2's tutorial: Bunny's word (Next), Teddy asks for one swap, then Bunny's last word; only that swap is taken.
+			game.Do("call Lobby.GameStart 2\nwait 1\ncall LevelInfoPopup.OnClickPlay");
+			string step = Until(game, "wait 1\nscreen", s => TitleJobsTests.Shown(s, "TutorialManager"));
+			Assert.Equal("Level 2", Text(step, "txtLevel"));
+			Assert.Equal(("Bunny", "Line up three or more blocks of one colour to pop them!"), (Text(step, "characterName"), Text(step, "desText")));
+			Assert.StartsWith("False", game.Do("call GameManager.SwapBlock 0 3 1 3").Trim());
+			step = game.Do("call TutorialManager.CLoseNextStep\nwait 1\nscreen");
+			Assert.Equal(("Teddy", "Swipe the glowing blue block into the line to make three blues."), (Text(step, "characterName"), Text(step, "desText")));
+			Assert.StartsWith("False", game.Do("call GameManager.SwapBlock 2 1 3 1").Trim());
+			Assert.StartsWith("True", game.Do("call GameManager.SwapBlock 1 3 0 3").Trim());
+			step = Until(game, "wait 1\nscreen", s => Text(s, "desText").StartsWith("Pop the blocks"), 10);
+			Assert.Equal(("Bunny", "19"), (Text(step, "characterName"), Text(step, "moveText")));
+			step = game.Do("call TutorialManager.CLoseNextStep\nwait 1\nscreen");
+			Assert.False(TitleJobsTests.Shown(step, "TutorialManager"));
+			Assert.Contains("True", Until(game, Sweep, s => s.Contains("True"), 3));
+		}
 	}
 }
