@@ -182,7 +182,7 @@ namespace Game.Tests
 				using var game = new HostProcess.Live(LobbyJobsTests.Returning(), server.Url, fast: false);
 				string title = Until(game, "wait 1\nscreen", s => TitleJobsTests.Shown(s, "ForceUpdatePopup"), 20);
 				string popup = TitleJobsTests.Under(title, "ForceUpdatePopup");
-				Assert.True(TitleJobsTests.Child(popup, "desText \"Version 2 is out\""));
+				Assert.True(TitleJobsTests.Child(popup, "desText \"Version 2 is out\"") && TitleJobsTests.Child(popup, "txtButton \"Update\""));
 				Assert.Equal(force == 0, TitleJobsTests.Child(popup, "CloseObject"));
 				if (force == 1)
 				{
