@@ -83,11 +83,13 @@ public class CoinShopPopup : PopupSingleton<CoinShopPopup>
 		Switch.SetActive(false);
 		POPUP_DEFINE.POPUP_STATE = 0;
 
-		if (openFreeCoin)
-		{
-			openFreeCoin = false;
+		// As in PackageCoinShop, the buy-2-get-1 offer after a purchase comes before the free-coin video.
+		Buy2Get1Manager b2g1 = Singleton<MetaContentsManager>.Instance.b2g1Manager;
+		if (b2g1 != null && b2g1.NeedToShowPopup())
+			POPUP_DEFINE.Add(99);
+		else if (openFreeCoin)
 			POPUP_DEFINE.Add(63);
-		}
+		openFreeCoin = false;
 
 		if (POPUP_DEFINE.IsEmpty())
 		{

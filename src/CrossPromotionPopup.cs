@@ -70,12 +70,13 @@ public class CrossPromotionPopup : PopupSingleton<CrossPromotionPopup> {
 
     /// <summary>
     /// A store click sends both tracking calls before opening the URL, because the app may leave
-    /// the foreground.
+    /// the foreground; then the popup closes.
     /// </summary>
     public void ClickAppStore()
     {
         Singleton<FacebookManager>.Instance.SendAppEventCrossPromotionDorteRia (CrossPromotionManager.EventKind.Hit);
         Singleton<NetworkManager>.Instance.SendCrossPromotionImpression ("hit");
         Application.OpenURL (Singleton<CrossPromotionManager>.Instance.TargetAppUrl);
+        Close ();
     }
 }

@@ -600,6 +600,7 @@ public class GameDataManager : Singleton<GameDataManager>
         if (OptionList.ContainsKey(GameConstant.OPTION_ID_IS_ON_CROSSPROMOTION))
         {
             GameGlobalData.isShowCrossPromotion = int.Parse(OptionList[GameConstant.OPTION_ID_IS_ON_CROSSPROMOTION]);
+            CrossPromotionManager.Instance.LoadCrossPromotion(OptionList);
         }
  
         if (OptionList.ContainsKey(GameConstant.OPTION_ID_IS_ON_QUESTTUTORIAL))

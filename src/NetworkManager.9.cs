@@ -425,15 +425,21 @@ public partial class NetworkManager : Singleton<NetworkManager>
 
     #region Buy 2 get 1, share reward, GDPR, Amazon challenge
     /// <summary>
-    /// OnResult gets the server code: 200 = bonus given, -1 = no answer (try again later).
+    /// OnResult gets the server code: 200 = bonus given, -1 = no answer (try again later). The user
+    /// info sent with it brings the bonus coins the server gave.
     /// </summary>
     public void RequestB2G1BonusEarned(Buy2Get1Manager.Type type, int bonusID, Action<int> OnResult)
     {
         JSONObject param = new JSONObject();
         param.AddField("type", (int)type);
         param.AddField("bonus_id", bonusID);
-        Send(Command("set_b2g1_bonus", 0, param), json =>
+        JSONObject batch = new JSONObject();
+        batch.Add(Command("set_b2g1_bonus", 0, param));
+        batch.Add(Command("user_info", 1));
+        Send(batch, json =>
         {
+            if (json.list.Count > 1 && json.list[1].HasField("result") && json.list[1]["success"].b)
+                SetUserInfo(json.list[1]["result"]);
             OnResult(JsonUtility.FromJson<ReqB2G1BonusResult>(json.list[0].ToString()).code);
         }, errorCode => OnResult(-1), "set_b2g1_bonus");
     }

@@ -80,7 +80,7 @@ static partial class GameServer
 		h["buy_coin_sale"] = r => Purchase(r, Find(init["coinSaleList"], "cid", r.Int("cid")));
 		h["buy_package"] = r => Purchase(r, Find(init["packageList"], "pid", r.Int("pid")));
 		h["buy_labor_package"] = FreePackage;
-		h["set_b2g1_bonus"] = r => { r.Player["b2g1"] = r.Int("type") + ":" + r.Int("bonus_id"); return new JObject { ["code"] = 200 }; };
+		h["set_b2g1_bonus"] = B2G1Bonus;
 		h["set_b2g1_cooltime"] = r => { r.Player["b2g1_cooltime"] = Now; return Ok(); };
 		h["set_ev_optimove_view"] = r => { r.Player["optimove_view"] = Now; return Ok(); };
 		h["set_ev_optimove_bonus"] = r => { r.Player["optimove_bonus"] = r.Int("pid"); return Ok(); };
@@ -515,6 +515,20 @@ static partial class GameServer
 		if (I(p["first_pay_level"]) == 0)
 			p["first_pay_level"] = p["game_level"];
 		return Ok(new JObject { ["code"] = "200", ["tester"] = "no" });
+	}
+
+	/// <summary>The buy-2-get-1 bonus (type 1 a coin pack, 0 a package): its coins and items, one bonus a paid purchase
+	/// (code 200 = given, 400 = no such product or no purchase left to reward).</summary>
+	static JObject B2G1Bonus(Request r)
+	{
+		JObject p = r.Player, bonus = r.Int("type") == 1 ? Find(init["coinList"], "cid", r.Int("bonus_id")) : Find(init["packageList"], "pid", r.Int("bonus_id"));
+		if (bonus == null || I(p["b2g1_bonuses"]) >= I(p["pay_count"]))
+			return new JObject { ["success"] = false, ["code"] = 400 };
+		Add(p, "b2g1_bonuses", 1);
+		Credit(p, 9, I(bonus["coin"]));
+		for (int k = 1; k <= 8; k++)
+			Credit(p, I(bonus["bundle_" + k + "_id"]), I(bonus["bundle_" + k + "_cnt"]));
+		return new JObject { ["code"] = 200 };
 	}
 
 	/// <summary>A free event package: given once, and only when the event lists it at price 0.</summary>

@@ -79,14 +79,15 @@ static partial class GameServer
 		if (first != null && JToken.Parse(File.ReadAllText(first)) is JArray firstInit && firstInit.Count > 0 && firstInit[0]["result"] is JObject bundled)
 			foreach (JProperty property in bundled.Properties())
 			{
-				// Option lists merge by option_id and the package list by pid (the bundled entry wins); other keys are replaced.
-				string key = property.Name.EndsWith("ptionList") ? "option_id" : property.Name == "packageList" ? "pid" : null;
+				// Option lists merge by option_id, the package list by pid and the ad list by ad_type (the bundled entries
+				// win); other keys are replaced.
+				string key = property.Name.EndsWith("ptionList") ? "option_id" : property.Name == "packageList" ? "pid" : property.Name == "ADList" ? "ad_type" : null;
 				if (key != null && init[property.Name] is JArray options)
-					foreach (JObject option in property.Value.Children<JObject>())
-					{
-						options.Children<JObject>().Where(o => (string)o[key] == (string)option[key]).ToList().ForEach(o => o.Remove());
-						options.Add(option);
-					}
+				{
+					List<JObject> bundledRows = property.Value.Children<JObject>().ToList();
+					options.Children<JObject>().Where(o => bundledRows.Any(b => (string)b[key] == (string)o[key])).ToList().ForEach(o => o.Remove());
+					bundledRows.ForEach(options.Add);
+				}
 				else
 					init[property.Name] = property.Value;
 			}

@@ -33,13 +33,9 @@ namespace Game.Tests
 		[Fact]
 		public void S1_S4_S6_PaidCoinsAreCreditedOfferBuy2Get1AndAreRestoredWhenTheServerMissedThem()
 		{
-			// The server's buy-2-get-1 event is on, with coin pack 1 paired to pack 2.
+			// The server's buy-2-get-1 event is on, each coin pack paired with itself.
 			string data = HostProcess.NewDataFolder();
-			var server = new GameServerProcess(catalogue: c =>
-			{
-				c["init"]["payExtraInfo"] = new JsonObject { ["code"] = 200, ["popCoolTime"] = 0 };
-				c["init"]["optionList"].AsArray().Add(new JsonObject { ["oid"] = 100, ["option_id"] = "buy2get1_coin", ["option_value"] = "1-2" });
-			});
+			var server = new GameServerProcess();
 			string stateFile = server.StateFile;
 			SynchronizationContext.SetSynchronizationContext(UnityEngine.Engine.MainContext);
 			NetworkManager.ServerSetting.Current = new NetworkManager.ServerSetting { serverURL = server.Url, verifyURL = server.Url + "blank.html" };
@@ -54,12 +50,19 @@ namespace Game.Tests
 				string lobby = Until(session, "wait 1\nkey Escape", s => s.StartsWith("scene Lobby") && s.Contains("textCoin \"500\""));
 				Assert.Contains("textCoin \"500\"", lobby);
 
-				// Coin pack 1 (60 coins) bought in the coin shop: the server credits it, and the offer follows.
+				// Coin pack 1 (60 coins) bought in the coin shop: the server credits it, and closing the shop brings the offer.
 				string paid = Do(session, "call PopupManager.Showpopup 3\nwait 1\ncall CoinItem.ClickBuyButton\nwait 2\nscreen");
 				Assert.Contains("textCoin \"560\"", paid);
 				Assert.Contains("[buy_coin,user_info] -> 200", server.Log);
-				Assert.True(TitleJobsTests.Shown(Do(session, "call PopupManager.Showpopup 99\nwait 1\nscreen"), "Buy2Get1Popup"));
-				Assert.False(TitleJobsTests.Shown(Do(session, "call PopupManager.ClosePopup 99\nwait 1\nscreen"), "Buy2Get1Popup"));
+				Assert.True(TitleJobsTests.Shown(Do(session, "call CoinShopPopup.Close\nwait 2\nscreen"), "Buy2Get1Popup"));
+
+				// Bought again from the offer: the pack and its bonus pack, both credited by the server and shown.
+				Do(session, "call Buy2Get1Popup.OnClickBuy");
+				string bonus = Until(session, "wait 1", s => s.Contains("textCoin \"680\"") && !TitleJobsTests.Shown(s, "Buy2Get1Popup"));
+				Assert.Contains("textCoin \"680\"", bonus);
+				Assert.False(TitleJobsTests.Shown(bonus, "Buy2Get1Popup"));
+				Assert.Contains("[set_b2g1_bonus,user_info] -> 200", server.Log);
+				Assert.Equal("680", server.State["players"].AsObject().Single().Value["coin"].ToString());
 
 				// With the server gone the store's receipt waits on the device.
 				server.Dispose();
@@ -73,7 +76,13 @@ namespace Game.Tests
 				UnityEngine.Purchasing.StoreStandIn.PayForTests(false);
 			}
 
-			// The next start, server back: the lobby restores the purchase and shows it (id 94); Back closes it.
+			// A bonus claim the server never answered, kept on the device as the offer keeps it (coin pack 1's bonus).
+			JsonObject prefs = HostProcess.Prefs(data);
+			prefs["strings"]["buy2get1_restore"] = "1_1";
+			File.WriteAllText(Path.Combine(data, "playerprefs.json"), prefs.ToJsonString());
+
+			// The next start, server back: the lobby restores the purchase and shows it (id 94); Back closes it. The
+			// bonus claim is sent again and its coins credited.
 			using var again = new GameServerProcess(stateFile);
 			using var game = new HostProcess.Live(data, again.Url, fast: false);
 			string restored = "";
@@ -82,7 +91,9 @@ namespace Game.Tests
 			Assert.True(TitleJobsTests.Child(TitleJobsTests.Under(restored, "RestorePurchasePopup"), "listIcons[0]"));
 			Assert.Contains("txtCount \"x60\"", TitleJobsTests.Under(restored, "RestorePurchasePopup"));
 			Assert.False(TitleJobsTests.Shown(game.Do("key Escape\nwait 2\nscreen"), "RestorePurchasePopup"));
-			Assert.Equal("620", again.State["players"].AsObject().Single().Value["coin"].ToString());
+			Assert.Equal("800", again.State["players"].AsObject().Single().Value["coin"].ToString());
+			Assert.Contains("[set_b2g1_bonus,user_info] -> 200", again.Log);
+			Assert.Contains("textCoin \"800\"", game.Do("wait 1\nscreen"));
 			Assert.Equal("{\"receipts\":[]}", File.ReadAllText(Path.Combine(data, "receipt.json")).Trim());
 		}
 	}

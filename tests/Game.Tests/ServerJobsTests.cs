@@ -231,5 +231,90 @@ namespace Game.Tests
 				Assert.Equal(country == "DE" ? 1 : 0, (int?)HostProcess.Prefs(data)["ints"]["PPAgree"] ?? 0);
 			}
 		}
+
+		// In the lobby, closes what opens (Back) until no popup shows or waits; returns what was printed meanwhile.
+		static string IdleLobby(HostProcess.Live game)
+		{
+			var output = new StringBuilder();
+			for (int i = 0, idle = 0; i < 40 && idle < 2; i++)
+			{
+				string[] now = game.Do("wait 1\nscreen\ncall POPUP_DEFINE.GetNowPopupState\ncall POPUP_DEFINE.IsEmpty").Trim().Split('\n');
+				output.AppendLine(string.Join("\n", now));
+				bool lobby = now.Any(l => l.StartsWith("scene Lobby")), free = now[^2].Trim() == "0" && now[^1].Trim() == "True";
+				idle = lobby && free ? idle + 1 : 0;
+				if (lobby && now[^2].Trim() != "0")
+					game.Do("key Escape");
+			}
+			return output.ToString();
+		}
+
+		// Level 1 started again: the commands, then until the server has one more game_start and the new level's scene shows
+		// no loading popup; what was printed meanwhile.
+		static string Start(HostProcess.Live game, GameServerProcess server, string commands)
+		{
+			int Starts() => Regex.Matches(server.Log, Regex.Escape("[game_start] -> 200")).Count;
+			int before = Starts();
+			var output = new StringBuilder(game.Do(commands));
+			for (int i = 0; i < 40; i++)
+			{
+				string s = game.Do("wait 1\nscreen");
+				output.Append(s);
+				if (Starts() > before && s.StartsWith("scene GamePlay") && !TitleJobsTests.Shown(s, "InGameLoadingPopup"))
+					break;
+			}
+			return output + game.Do("wait 3");
+		}
+
+		// Plays the lobby's first level again from its ball.
+		static string PlayFromTheMap(HostProcess.Live game, GameServerProcess server) => Start(game, server, "call LevelBall.OnClick\nwait 1\ncall LevelInfoPopup.OnClickPlay");
+
+		// A level lost: out of moves, the continue offer declined, then Retry and Play from the level popup.
+		static string LoseAndRetry(HostProcess.Live game, GameServerProcess server) => Start(game, server, "call GamePlay.CHEAT_ClickMove0\nwait 3\n"
+			+ "call ComtinuePopup.Close\nwait 6\ncall LevelFailPopup.RetryButton\nwait 3\ncall LevelInfoPopup.OnClickPlay");
+
+		[Fact] // S2, L9, S3, A2 on the stand-in's own data (this machine in KR, no consent steps); the promotion's icon as a file
+		public void LobbyOffersAndInterstitialsAfterTheSecondWinTheSecondLossAndAQuit()
+		{
+			string data = HostProcess.NewDataFolder(), icon = Path.Combine(data, "icon.png");
+			File.WriteAllBytes(icon, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR4nGP4z8DwHwAFAAH/iZk9HQAAAABJRU5ErkJggg=="));
+			using var server = new GameServerProcess(catalogue: c => c["init"]["optionList"].AsArray().Add(
+				new JsonObject { ["oid"] = 100, ["option_id"] = "crosspromotion_icon_small", ["option_value"] = new Uri(icon).AbsoluteUri }));
+			using var game = NewGuestInLevel1(data, server);
+			string first = game.Do("call GamePlay.ClearBtn 3\nwait 5\ncall LevelClearPopup.Close") + IdleLobby(game);
+
+			// The starter pack shows its hour of free lives and its discount.
+			string starter = game.Do("call PopupManager.Showpopup 39\nwait 1\nscreen\ncall PopupManager.ClosePopup 39\nwait 1");
+			Assert.Equal("1 Hour", Text(starter, "freeLifeText"));
+			Assert.Equal("70% OFF", Text(starter, "saleRateText"));
+
+			// The cross promotion: its button shows its icon; the store tap opens the promoted app's address and the popup closes.
+			Assert.True(TitleJobsTests.Child(TitleJobsTests.Under(game.Do("screen"), "Lobby"), "CrossButtonObj"));
+			Assert.True(TitleJobsTests.Shown(game.Do("call Lobby.ClickCrossPromotion\nwait 1\nscreen"), "CrossPromotionPopup"));
+			string store = game.Do("call CrossPromotionPopup.ClickAppStore\nwait 1\nscreen");
+			Assert.Contains("OpenURL: market://details?id=com.example.promoted", store);
+			Assert.False(TitleJobsTests.Shown(store, "CrossPromotionPopup"));
+
+			// The remove-ads offer after the lobby's video (the starter pack and coin pack 1); the store declines its purchase.
+			string offer = game.Do("call Lobby.ClickTestVideo\nwait 2\nscreen");
+			Assert.True(TitleJobsTests.Shown(offer, "RemoveAdPopup"));
+			Assert.Equal("300", Text(offer, "txtStarterCoin"));
+			string declined = game.Do("call RemoveAdPopup.OnClickBuyPackage\nwait 2\nscreen");
+			Assert.True(TitleJobsTests.Shown(declined, "IAPFailPopup"));
+			Assert.Contains("purchase tp_starter_pack: declined", declined);
+			IdleLobby(game);
+
+			// Interstitials: none after the first win; one after the second win, the second loss and a quit.
+			Assert.DoesNotContain("ShowInterstitialAd", first);
+			string win = PlayFromTheMap(game, server) + game.Do("call GamePlay.ClearBtn 3\nwait 5\ncall LevelClearPopup.Close") + IdleLobby(game);
+			Assert.Contains("[MoPub stand-in] ShowInterstitialAd", win);
+			string loss = PlayFromTheMap(game, server) + LoseAndRetry(game, server);
+			Assert.DoesNotContain("ShowInterstitialAd", loss);
+			loss = LoseAndRetry(game, server);
+			Assert.Contains("[MoPub stand-in] ShowInterstitialAd", loss);
+			string quit = game.Do("call UIManager.PauseButton\nwait 1\ncall InGameOptionPopup.GameQuit") + IdleLobby(game);
+			Assert.Contains("[MoPub stand-in] ShowInterstitialAd", quit);
+			foreach (string shown in new[] { "game_continue_success_view_ad", "game_continue_fail_view_ad", "game_quit_view_ad" })
+				Assert.Single(Regex.Matches(server.Log, Regex.Escape("[" + shown + "] -> 200")));
+		}
 	}
 }
