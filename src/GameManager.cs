@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using PathologicalGames;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
@@ -185,6 +186,32 @@ public class GameManager : Singleton<GameManager>
 		if (GameGlobalData.useTurtles || Singleton<LifeManager>.Instance.isTurtleBuff == 1)
 		{
 			PlaceSpecial(HexaObjectDefine.BlockType.Star);
+		}
+
+		// The one-try event's boosters of the player's hat step fly onto the board.
+		OneClearBoosterRewardInfo oneTry = GameGlobalData.oneClearInfo.rewardInfo.Find(r => r.step == GameGlobalData.oneClearInfo.step.Value);
+		for (int i = 0; GameUtils.IsNeedToShowOneClearContinuePopup() && oneTry != null && i < oneTry.listID.Count; i++)
+		{
+			for (int k = 0; k < oneTry.listCount[i]; k++)
+			{
+				int iid = oneTry.listID[i];
+				FxOneTryBooster fx = PoolManager.Pools["PoolManager_GameEffect"].Spawn("FxOneTryBooster").GetComponent<FxOneTryBooster>();
+				fx.SetIcon(iid);
+				fx.MoveToPosition(BlocksObject.transform.position, 10f, () => GiveBooster(iid));
+			}
+		}
+	}
+
+	// A start booster given in the level: Move+3 (8), UFO (6), Turtle (7).
+	void GiveBooster(int iid)
+	{
+		if (iid == 8)
+		{
+			Singleton<MoveManager>.Instance.AddMoves(3);
+		}
+		else if (iid == 6 || iid == 7)
+		{
+			PlaceSpecial(iid == 6 ? HexaObjectDefine.BlockType.Rainbow : HexaObjectDefine.BlockType.Star);
 		}
 	}
 
@@ -541,6 +568,7 @@ public class GameManager : Singleton<GameManager>
 			return;
 		}
 		isFinaleStarted = true;
+		Singleton<MetaContentsManager>.Instance.hwShareManager.SetNoMoreMoveClear(Singleton<MoveManager>.Instance.moveCount <= 0);
 		GameGlobalData.INGAME_STATE = GameGlobalData.FINALE;
 		Singleton<GamePlay>.Instance.StopHint();
 		Singleton<TimelineManager>.Instance.SetEventType(TimelineManager.EventType.Finale);

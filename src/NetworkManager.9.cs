@@ -78,12 +78,16 @@ public partial class NetworkManager : Singleton<NetworkManager>
     /// </summary>
     public void GameResult(bool isClear, int score, int level, int moves, int addMoveCnt, int item1, int item2, int item3, int item4, int item5, int continueType, int extra = 0)
     {
+        CountLevelResult(isClear);
         if (IsOffLine || !HasCAUID())
             return;
 
-        // A level cleared for the first time counts for the event missions.
+        // A level cleared for the first time counts for the event missions and fills the piggy bank.
         if (isClear && level == userInfo.game_level)
+        {
             EventMission.Notifier.NewLevelClear();
+            Singleton<MetaContentsManager>.Instance.piggyBank.EarnCoins();
+        }
         JSONObject param = GameResultParams(isClear, score, level, moves, addMoveCnt, item1, item2, item3, item4, item5, continueType);
         param.AddField("extra", extra);
         param.AddField("quest_cnt_1", Singleton<GameManager>.Instance.quest_cnt_1);
@@ -96,9 +100,35 @@ public partial class NetworkManager : Singleton<NetworkManager>
 
         Send(batch, json =>
         {
+            // The one-try event's step after this result.
+            JsonOneClearStatus oneClear = JsonUtility.FromJson<JsonOneClearResult>(json.list[0].ToString()).ev_oneclear_result;
+            if (oneClear != null && oneClear.available)
+            {
+                OneClearInfo_Json info = new OneClearInfo_Json { oneClearStep = oneClear.step, oneClearReainTime = oneClear.oneClearReainTime };
+                GameGlobalData.oneClearInfo.UpdateValues(ref info);
+            }
             if (json.list.Count > 1 && json.list[1].HasField("result") && json.list[1]["id"].i == 1)
                 DataParseForUnity_GameResultForQuest(json.list[1].ToString());
         }, null, "game_result");
+    }
+
+    // A normal level's win or loss counts for the daily mission's start and the share streaks; a loss
+    // ends the win streak.
+    private void CountLevelResult(bool isClear)
+    {
+        STMManger stm = Singleton<MetaContentsManager>.Instance.stmManager;
+        HWShareConditionManager share = Singleton<MetaContentsManager>.Instance.hwShareManager;
+        if (isClear)
+        {
+            if (stm.IsNeedToCheckCondition())
+                stm.IncreaseSuccessCount();
+            share.IncreaseNormalSuccessCount();
+            return;
+        }
+        if (stm.IsNeedToCheckCondition())
+            stm.IncreaseFailCount();
+        share.IncreaseNormalFailCount();
+        share.NormalSuccess.Reset();
     }
 
     /// <summary>

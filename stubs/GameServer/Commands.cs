@@ -270,6 +270,7 @@ static partial class GameServer
 		result["questExtraInfo"] = quests["questExtraInfo"];
 		result["logTutorial"] = new JArray(((JObject)p["flags"]).Properties().Select(f => new JObject { ["type"] = int.Parse(f.Name), ["flag"] = f.Value }));
 		result["receiveHWShareReward"] = I(p["share"]);
+		result["oneClearInfo"]["oneClearStep"] = I(p["oneclear"]);
 		JObject treasure = TreasureInfo(p);
 		foreach (string key in new[] { "tboxGameRankList", "subTboxGameList", "tboxRemainTime", "tboxRewardList", "tboxID" })
 			result[key] = treasure[key];
@@ -341,7 +342,12 @@ static partial class GameServer
 		JArray quests = (JArray)p["quests"];
 		for (int k = 1; k <= 3 && k <= quests.Count; k++)
 			Add(quests[k - 1], "process_value", r.Int("quest_cnt_" + k));
-		return Ok();
+		// The one-try event (on while the catalogue gives it time): a clear from its start level on puts on the next hat
+		// (up to 3), a loss takes them all off.
+		int oneClearTime = I(init["oneClearInfo"]["oneClearReainTime"]);
+		if (oneClearTime > 0 && gid >= OptionInt("one_clear_start_level", 0))
+			p["oneclear"] = r.Int("clear") == 1 ? Math.Min(3, I(p["oneclear"]) + 1) : 0;
+		return Ok().Merge2("ev_oneclear_result", new JObject { ["available"] = oneClearTime > 0, ["step"] = I(p["oneclear"]), ["oneClearReainTime"] = oneClearTime });
 	}
 
 	static JObject ChampGameResult(Request r)
@@ -951,16 +957,16 @@ static partial class GameServer
 		JObject w = (JObject)r.Player["welrolin"];
 		int level = I(r.Player["game_level"]), last = OptionInt("MAX_LEVEL", int.MaxValue - 1);
 		if (!w["gids"].Any())
-			w["gids"] = new JArray(Enumerable.Range(level, I(catalogue["welrolin"]["gids"], 3)).Where(g => g <= last));
+			w["gids"] = new JArray(Enumerable.Range(level + 1, I(catalogue["welrolin"]["gids"], 3)).Where(g => g <= last));
 		return Ok().Merge2("happinessGids", string.Join(",", w["gids"]));
 	}
 
-	/// <summary>Rewards the next of the day's levels the player has cleared; its step's rewards are credited.</summary>
+	/// <summary>Rewards the next of the day's levels the player has reached; its step's rewards are credited.</summary>
 	static JObject WelrolinReward(Request r)
 	{
 		Welrolin(r.Player);
 		JObject w = (JObject)r.Player["welrolin"];
-		JToken gid = w["gids"].FirstOrDefault(g => I(g) < I(r.Player["game_level"]) && !w["rewarded"].Any(x => I(x) == I(g)));
+		JToken gid = w["gids"].FirstOrDefault(g => I(g) <= I(r.Player["game_level"]) && !w["rewarded"].Any(x => I(x) == I(g)));
 		if (gid == null)
 			return new JObject { ["success"] = false, ["code"] = "400" };
 		((JArray)w["rewarded"]).Add(I(gid));

@@ -21,7 +21,7 @@ namespace Game.Tests
 			select $"call GameManager.SwapBlock {x} {y} {x + d.Item1} {y + d.Item2}");
 
 		// Sends the commands again until what they print passes (at most tries times); returns the last print.
-		static string Until(HostProcess.Live game, string commands, Func<string, bool> done, int tries = 40)
+		internal static string Until(HostProcess.Live game, string commands, Func<string, bool> done, int tries = 40)
 		{
 			string output = "";
 			for (int i = 0; i < tries && !done(output = game.Do(commands)); i++) { }
@@ -29,13 +29,13 @@ namespace Game.Tests
 		}
 
 		// The popup on screen (0: none) and whether others wait in the queue, a second on.
-		static (int, bool) Popups(HostProcess.Live game)
+		internal static (int, bool) Popups(HostProcess.Live game)
 		{
 			string[] lines = game.Do("wait 1\ncall POPUP_DEFINE.GetNowPopupState\ncall POPUP_DEFINE.IsEmpty").Trim().Split('\n');
 			return (int.Parse(lines[^2]), lines[^1].Trim() == "False");
 		}
 
-		static string Text(string screen, string name) => Regex.Match(screen, "\\b" + Regex.Escape(name) + " \"([^\"]*)\"").Groups[1].Value;
+		internal static string Text(string screen, string name) => Regex.Match(screen, "\\b" + Regex.Escape(name) + " \"([^\"]*)\"").Groups[1].Value;
 
 		// A new guest, past the privacy popup and the guest button, in level 1 once its start slide has passed.
 		static HostProcess.Live NewGuestInLevel1(string data, GameServerProcess server)

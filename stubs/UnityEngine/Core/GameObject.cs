@@ -12,6 +12,8 @@ namespace UnityEngine
 		internal bool activeSelfFlag = true;
 		// A placeholder stands for an object a missing scene/prefab would have held (see Placeholders).
 		internal bool isPlaceholder;
+		// A blank child made for a placeholder's field or path: a part of the same missing scene object or prefab.
+		internal bool isWired;
 		// A prefab asset (Resources): not in any scene, never active.
 		internal bool isAsset;
 		internal int sceneHandle;

@@ -109,7 +109,8 @@ namespace UnityEngine
 	}
 
 	// What the inspector would have wired on a placeholder: blank children, blank assets, empty strings, new instances.
-	// Nested components are filled up to MaxDepth deep; a field of a type being filled, or carried by an ancestor, stays null.
+	// Nested components are filled up to MaxDepth deep; a field of a type being filled, or carried by an ancestor within the same
+	// missing object, stays null.
 	internal static class Placeholders
 	{
 		const int MaxDepth = 6, Entries = 8;
@@ -193,7 +194,8 @@ namespace UnityEngine
 			return current;
 		}
 
-		static bool InParents(Transform tr, Type t) => tr != null && (tr.gameObject.GetComponentNoAdd(t) != null || InParents(tr.parent, t));
+		// Ancestors within the same missing object: a prefab's fields cannot point at the scene it is put in.
+		static bool InParents(Transform tr, Type t) => tr != null && (tr.gameObject.GetComponentNoAdd(t) != null || tr.gameObject.isWired && InParents(tr.parent, t));
 
 		static bool IsSingleton(Type t)
 		{
@@ -224,7 +226,7 @@ namespace UnityEngine
 			// The inspector pointed a field of a scene singleton's type at the one in the scene.
 			if (IsSingleton(t) && Engine.gameObjects.FirstOrDefault(g => !g.destroyed && !g.isAsset && g.GetComponentNoAdd(t) != null) is GameObject found)
 				return found.GetComponentNoAdd(t);
-			var child = new GameObject(name, true, true, owner.isAsset);
+			var child = new GameObject(name, true, true, owner.isAsset) { isWired = true };
 			child.transform.SetParent(owner.transform, false);
 			if (t == typeof(GameObject))
 				return child;
@@ -274,7 +276,7 @@ namespace UnityEngine
 		{
 			var go = new GameObject(src.name, src.transform is RectTransform, src.isPlaceholder, false)
 			{
-				activeSelfFlag = src.activeSelfFlag, tag = src.tag, layer = src.layer, hideFlags = src.hideFlags
+				activeSelfFlag = src.activeSelfFlag, isWired = src.isWired, tag = src.tag, layer = src.layer, hideFlags = src.hideFlags
 			};
 			map[src] = go;
 			Transform s = src.transform, t = go.transform;

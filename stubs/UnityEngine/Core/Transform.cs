@@ -73,7 +73,7 @@ namespace UnityEngine
 			{
 				Transform child = t.children.FirstOrDefault(c => c.gameObject_.name == part);
 				if (child is null && t.gameObject_.isPlaceholder && !t.gameObject_.destroyed)
-					(child = new GameObject(part, true, true, t.gameObject_.isAsset).transform).SetParent(t, false);
+					(child = new GameObject(part, true, true, t.gameObject_.isAsset) { isWired = true }.transform).SetParent(t, false);
 				if (child is null)
 					return null;
 				t = child;
