@@ -938,7 +938,7 @@ static partial class GameServer
 		return Ok();
 	}
 
-	/// <summary>The daily mission: the day's levels (from the player's level on, once started) and those rewarded.</summary>
+	/// <summary>The daily mission: the day's gift levels (the player's next levels, once started) and those rewarded.</summary>
 	static JObject Welrolin(JObject p)
 	{
 		long day = Now / 86400;

@@ -50,7 +50,9 @@ namespace Game.Tests
 		}
 
 		// Wins the level with the play level's clear button; the screen once the clear popup is closed.
-		static string Win(HostProcess.Live game) => game.Do("call GamePlay.ClearBtn 3\nwait 5\ncall LevelClearPopup.Close\nwait 3\nscreen");
+		static string Win(HostProcess.Live game) => game.Do("call GamePlay.ClearBtn 3\nwait 5\n" + CloseClear);
+
+		const string CloseClear = "call LevelClearPopup.Close\nwait 3\nscreen";
 
 		static void ToLobby(HostProcess.Live game) => Until(game, "wait 1\nscreen", s => s.Contains("scene Lobby"));
 
@@ -98,11 +100,13 @@ namespace Game.Tests
 			CloseAll(game);
 			JsonObject Player() => server.State["players"][caUID].AsObject();
 
-			// Level 5 (25 moves, no one-try step yet) won: the piggy bank's 20 coins are on the device at once, before the lobby
-			// syncs; the server puts on the first hat. No share after one win.
+			// Level 5 (25 moves, no one-try step yet) won: the piggy bank's 20 coins are on the device at once, while the clear
+			// popup shows (the bank syncs with the server only in the lobby); the server puts on the first hat. No share after
+			// one win.
 			Assert.Equal("25", Text(Play(game, 5), "moveText"));
-			Assert.False(Sharing(Win(game)));
+			game.Do("call GamePlay.ClearBtn 3\nwait 5");
 			Assert.Equal(20, (int)JsonNode.Parse((string)HostProcess.Prefs(data)["strings"]["piggyBank_Info"])["savedCoin"]);
+			Assert.False(Sharing(game.Do(CloseClear)));
 			ToLobby(game);
 			var shown = CloseAll(game);
 			Assert.Equal(1, (int)Player()["oneclear"]);
