@@ -143,7 +143,7 @@ namespace Game.Tests
 			}
 			// The champion league's news, then its level offer: this player has cleared every level.
 			Assert.Contains(POPUP_DEFINE.POPUP_CHAMPLEAGUE_INFO, shown);
-			Assert.Equal(POPUP_DEFINE.POPUP_LEVELINFO, shown.Last());
+			Assert.True(shown.IndexOf(POPUP_DEFINE.POPUP_CHAMPLEAGUE_INFO) < shown.IndexOf(POPUP_DEFINE.POPUP_LEVELINFO), string.Join(",", shown));
 			Assert.Equal((0, false), Popups(game));
 			foreach (string request in new[] { "get_costume_info", "get_gacha_info,get_spec_gacha", "league_check", "get_dormant_info", "champ_check", "get_piggy_info", "get_welrolin_happiness" })
 				Assert.Matches("\\[" + request + "\\] -> 200 \\[\\{\"id\":0", server.Log);

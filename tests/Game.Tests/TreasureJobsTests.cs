@@ -70,7 +70,9 @@ namespace Game.Tests
 					Assert.Contains("txtCount \"x30\"", chest);
 					game.Do("call TreasureRewardPopup.Close");
 				}
-				Until(game, "wait 1\nscreen", s => s.Contains("scene Lobby") && s.Contains("tBoxUIObject"));
+				// The second win's interstitial is followed by the day's remove-ads offer, closed here.
+				if (Shown(Until(game, "wait 1\nscreen", s => s.Contains("scene Lobby") && s.Contains("tBoxUIObject") || Shown(s, "RemoveAdPopup")), "RemoveAdPopup"))
+					Until(game, "call RemoveAdPopup.OnClickClose\nwait 1\nscreen", s => s.Contains("scene Lobby") && s.Contains("tBoxUIObject"));
 				Assert.Equal(level + 1, (int)server.State["players"][caUID]["game_level_tbox"]);
 			}
 
