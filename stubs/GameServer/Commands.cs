@@ -270,7 +270,8 @@ static partial class GameServer
 		result["questExtraInfo"] = quests["questExtraInfo"];
 		result["logTutorial"] = new JArray(((JObject)p["flags"]).Properties().Select(f => new JObject { ["type"] = int.Parse(f.Name), ["flag"] = f.Value }));
 		result["receiveHWShareReward"] = I(p["share"]);
-		result["oneClearInfo"]["oneClearStep"] = I(p["oneclear"]);
+		// The one-try step: the player's own once a result has set it, else the catalogue's.
+		result["oneClearInfo"]["oneClearStep"] = I(p["oneclear"], I(init["oneClearInfo"]["oneClearStep"]));
 		JObject treasure = TreasureInfo(p);
 		foreach (string key in new[] { "tboxGameRankList", "subTboxGameList", "tboxRemainTime", "tboxRewardList", "tboxID" })
 			result[key] = treasure[key];
@@ -356,10 +357,10 @@ static partial class GameServer
 			Add(quests[k - 1], "process_value", r.Int("quest_cnt_" + k));
 		// The one-try event (on while the catalogue gives it time): a clear from its start level on puts on the next hat
 		// (up to 3), a loss takes them all off.
-		int oneClearTime = I(init["oneClearInfo"]["oneClearReainTime"]);
+		int oneClearTime = I(init["oneClearInfo"]["oneClearReainTime"]), step = I(p["oneclear"], I(init["oneClearInfo"]["oneClearStep"]));
 		if (oneClearTime > 0 && gid >= OptionInt("one_clear_start_level", 0))
-			p["oneclear"] = r.Int("clear") == 1 ? Math.Min(3, I(p["oneclear"]) + 1) : 0;
-		return Ok().Merge2("ev_oneclear_result", new JObject { ["available"] = oneClearTime > 0, ["step"] = I(p["oneclear"]), ["oneClearReainTime"] = oneClearTime });
+			p["oneclear"] = step = r.Int("clear") == 1 ? Math.Min(3, step + 1) : 0;
+		return Ok().Merge2("ev_oneclear_result", new JObject { ["available"] = oneClearTime > 0, ["step"] = step, ["oneClearReainTime"] = oneClearTime });
 	}
 
 	static JObject ChampGameResult(Request r)

@@ -35,7 +35,8 @@ namespace Game.Tests
 				else if (popup != 0)
 				{
 					shown.Add((popup, game.Do("screen")));
-					game.Do("key Escape");
+					// The remove-ads offer after an interstitial shows in the level too, where Back pauses instead.
+					game.Do(popup == 100 ? "call RemoveAdPopup.OnClickClose" : "key Escape");
 				}
 			}
 			return shown;
@@ -66,20 +67,8 @@ namespace Game.Tests
 			// A player at level 5. This run's catalogue: the daily mission from level 3 (its gap to the last level off: only 15
 			// levels exist), a share after 2 wins in a row from level 1, the piggy bank from level 3, no crown league, and the
 			// one-try event on, whose step 1 gives a Move+3 (iid 8).
-			string device = Guid.NewGuid().ToString("N"), stateFile;
-			using (var first = new GameServerProcess())
-			{
-				first.Post($"{{\"cmd\":\"auth\",\"id\":0,\"params\":{{\"ca_uid\":\"none\",\"device_id\":\"{device}\",\"app_version\":\"1.0.0\"}}}}");
-				stateFile = first.StateFile;
-			}
-			JsonObject state = JsonNode.Parse(File.ReadAllText(stateFile)).AsObject();
-			string caUID = state["players"].AsObject().Single().Key;
-			JsonObject player = state["players"][caUID].AsObject();
-			player["game_level"] = 5;
-			player["gacha"]["draws"] = 1;
-			for (int gid = 1; gid <= 4; gid++)
-				player["best"][gid.ToString()] = new JsonObject { ["score"] = 5000, ["star"] = 3 };
-			File.WriteAllText(stateFile, state.ToJsonString());
+			string device = Guid.NewGuid().ToString("N"), stateFile = ReturningPlayer(device, 5);
+			string caUID = JsonNode.Parse(File.ReadAllText(stateFile))["players"].AsObject().Single().Key;
 			using var server = new GameServerProcess(stateFile, c =>
 			{
 				JsonArray options = c["init"]["optionList"].AsArray();

@@ -15,19 +15,7 @@ namespace Game.Tests
 		public void P9_S2_OutOfMovesOffersTheStarterPackThenTheCoinShopAndGivingUpTheQuestContinue()
 		{
 			// A level-16 player with 50 coins (too few for +5 moves), the one-try event on at step 2; crown league and gacha off.
-			string device = Guid.NewGuid().ToString("N"), stateFile;
-			using (var first = new GameServerProcess())
-			{
-				first.Post($"{{\"cmd\":\"auth\",\"id\":0,\"params\":{{\"ca_uid\":\"none\",\"device_id\":\"{device}\",\"app_version\":\"1.0.0\"}}}}");
-				stateFile = first.StateFile;
-			}
-			JsonObject state = JsonNode.Parse(File.ReadAllText(stateFile)).AsObject();
-			JsonObject player = state["players"].AsObject().Single().Value.AsObject();
-			player["game_level"] = 16;
-			player["coin"] = 50;
-			for (int gid = 1; gid <= 15; gid++)
-				player["best"][gid.ToString()] = new JsonObject { ["score"] = 5000, ["star"] = 3 };
-			File.WriteAllText(stateFile, state.ToJsonString());
+			string device = Guid.NewGuid().ToString("N"), stateFile = ReturningPlayer(device, 16, p => p["coin"] = 50);
 
 			using var server = new GameServerProcess(stateFile, c =>
 			{
@@ -70,7 +58,7 @@ namespace Game.Tests
 			Assert.True(Shown(game.Do("call ComtinuePopup.Close\nwait 3\nscreen"), "QuestContinuePopup"));
 			game.Do("call QuestContinuePopup.Close");
 			Until(game, "wait 1", s => server.Log.Contains("[game_result"), 10);
-			player = server.State["players"].AsObject().Single().Value.AsObject();
+			JsonObject player = server.State["players"].AsObject().Single().Value.AsObject();
 			Assert.Equal(1, (int)player["game_again_fail_count"]);
 			Assert.Equal(50, (int)player["coin"]);
 		}

@@ -87,19 +87,7 @@ namespace Game.Tests
 			Directory.CreateDirectory(pictures);
 			foreach (string name in new[] { "promo", "title", "bg", "btn" })
 				File.WriteAllBytes(Path.Combine(pictures, name + ".png"), Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR4nGP4z8DwHwAFAAH/iZk9HQAAAABJRU5ErkJggg=="));
-			using (var first = new GameServerProcess())
-			{
-				first.Post($"{{\"cmd\":\"auth\",\"id\":0,\"params\":{{\"ca_uid\":\"none\",\"device_id\":\"{device}\",\"app_version\":\"1.0.0\"}}}}");
-				stateFile = first.StateFile;
-			}
-			JsonObject state = JsonNode.Parse(File.ReadAllText(stateFile)).AsObject();
-			JsonObject player = state["players"].AsObject().Single().Value.AsObject();
-			player["game_level"] = 46;
-			player["last_login"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 10 * 86400;
-			player["gacha"]["draws"] = 1;
-			for (int gid = 1; gid <= 45; gid++)
-				player["best"][gid.ToString()] = new JsonObject { ["score"] = 5000, ["star"] = 3 };
-			File.WriteAllText(stateFile, state.ToJsonString());
+			stateFile = ServerJobsTests.ReturningPlayer(device, 46, p => p["last_login"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 10 * 86400);
 			File.WriteAllText(Path.Combine(data, "device_id"), device);
 
 			string url = new Uri(pictures).AbsoluteUri;

@@ -35,6 +35,27 @@ namespace Game.Tests
 			return (int.Parse(lines[^2]), lines[^1].Trim() == "False");
 		}
 
+		// An account this device played before, made by the server at auth: at that level with every level below it cleared
+		// (3 stars) and the gacha tried, then changed as the test needs. Returns the server's state file.
+		internal static string ReturningPlayer(string device, int level, Action<JsonObject> change = null)
+		{
+			string stateFile;
+			using (var first = new GameServerProcess())
+			{
+				first.Post($"{{\"cmd\":\"auth\",\"id\":0,\"params\":{{\"ca_uid\":\"none\",\"device_id\":\"{device}\",\"app_version\":\"1.0.0\"}}}}");
+				stateFile = first.StateFile;
+			}
+			JsonObject state = JsonNode.Parse(File.ReadAllText(stateFile)).AsObject();
+			JsonObject player = state["players"].AsObject().Single().Value.AsObject();
+			player["game_level"] = level;
+			player["gacha"]["draws"] = 1;
+			for (int gid = 1; gid < level; gid++)
+				player["best"][gid.ToString()] = new JsonObject { ["score"] = 5000, ["star"] = 3 };
+			change?.Invoke(player);
+			File.WriteAllText(stateFile, state.ToJsonString());
+			return stateFile;
+		}
+
 		internal static string Text(string screen, string name) => Regex.Match(screen, "\\b" + Regex.Escape(name) + " \"([^\"]*)\"").Groups[1].Value;
 
 		// A new guest, past the privacy popup and the guest button, in level 1 once its start slide has passed.
@@ -107,20 +128,7 @@ namespace Game.Tests
 		public void L1_L2_LobbyStartUpRequestsAreAnsweredAndItsPopupsRunThrough()
 		{
 			// An account this device played before, made by the server at auth: every level (1–45) cleared, gacha tried.
-			string device = Guid.NewGuid().ToString("N"), stateFile;
-			using (var first = new GameServerProcess())
-			{
-				first.Post($"{{\"cmd\":\"auth\",\"id\":0,\"params\":{{\"ca_uid\":\"none\",\"device_id\":\"{device}\",\"app_version\":\"1.0.0\"}}}}");
-				stateFile = first.StateFile;
-			}
-			JsonObject state = JsonNode.Parse(File.ReadAllText(stateFile)).AsObject();
-			JsonObject player = state["players"].AsObject().Single().Value.AsObject();
-			player["game_level"] = 46;
-			player["coin"] = 1234;
-			player["gacha"]["draws"] = 1;
-			for (int gid = 1; gid <= 45; gid++)
-				player["best"][gid.ToString()] = new JsonObject { ["score"] = 5000, ["star"] = 3 };
-			File.WriteAllText(stateFile, state.ToJsonString());
+			string device = Guid.NewGuid().ToString("N"), stateFile = ReturningPlayer(device, 46, p => p["coin"] = 1234);
 
 			using var server = new GameServerProcess(stateFile);
 			string data = HostProcess.NewDataFolder();
@@ -175,19 +183,12 @@ namespace Game.Tests
 		public void PastTheLastLevelTheSeasonRewardArrivesAndACrownLevelIsPlayed()
 		{
 			// A player past the last level (45) who took part in last week's crown league (1 point).
-			string device = Guid.NewGuid().ToString("N"), stateFile;
-			using (var first = new GameServerProcess())
+			int coins = 0;
+			string device = Guid.NewGuid().ToString("N"), stateFile = ReturningPlayer(device, 46, p =>
 			{
-				first.Post($"{{\"cmd\":\"auth\",\"id\":0,\"params\":{{\"ca_uid\":\"none\",\"device_id\":\"{device}\",\"app_version\":\"1.0.0\"}}}}");
-				stateFile = first.StateFile;
-			}
-			JsonObject state = JsonNode.Parse(File.ReadAllText(stateFile)).AsObject();
-			JsonObject player = state["players"].AsObject().Single().Value.AsObject();
-			player["game_level"] = 46;
-			player["gacha"]["draws"] = 1;
-			player["champ"] = new JsonObject { ["season"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() / (7 * 86400) - 1, ["seq"] = 1, ["level"] = 1, ["point"] = 1, ["rewarded"] = 0 };
-			File.WriteAllText(stateFile, state.ToJsonString());
-			int coins = (int)player["coin"];
+				p["champ"] = new JsonObject { ["season"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() / (7 * 86400) - 1, ["seq"] = 1, ["level"] = 1, ["point"] = 1, ["rewarded"] = 0 };
+				coins = (int)p["coin"];
+			});
 
 			using var server = new GameServerProcess(stateFile);
 			string data = HostProcess.NewDataFolder();
@@ -311,19 +312,7 @@ namespace Game.Tests
 		public void P5_TheLevelTutorialAsksItsMovesAndTheObstacleButtonOpensItsTutorial()
 		{
 			// A player past level 11 who has tried the gacha: the quests, a treasure level and level 2 are open to him.
-			string device = Guid.NewGuid().ToString("N"), stateFile;
-			using (var first = new GameServerProcess())
-			{
-				first.Post($"{{\"cmd\":\"auth\",\"id\":0,\"params\":{{\"ca_uid\":\"none\",\"device_id\":\"{device}\",\"app_version\":\"1.0.0\"}}}}");
-				stateFile = first.StateFile;
-			}
-			JsonObject state = JsonNode.Parse(File.ReadAllText(stateFile)).AsObject();
-			JsonObject player = state["players"].AsObject().Single().Value.AsObject();
-			player["game_level"] = 12;
-			player["gacha"]["draws"] = 1;
-			for (int gid = 1; gid <= 11; gid++)
-				player["best"][gid.ToString()] = new JsonObject { ["score"] = 5000, ["star"] = 3 };
-			File.WriteAllText(stateFile, state.ToJsonString());
+			string device = Guid.NewGuid().ToString("N"), stateFile = ReturningPlayer(device, 12);
 			using var server = new GameServerProcess(stateFile);
 			string data = HostProcess.NewDataFolder();
 			File.WriteAllText(Path.Combine(data, "device_id"), device);

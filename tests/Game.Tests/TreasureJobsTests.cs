@@ -15,19 +15,7 @@ namespace Game.Tests
 		public void L8_P11_TreasureLevelsAdvanceOnTheMapAndTheLastOnesChestPays()
 		{
 			// An account this device played before: at level 11 (levels 1–10 cleared, gacha tried), the treasure map open to it.
-			string device = Guid.NewGuid().ToString("N"), stateFile;
-			using (var first = new GameServerProcess())
-			{
-				first.Post($"{{\"cmd\":\"auth\",\"id\":0,\"params\":{{\"ca_uid\":\"none\",\"device_id\":\"{device}\",\"app_version\":\"1.0.0\"}}}}");
-				stateFile = first.StateFile;
-			}
-			JsonObject state = JsonNode.Parse(File.ReadAllText(stateFile)).AsObject();
-			JsonObject player = state["players"].AsObject().Single().Value.AsObject();
-			player["game_level"] = 11;
-			player["gacha"]["draws"] = 1;
-			for (int gid = 1; gid <= 10; gid++)
-				player["best"][gid.ToString()] = new JsonObject { ["score"] = 5000, ["star"] = 3 };
-			File.WriteAllText(stateFile, state.ToJsonString());
+			string device = Guid.NewGuid().ToString("N"), stateFile = ReturningPlayer(device, 11);
 
 			using var server = new GameServerProcess(stateFile);
 			string data = HostProcess.NewDataFolder();
@@ -78,7 +66,7 @@ namespace Game.Tests
 
 			// The coins (500, less the 5 moves, plus the chest's 30) and the chest's item, on screen and on the server;
 			// the map is done, and Back leaves it for the lobby's main map.
-			player = server.State["players"][caUID].AsObject();
+			JsonObject player = server.State["players"][caUID].AsObject();
 			Assert.Equal(2, (int)player["items"]["6"]);
 			string lobby = game.Do("wait 2\nscreen");
 			Assert.Equal(player["coin"].ToString(), Text(lobby, "textCoin"));
