@@ -368,10 +368,10 @@ namespace Game.Tests
 		}
 
 		// In the lobby, closes what opens (Back) until no popup shows or waits; returns what was printed meanwhile.
-		static string IdleLobby(HostProcess.Live game)
+		internal static string IdleLobby(HostProcess.Live game)
 		{
 			var output = new StringBuilder();
-			for (int i = 0, idle = 0; i < 40 && idle < 2; i++)
+			for (int i = 0, idle = 0; i < 40 && idle < 3; i++)
 			{
 				string[] now = game.Do("wait 1\nscreen\ncall POPUP_DEFINE.GetNowPopupState\ncall POPUP_DEFINE.IsEmpty").Trim().Split('\n');
 				output.AppendLine(string.Join("\n", now));

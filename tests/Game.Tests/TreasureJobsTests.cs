@@ -22,14 +22,7 @@ namespace Game.Tests
 			File.WriteAllText(Path.Combine(data, "device_id"), device);
 			using var game = new HostProcess.Live(data, server.Url, fast: false);
 			game.Do("wait 3\nclick btnAgreed\nwait 1\ncall Login.LoginWithGuest");
-			Until(game, "wait 1\nscreen", s => s.Contains("scene Lobby"));
-			for (int i = 0, idle = 0; i < 30 && idle < 3; i++)
-			{
-				var (popup, queued) = Popups(game);
-				idle = popup == 0 && !queued ? idle + 1 : 0;
-				if (popup != 0)
-					game.Do("key Escape");
-			}
+			IdleLobby(game);
 
 			// The map's stage opens its level popup; each clear moves the map on to the next level.
 			game.Do("call Lobby.CilckTreasureBoxButton\nwait 2");
