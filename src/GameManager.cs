@@ -707,7 +707,7 @@ public class GameManager : Singleton<GameManager>
 		CoinUI.SetActive(isShow);
 		if (Singleton<NetworkManager>.Instance.userInfo != null)
 		{
-			CoinUI.GetComponentInChildren<Text>().text = Singleton<NetworkManager>.Instance.userInfo.coin.ToString();
+			CoinUI.GetComponentInChildren<Text>(true).text = Singleton<NetworkManager>.Instance.userInfo.coin.ToString();
 		}
 		if (overBlocker)
 		{

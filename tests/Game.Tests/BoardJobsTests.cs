@@ -28,7 +28,7 @@ namespace Game.Tests
 		static void AssertShown(string screen, string popup) => Assert.True(Shown(screen, popup), popup + " not shown:\n" + screen);
 
 		// The board as the screen lists it: "Block x,y Colour[ Special]".
-		static Dictionary<(int x, int y), string> Board(string screen) =>
+		internal static Dictionary<(int x, int y), string> Board(string screen) =>
 			Regex.Matches(screen, @"^\s*Block (\d),(\d) (.+?)\r?$", RegexOptions.Multiline).ToDictionary(m => (int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value)), m => m.Groups[3].Value);
 
 		// The hex neighbour in direction d (0 Top, 1 RightTop, 2 RightDown, 3 Down, 4 LeftDown, 5 LeftTop); odd columns sit half a cell lower.
@@ -47,7 +47,7 @@ namespace Game.Tests
 		}
 
 		// A swap of two plain blocks that lines up three of a colour the filter takes, by the test's own reading of the board.
-		static string FindSwap(Dictionary<(int x, int y), string> b, Func<string, bool> colour)
+		internal static string FindSwap(Dictionary<(int x, int y), string> b, Func<string, bool> colour)
 		{
 			foreach (var a in b.Keys.ToList())
 				foreach (int d in new[] { 1, 2, 3 })

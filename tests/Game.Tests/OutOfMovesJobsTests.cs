@@ -2,15 +2,65 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using Xunit;
 using static Game.Tests.ServerJobsTests;
 using static Game.Tests.TitleJobsTests;
 
 namespace Game.Tests
 {
-	// Out of moves past level 10 with the game-server stand-in (P9, S2): the in-game starter pack and the quest continue.
+	// Levels past 10 with the game-server stand-in: the start-booster offer (P2); out of moves (P9, S2), the in-game starter pack
+	// and the quest continue.
 	public class OutOfMovesJobsTests
 	{
+		// The crown league and the gacha off.
+		static void LeagueAndGachaOff(JsonObject c)
+		{
+			foreach (JsonNode option in c["init"]["optionList"].AsArray())
+			{
+				if ((string)option["option_id"] == "champ_league_on")
+					option["option_value"] = "N";
+				if ((string)option["option_id"] == "gacha_start_level")
+					option["option_value"] = "99";
+			}
+		}
+
+		// The level popup's play, until the start slide shows the start-booster offer.
+		static void PlayToTheOffer(HostProcess.Live game) =>
+			Assert.Matches("(?m)^ *InGameStartBooster\\r?$", Until(game, "wait 1\nscreen", s => Regex.IsMatch(s, "(?m)^ *InGameStartBooster\\r?$"), 15));
+
+		[Fact]
+		public void P2_TheStartBoosterOfferClosesOnASkipOrABuyAndTheLevelPlaysWithTheBoughtBooster()
+		{
+			// A level-15 player who signed up 200 days ago and never paid, with 500 coins: the offer's player.
+			string device = Guid.NewGuid().ToString("N"), stateFile = ReturningPlayer(device, 15, p => p["reg"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 200 * 86400);
+			using var server = new GameServerProcess(stateFile, LeagueAndGachaOff);
+			string data = HostProcess.NewDataFolder();
+			File.WriteAllText(Path.Combine(data, "device_id"), device);
+			using var game = new HostProcess.Live(data, server.Url, fast: false);
+			game.Do("wait 3\nclick btnAgreed\nwait 1\ncall Login.LoginWithGuest");
+			IdleLobby(game);
+
+			// Skipped: the offer closes, a matching swap is taken and the pause opens the options.
+			game.Do("call Lobby.GameStart 15\nwait 1\ncall LevelInfoPopup.OnClickPlay");
+			PlayToTheOffer(game);
+			string screen = game.Do("call InGameStartBoosterAD.OnClickSkip\nwait 3\nscreen");
+			Assert.DoesNotMatch("(?m)^ *InGameStartBooster\\r?$", screen);
+			Assert.Equal("25", Text(screen, "moveText"));
+			Assert.Contains("True", game.Do(BoardJobsTests.FindSwap(BoardJobsTests.Board(screen), c => true)));
+			Assert.True(Shown(Until(game, "wait 2\ncall UIManager.PauseButton\nwait 2\nscreen", s => Shown(s, "InGameOptionPopup"), 5), "InGameOptionPopup"));
+
+			// Restarted from the pause and bought with coins: the server spends 30 once, and the booster drawn (Move+3, Move+1,
+			// or a boomerang, rocket or TNT block) is on the board.
+			game.Do("call InGameOptionPopup.ReStart");
+			Until(game, "wait 1\ncall POPUP_DEFINE.GetNowPopupState", s => s.Trim() == "1", 10);
+			game.Do("call LevelInfoPopup.OnClickPlay");
+			PlayToTheOffer(game);
+			screen = game.Do("call InGameStartBoosterAD.OnClickCoin\nwait 4\nscreen");
+			Assert.True(Text(screen, "moveText") is "28" or "26" || Regex.IsMatch(screen, "Block \\d,\\d \\w+ (HeartBlock|Stripe\\d|Triangle)"), screen);
+			Assert.Equal(470, (int)server.State["players"].AsObject().Single().Value["coin"]);
+		}
+
 		[Fact]
 		public void P9_S2_OutOfMovesOffersTheStarterPackThenTheCoinShopAndGivingUpTheQuestContinue()
 		{
@@ -19,13 +69,7 @@ namespace Game.Tests
 
 			using var server = new GameServerProcess(stateFile, c =>
 			{
-				foreach (JsonNode option in c["init"]["optionList"].AsArray())
-				{
-					if ((string)option["option_id"] == "champ_league_on")
-						option["option_value"] = "N";
-					if ((string)option["option_id"] == "gacha_start_level")
-						option["option_value"] = "99";
-				}
+				LeagueAndGachaOff(c);
 				c["init"]["oneClearInfo"] = new JsonObject { ["oneClearStep"] = 2, ["oneClearReainTime"] = 86400 };
 				c["init"]["oneClearRewardInfo"] = JsonNode.Parse("[{\"step\":1,\"reward_ids\":\"2\",\"reward_values\":\"1\"},{\"step\":2,\"reward_ids\":\"2,3\",\"reward_values\":\"1,1\"}]");
 			});
