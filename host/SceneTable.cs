@@ -74,6 +74,17 @@ namespace Host
 					m.curveShow = new AnimationCurve(new Keyframe(0, 400), new Keyframe(0.3f, 0));
 					m.curveHide = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.3f, 400));
 					break;
+				// The piggy's clips call AnimEvtInt on the piggy's object, which holds the popup's event handler: Earn and
+				// BeFull 0 (the coins count up) and then 1 (the end); Refuse, whose coins do not count, only 1.
+				case PiggyBankPopup p:
+					p.animEvent = p.animPiggy.gameObject.AddComponent<AnimEventHandler>();
+					p.animPiggy.clipEvents["Earn"] = p.animPiggy.clipEvents["BeFull"] = new[]
+					{
+						new AnimationEvent { time = 0.5f, functionName = "AnimEvtInt", intParameter = 0 },
+						new AnimationEvent { time = 1.5f, functionName = "AnimEvtInt", intParameter = 1 },
+					};
+					p.animPiggy.clipEvents["Refuse"] = new[] { new AnimationEvent { time = 1f, functionName = "AnimEvtInt", intParameter = 1 } };
+					break;
 				// The map tool's board: a row of drop cells (Drop_x), then a cell a place of the game board (Tile_x_y),
 				// five columns of seven rows, as deep as the deepest level.
 				case MapToolManager t:

@@ -13,8 +13,9 @@ namespace Game.Tests
 	// the one-try event (M5), played from level 5 with the game-server stand-in at the wall clock's pace.
 	public class LevelResultJobsTests
 	{
-		// Closes the popups that come up, one at a time, until none is open or queued: the piggy bank's after its fill (the
-		// clip's count-up events), the daily mission's gift after it is opened; each popup's id with what the screen showed.
+		// Closes the popups that come up, one at a time, until none is open or queued: the piggy bank's with its close button
+		// once its clip has played (a full bank's Buy tried first, and the store's refusal closed), the daily mission's gift
+		// after it is opened; each popup's id with what the screen showed (the piggy's, then the popup open after its close).
 		static List<(int id, string screen)> CloseAll(HostProcess.Live game)
 		{
 			var shown = new List<(int, string)>();
@@ -24,8 +25,10 @@ namespace Game.Tests
 				idle = popup == 0 && !queued ? idle + 1 : 0;
 				if (popup == POPUP_DEFINE.POPUP__PIGGY_BANK)
 				{
-					shown.Add((popup, game.Do("screen\ncall AnimEventHandler.AnimEvtInt 0\nwait 1\nscreen")));
-					game.Do("call AnimEventHandler.AnimEvtInt 1\nkey Escape");
+					string piggy = game.Do("wait 2\nscreen");
+					if (Regex.IsMatch(piggy, "(?m)^ *goBtnBuy\\r?$"))
+						piggy += game.Do("call PiggyBankPopup.OnClickBuyButton\nwait 3\nscreen\ncall IAPFailPopup.OnClose\nwait 1");
+					shown.Add((popup, piggy + game.Do("call PiggyBankPopup.OnClickCloseButton\nwait 1\ncall POPUP_DEFINE.GetNowPopupState")));
 				}
 				else if (popup == 93)
 				{
@@ -59,6 +62,8 @@ namespace Game.Tests
 
 		static bool Box(string screen, int level) => Regex.IsMatch(screen, $"txt \"{level}\"\\s+outline \"{level}\"\\s+FX_DailyMissionLobbyBox");
 
+		static IEnumerable<string> Coins(string piggy) => Regex.Matches(piggy, "txtCollectedCoins \"([^\"]*)\"").Select(m => m.Groups[1].Value);
+
 		static bool Sharing(string screen) => Regex.IsMatch(screen, "(?m)^ *SuccessSharePopup\\r?$");
 
 		[Fact]
@@ -67,7 +72,7 @@ namespace Game.Tests
 			// A player at level 5. This run's catalogue: the daily mission from level 3 (its gap to the last level off: only 15
 			// levels exist), a share after 2 wins in a row from level 1, the piggy bank from level 3, no crown league, and the
 			// one-try event on, whose step 1 gives a Move+3 (iid 8).
-			string device = Guid.NewGuid().ToString("N"), stateFile = ReturningPlayer(device, 5);
+			string device = Guid.NewGuid().ToString("N"), stateFile = ReturningPlayer(device, 5, p => p["piggy"]["saved"] = 560);
 			string caUID = JsonNode.Parse(File.ReadAllText(stateFile))["players"].AsObject().Single().Key;
 			using var server = new GameServerProcess(stateFile, c =>
 			{
@@ -89,20 +94,22 @@ namespace Game.Tests
 			CloseAll(game);
 			JsonObject Player() => server.State["players"][caUID].AsObject();
 
-			// Level 5 (25 moves, no one-try step yet) won: the piggy bank's 20 coins are on the device at once, while the clear
+			// Level 5 (25 moves, no one-try step yet) won: the piggy bank's 20 coins (560 saved before) are on the device at once, while the clear
 			// popup shows (the bank syncs with the server only in the lobby); the server puts on the first hat. No share after
 			// one win.
 			Assert.Equal("25", Text(Play(game, 5), "moveText"));
 			game.Do("call GamePlay.ClearBtn 3\nwait 5");
-			Assert.Equal(20, (int)JsonNode.Parse((string)HostProcess.Prefs(data)["strings"]["piggyBank_Info"])["savedCoin"]);
+			Assert.Equal(580, (int)JsonNode.Parse((string)HostProcess.Prefs(data)["strings"]["piggyBank_Info"])["savedCoin"]);
 			Assert.False(Sharing(game.Do(CloseClear)));
 			ToLobby(game);
 			var shown = CloseAll(game);
 			Assert.Equal(1, (int)Player()["oneclear"]);
-			// The lobby shows the one-try step-up, and the piggy bank's popup fills from 0 to the new total.
+			// The lobby shows the one-try step-up, and the piggy bank's popup counts up from 560 to the new total as its clip
+			// plays; its close button then closes it.
 			Assert.Contains(shown, p => p.id == POPUP_DEFINE.POPUP__ONE_CLEAR_INFO);
 			string piggy = shown.First(p => p.id == POPUP_DEFINE.POPUP__PIGGY_BANK).screen;
-			Assert.Equal(new[] { "0/600", "20/600" }, Regex.Matches(piggy, "txtCollectedCoins \"([^\"]*)\"").Select(m => m.Groups[1].Value));
+			Assert.Equal(new[] { "580/600" }, Coins(piggy));
+			Assert.NotEqual("97", piggy.Trim().Split('\n')[^1].Trim());
 
 			// Level 6 (20 moves) starts with step 1's Move+3 and is lost: the hats come off, and a lost level at the daily
 			// mission's start level starts it: the server gives the next three levels, whose gift boxes land on the map.
@@ -116,10 +123,19 @@ namespace Game.Tests
 			Assert.True(Box(lobby, 7) && Box(lobby, 8) && Box(lobby, 9), lobby);
 
 			// Level 6 again (no step, no booster) won: level 7's gift is due, opened and claimed; one win since the loss, no share.
+			// Its 20 coins fill the piggy bank: the popup shows 600/600 with the full bubble and the Buy button, whose purchase the
+			// store declines with the failed notice, and its close button closes it; the lobby's piggy shows the new total.
 			Assert.Equal("20", Text(Play(game, 6), "moveText"));
 			Assert.False(Sharing(Win(game)));
 			ToLobby(game);
-			Assert.Contains(CloseAll(game), p => p.id == 93);
+			shown = CloseAll(game);
+			Assert.Contains(shown, p => p.id == 93);
+			piggy = shown.First(p => p.id == POPUP_DEFINE.POPUP__PIGGY_BANK).screen;
+			Assert.Equal(new[] { "600/600", "600/600" }, Coins(piggy));
+			Assert.True(TitleJobsTests.Child(TitleJobsTests.Under(piggy, "PiggyBankPopup"), "goFullTalkBubble"), piggy);
+			Assert.Contains("txtDesc \"The purchase did not go through. Nothing was charged.\"", piggy);
+			Assert.NotEqual("97", piggy.Trim().Split('\n')[^1].Trim());
+			Assert.Equal("600/600", Text(game.Do("screen"), "txtPiggyCoin"));
 			Assert.Equal(new[] { 7 }, Player()["welrolin"]["rewarded"].AsArray().Select(g => (int)g));
 			lobby = game.Do("screen");
 			Assert.True(!Box(lobby, 7) && Box(lobby, 8) && Box(lobby, 9), lobby);
