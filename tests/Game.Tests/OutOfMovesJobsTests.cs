@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
@@ -35,10 +34,7 @@ namespace Game.Tests
 			// A level-15 player who signed up 200 days ago and never paid, with 500 coins: the offer's player.
 			string device = Guid.NewGuid().ToString("N"), stateFile = ReturningPlayer(device, 15, p => p["reg"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 200 * 86400);
 			using var server = new GameServerProcess(stateFile, LeagueAndGachaOff);
-			string data = HostProcess.NewDataFolder();
-			File.WriteAllText(Path.Combine(data, "device_id"), device);
-			using var game = new HostProcess.Live(data, server.Url, fast: false);
-			game.Do("wait 3\nclick btnAgreed\nwait 1\ncall Login.LoginWithGuest");
+			using var game = ReturningGuest(device, server);
 			IdleLobby(game);
 
 			// Skipped: the offer closes, a matching swap is taken and the pause opens the options.
@@ -73,10 +69,7 @@ namespace Game.Tests
 				c["init"]["oneClearInfo"] = new JsonObject { ["oneClearStep"] = 2, ["oneClearReainTime"] = 86400 };
 				c["init"]["oneClearRewardInfo"] = JsonNode.Parse("[{\"step\":1,\"reward_ids\":\"2\",\"reward_values\":\"1\"},{\"step\":2,\"reward_ids\":\"2,3\",\"reward_values\":\"1,1\"}]");
 			});
-			string data = HostProcess.NewDataFolder();
-			File.WriteAllText(Path.Combine(data, "device_id"), device);
-			using var game = new HostProcess.Live(data, server.Url, fast: false);
-			game.Do("wait 3\nclick btnAgreed\nwait 1\ncall Login.LoginWithGuest");
+			using var game = ReturningGuest(device, server);
 			IdleLobby(game);
 			game.Do("call Lobby.GameStart 10\nwait 2\ncall LevelInfoPopup.OnClickPlay");
 			Until(game, "wait 1\nscreen", s => s.Contains("scene GamePlay") && s.Contains("txtLevel \"Level 10\""));

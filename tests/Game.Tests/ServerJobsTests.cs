@@ -58,6 +58,16 @@ namespace Game.Tests
 
 		internal static string Text(string screen, string name) => Regex.Match(screen, "\\b" + Regex.Escape(name) + " \"([^\"]*)\"").Groups[1].Value;
 
+		// The device of a ReturningPlayer account (a new data folder holding its id), past the privacy popup and the guest button.
+		internal static HostProcess.Live ReturningGuest(string device, GameServerProcess server)
+		{
+			string data = HostProcess.NewDataFolder();
+			File.WriteAllText(Path.Combine(data, "device_id"), device);
+			var game = new HostProcess.Live(data, server.Url, fast: false);
+			game.Do(Agree + "call Login.LoginWithGuest");
+			return game;
+		}
+
 		// A new guest, past the privacy popup and the guest button, in level 1 once its start slide has passed.
 		internal static HostProcess.Live NewGuestInLevel1(string data, GameServerProcess server)
 		{
@@ -131,10 +141,7 @@ namespace Game.Tests
 			string device = Guid.NewGuid().ToString("N"), stateFile = ReturningPlayer(device, 46, p => p["coin"] = 1234);
 
 			using var server = new GameServerProcess(stateFile);
-			string data = HostProcess.NewDataFolder();
-			File.WriteAllText(Path.Combine(data, "device_id"), device);
-			using var game = new HostProcess.Live(data, server.Url, fast: false);
-			game.Do(Agree + "call Login.LoginWithGuest");
+			using var game = ReturningGuest(device, server);
 			Assert.Equal("1234", Text(Until(game, "wait 1\nscreen", s => s.Contains("scene Lobby")), "textCoin"));
 
 			// Once every start-up reply is in, the start-up popups come one at a time; each is closed with Back (the
@@ -191,10 +198,7 @@ namespace Game.Tests
 			});
 
 			using var server = new GameServerProcess(stateFile);
-			string data = HostProcess.NewDataFolder();
-			File.WriteAllText(Path.Combine(data, "device_id"), device);
-			using var game = new HostProcess.Live(data, server.Url, fast: false);
-			game.Do(Agree + "call Login.LoginWithGuest");
+			using var game = ReturningGuest(device, server);
 			Until(game, "wait 1\nscreen", s => s.Contains("scene Lobby"));
 
 			// The start-up popups: the season's reward (88: first of 300 coins and 2 UFOs), then this season's join (87).
@@ -314,10 +318,7 @@ namespace Game.Tests
 			// A player past level 11 who has tried the gacha: the quests, a treasure level and level 2 are open to him.
 			string device = Guid.NewGuid().ToString("N"), stateFile = ReturningPlayer(device, 12);
 			using var server = new GameServerProcess(stateFile);
-			string data = HostProcess.NewDataFolder();
-			File.WriteAllText(Path.Combine(data, "device_id"), device);
-			using var game = new HostProcess.Live(data, server.Url, fast: false);
-			game.Do(Agree + "call Login.LoginWithGuest");
+			using var game = ReturningGuest(device, server);
 			// The lobby's start-up popups, closed one by one until the level popup, the last, has been closed.
 			void CloseStartUpPopups()
 			{

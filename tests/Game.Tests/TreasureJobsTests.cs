@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
@@ -18,10 +17,7 @@ namespace Game.Tests
 			string device = Guid.NewGuid().ToString("N"), stateFile = ReturningPlayer(device, 11);
 
 			using var server = new GameServerProcess(stateFile);
-			string data = HostProcess.NewDataFolder();
-			File.WriteAllText(Path.Combine(data, "device_id"), device);
-			using var game = new HostProcess.Live(data, server.Url, fast: false);
-			game.Do("wait 3\nclick btnAgreed\nwait 1\ncall Login.LoginWithGuest");
+			using var game = ReturningGuest(device, server);
 			IdleLobby(game);
 
 			// The map's stage opens its level popup; each clear moves the map on to the next level.
