@@ -24,7 +24,7 @@ public class InterstitialInfo
          since = _since;
          count_before = _before;
          count_after = _after;
-         shown_to_payer = false;
+         shown_to_payer = _toPayer;
      }
      
      /// <summary>
