@@ -234,8 +234,7 @@ public class Buy2Get1Manager
     }
 
     /// <summary>
-    /// Returns -1 for an unknown type. When the type is known but the ID is absent, TryGetValue
-    /// writes 0, not -1, so the return value is 0.
+    /// Returns -1 for an unknown type, and also when the type is known but the ID is absent.
     /// </summary>
     public int GetBonusItemID(Type type, int id)
     {
@@ -243,11 +242,13 @@ public class Buy2Get1Manager
 
         if( type == Type.COIN )
         {
-            dicCoinBonus.TryGetValue(id, out bonusItemID);
+            if( !dicCoinBonus.TryGetValue(id, out bonusItemID) )
+                bonusItemID = -1;
         }
         else if( type == Type.PACKAGE)
         {
-            dicPackageBonus.TryGetValue(id, out bonusItemID);
+            if( !dicPackageBonus.TryGetValue(id, out bonusItemID) )
+                bonusItemID = -1;
         }
 
         return bonusItemID;
@@ -275,8 +276,8 @@ public class Buy2Get1Manager
     public void SetPurchaseHistory(Type type, int id, int price)
     {
         int bonusItemID = GetBonusItemID(type, id);
-        // Only the -1 result from GetBonusItemID is rejected here. An unmapped ID that returns 0
-        // passes this check.
+        // The -1 result from GetBonusItemID is rejected here. It covers both an unknown type and
+        // an unmapped ID.
         if (bonusItemID == -1)
         {
             return;
