@@ -56,6 +56,7 @@ public class COPPAPopup : PopupSingleton<COPPAPopup>
 
     void InitPopup()
     {
+        goViews[currentViewIndex].SetActive(false);
         currentViewIndex = 0;
         SetPlayButtonActive(false);
 
