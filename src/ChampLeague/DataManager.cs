@@ -89,8 +89,9 @@ namespace ChampLeague
 
             SortRanking();
 
-            // FindIndex gives -1 when the player is absent, so playerRank becomes 0 in that case.
-            playerRank = listRanking.FindIndex(info => info.ca_uid == Singleton<NetworkManager>.Instance.userInfo.ca_uid) + 1;
+            // FindIndex gives -1 when the player is absent; playerRank then stays at the lowest rank.
+            int playerIndex = listRanking.FindIndex(info => info.ca_uid == Singleton<NetworkManager>.Instance.userInfo.ca_uid);
+            if (playerIndex >= 0) playerRank = playerIndex + 1;
 
             if (prevRank != playerRank && OnPlayerRankChange != null)
             {
