@@ -481,7 +481,7 @@ public class ComtinuePopup : PopupSingleton<ComtinuePopup>
         goTalkBubble.SetActive(false);
         goTalkBubbleCrown.SetActive(false);
         // On champion league levels the crown background replaces the hard level one; the crown
-        // background is only switched on here and otherwise keeps whatever state it last had.
+        // background is switched off on every other level.
         if (GameGlobalData.isChampLeagueLevel)
         {
             goBGHardLevel.SetActive(false);
@@ -489,6 +489,7 @@ public class ComtinuePopup : PopupSingleton<ComtinuePopup>
         }
         else
         {
+            goBGCrownLevel.SetActive(false);
             goBGHardLevel.SetActive(GameGlobalData.hardLevelLoaderType != HardLevelLoaderType.NONE);
         }
         this.Switch.SetActive(true);
