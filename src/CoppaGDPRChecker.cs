@@ -204,10 +204,10 @@ public partial class CoppaGDPRChecker : Singleton<CoppaGDPRChecker>
     private void CheckCoppa(System.Action<bool> OnFinishCoppa)
     {
         Debug.Log("[GDPR_COPPA] [5. Coppa 정책 확인]");
-        Debug.Log("[GDPR_COPPA] Coppa 정책 타입 : " + gdprData.coppa_policy);
+        Debug.Log("[GDPR_COPPA] Coppa 정책 타입 : " + (gdprData != null ? gdprData.coppa_policy.ToString() : "null"));
 
         // COPPA 정책 - OFF
-        if (gdprData.coppa_policy == COPPACPolicyType.OFF)
+        if (gdprData == null || gdprData.coppa_policy == COPPACPolicyType.OFF)
         {
             Debug.Log("[GDPR_COPPA] 5-1 : COPPA 비활성화 상태");
             OnFinishCoppa(true);
