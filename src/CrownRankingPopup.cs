@@ -115,11 +115,8 @@ public class CrownRankingPopup : PopupSingleton<CrownRankingPopup>
         champManager.LeagueData.LeagueInfo.OnReaminTimeChange -= ui.SetReaminTime;
         champManager.LeagueData.OnRankingUpdated -= OnRankingUpdated;
         // OnClosed fires once and is then cleared, so a later open does not run a stale callback.
-        if(OnClosed != null)
-        {
-            OnClosed();
-            OnClosed = null;
-        }
+        Action closed = OnClosed;
+        OnClosed = null;
 
         isTween = false;
         Switch.SetActive(false);
@@ -127,5 +124,8 @@ public class CrownRankingPopup : PopupSingleton<CrownRankingPopup>
         
         if (POPUP_DEFINE.IsEmpty())
             Singleton<Lobby>.Instance.PopupBlocker.SetActive(false);
+
+        if (closed != null)
+            closed();
     }
 }
