@@ -81,6 +81,7 @@ public class DailyMissionPopup : PopupSingleton<DailyMissionPopup>
         // Stored before InitPopup because it decides whether the buttons start hidden and whether
         // OnShowPopupCompleted contacts the server.
         isReward = reward;
+        setResult = false;
 
         SetActiveConnectionLostPopup(false);
         goInfoPopup.SetActive(false);
@@ -385,7 +386,7 @@ public class DailyMissionPopup : PopupSingleton<DailyMissionPopup>
 
         DespawnFX(fxWelrolin);
 
-        // fxMark is only spawned in reward mode, so it can be null here; the field is not cleared
+        // fxMark is only spawned in reward mode, so it can be null here; the field is cleared
         // after despawn.
         if (fxMark != null)
         {
@@ -393,6 +394,7 @@ public class DailyMissionPopup : PopupSingleton<DailyMissionPopup>
                 fxMark,
                 PathologicalGames.PoolManager.Pools["PoolManager_Stage"].transform
             );
+            fxMark = null;
         }
 
         if (POPUP_DEFINE.IsEmpty())
