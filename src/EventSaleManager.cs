@@ -496,7 +496,7 @@ public class EventSaleManager : Singleton<EventSaleManager>
 
     IEnumerator ImageLoader(string fileName, Action<Texture2D> setter)
     {
-        string fullPath = url + "/" + fileName;
+        string fullPath = "file://" + Application.persistentDataPath + "/" + fileName;
 
         using (WWW www = new WWW(fullPath))
         {
