@@ -89,7 +89,7 @@ public class ForceUpdatePopup : Singleton<ForceUpdatePopup>
 
         // Set before the close tween starts, so it is already true while the popup animates out.
         GameGlobalData.updateUserCanceled = true;
-        if (Singleton<NetworkManager>.Instance.forceUpdate.force == 1)
+        if (Singleton<NetworkManager>.Instance.forceUpdate != null && Singleton<NetworkManager>.Instance.forceUpdate.force == 1)
         {
             Singleton<FacebookManager>.Instance.SendAppEventUpdatePopup("FORCE", "CLOSE");
         }
