@@ -13,12 +13,11 @@ public class FxOneTryBooster : MonoBehaviour {
 	}
 	
 	public void MoveToPosition(Vector3 targetWorldPos, float duration, System.Action OnArrive) {
-		StartCoroutine(moveTo(targetWorldPos, duration, OnArrive));
+		StartCoroutine(moveToDuration(targetWorldPos, duration, OnArrive));
 	}
 	
 	/// <summary>
-	/// The parameter is named speed, but it receives the caller's duration and is used as units per
-	/// second.
+	/// The speed parameter is used as units per second.
 	/// </summary>
 	IEnumerator moveTo(Vector3 targetWorldPos, float speed, System.Action OnArrive) {
 		float reaminDistance = Vector3.Distance(transform.position, targetWorldPos);

@@ -198,7 +198,7 @@ public class GameManager : Singleton<GameManager>
 				int iid = oneTry.listID[i];
 				FxOneTryBooster fx = PoolManager.Pools["PoolManager_GameEffect"].Spawn("FxOneTryBooster").GetComponent<FxOneTryBooster>();
 				fx.SetIcon(iid);
-				fx.MoveToPosition(BlocksObject.transform.position, 10f, () => GiveBooster(iid));
+				fx.MoveToPosition(BlocksObject.transform.position, 1f, () => GiveBooster(iid));
 			}
 		}
 	}
