@@ -1525,6 +1525,7 @@ public class GachaPopup : PopupSingleton<GachaPopup>
         {
             if (Singleton<NetworkManager>.Instance.userInfo.coin >= coinPrice)
             {
+                isTween = true;
                 Singleton<Lobby>.Instance.SetTopUIDepth(1);
                 originCoin = Singleton<NetworkManager>.Instance.userInfo.coin;
                 clickGachaType = GachaType.PAY_GACHA;
@@ -1540,6 +1541,7 @@ public class GachaPopup : PopupSingleton<GachaPopup>
         }
         else if(idx == 1) //유료 체크
         {
+            isTween = true;
             Singleton<Lobby>.Instance.SetTopUIDepth(1);
             originCoin = Singleton<NetworkManager>.Instance.userInfo.coin;
             clickGachaType = GachaType.PAY_GACHA;
