@@ -201,7 +201,10 @@ public class GameDataManager : Singleton<GameDataManager>
     private void UpdateNewLevelData(NewGameLevelDataContainer newLevelInfo)
     {
         if (newLevelInfo.game.Count <= 0)
+        {
+            gameLevelInfo.subGameList.AddRange(newLevelInfo.game_sub);
             return;
+        }
 
         // Appending is only safe when the first downloaded gid directly follows the last loaded
         // gid; this reads game[0] after the empty check above guarantees at least one entry.
