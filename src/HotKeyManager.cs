@@ -15,6 +15,7 @@ public class HotKeyManager : Singleton<HotKeyManager>
 
         inputStream.Buffer(inputStream.Throttle(TimeSpan.FromMilliseconds(100)))
              .First()
+             .Repeat()
              .Subscribe(_ =>
              {
                  MapToolManager.Instance.Log("HOTKEY[Ctrl+S] Pressed.");

@@ -57,6 +57,7 @@ namespace UniRx
 		public static IObservable<IList<T>> Buffer<T, TWindowBoundary>(this IObservable<T> source, IObservable<TWindowBoundary> windowBoundaries) => Rx.Buffer(source, windowBoundaries);
 		public static IObservable<T> Throttle<T>(this IObservable<T> source, TimeSpan dueTime) => Rx.Throttle(source, dueTime, MainThreadDispatcher.Scheduler);
 		public static IObservable<T> Timeout<T>(this IObservable<T> source, TimeSpan dueTime) => Rx.Timeout(source, dueTime, MainThreadDispatcher.Scheduler);
+		public static IObservable<T> Repeat<T>(this IObservable<T> source) => Rx.Repeat(source);
 		public static IObservable<T> Retry<T>(this IObservable<T> source, int retryCount) => Rx.Retry(source, retryCount);
 		public static IObservable<T> Catch<T, TException>(this IObservable<T> source, Func<TException, IObservable<T>> errorHandler) where TException : Exception => Rx.Catch(source, errorHandler);
 		public static IConnectableObservable<T> PublishLast<T>(this IObservable<T> source) => new Connectable<T>(Rx.PublishLast(source));

@@ -11,7 +11,8 @@ namespace Game.Tests
 	public class MapToolJobsTests
 	{
 		// Logged in, the map tool opens; a drag and a press paint red blocks, a blue stripe and a yellow drop cell go on,
-		// a right press clears one red, Ctrl+S saves; GamePlay plays the saved board and pause returns to the tool.
+		// a right press clears one red, Ctrl+S saves; the drop cell takes colour 4 and Ctrl+S saves again; GamePlay plays the saved
+		// board and pause returns to the tool.
 		[Fact]
 		public void PaintedBoardIsSavedAndPlayed()
 		{
@@ -34,6 +35,10 @@ namespace Game.Tests
 				key LeftControl+S
 				wait 1
 				screen
+				call MapToolManager.SelectBlock 0 4
+				press Drop_4
+				key LeftControl+S
+				wait 1
 				call UnityEngine.SceneManagement.SceneManager.LoadScene GamePlay
 				wait 5
 				screen
@@ -51,7 +56,7 @@ namespace Game.Tests
 				.Select(b => $"{b.positionX},{b.positionY} {b.blockType} {b.colorType}").OrderBy(s => s));
 			string[] drops = ((string)level["block_data_add"]).Split('^');
 			Assert.Equal(5, drops.Length);
-			Assert.Equal((short)3, BlockDataObject.DeSerialize(drops[4]).colorType);
+			Assert.Equal((short)4, BlockDataObject.DeSerialize(drops[4]).colorType);
 
 			Assert.StartsWith("scene GamePlay", screens[1]);
 			Assert.Equal(new[] { "0,0 Red", "0,1 Red", "0,2 Blue Stripe1", "0,3 Red" },
