@@ -242,9 +242,14 @@ public class InGameLoadingPopup : PopupSingleton<InGameLoadingPopup>
                     return;
                 }
             }
+            else
+            {
+                Debug.Log("[TP_AD] Interstitial user info not loaded");
+                GameGlobalData.ShowCloseInterstitial = false;
+                return;
+            }
 
-            // userInfo is dereferenced here even though the level check above guards against it
-            // being null.
+            // userInfo is non-null here because the check above returns when it is missing.
             if(NetworkManager.Instance.userInfo.pay_count > 0 && GameGlobalData.interstitialInfoPlay.shown_to_payer == false)
             {
                 Debug.Log("[TP_AD] Interstitial is not shown to payer");
@@ -321,8 +326,8 @@ public class InGameLoadingPopup : PopupSingleton<InGameLoadingPopup>
             {
                 var adType = GameConstant.ADType.NONE;
                 // Priority order is continue-success, then continue-fail, then quit, then close.
-                // Only the first set flag is consumed, and the rest stay set for the next showing.
-                if (GameGlobalData.ShowContinueSuccesInterstitial)
+                // Only the first set flag with remaining quota is consumed, and the rest stay set for the next showing.
+                if (GameGlobalData.ShowContinueSuccesInterstitial && GameDataManager.GameData.ad_game_continue_success_available_cnt > 0)
                 {
                     interstitialShownScene = "continue_success";
                     GameGlobalData.ShowContinueSuccesInterstitial = false;
@@ -333,7 +338,7 @@ public class InGameLoadingPopup : PopupSingleton<InGameLoadingPopup>
                     }
                     adType = GameConstant.ADType.I_CONTINUE_SUCCESS;
                 }
-                else if (GameGlobalData.ShowContinueFailInterstitial)
+                else if (GameGlobalData.ShowContinueFailInterstitial && GameDataManager.GameData.ad_game_continue_fail_available_cnt > 0)
                 {
                     interstitialShownScene = "continue_fail";
                     GameGlobalData.ShowContinueFailInterstitial = false;
@@ -344,7 +349,7 @@ public class InGameLoadingPopup : PopupSingleton<InGameLoadingPopup>
                     }
                     adType = GameConstant.ADType.I_CONTINUE_FAIL;
                 }
-                else if (GameGlobalData.ShowQuitInterstitial)
+                else if (GameGlobalData.ShowQuitInterstitial && GameDataManager.GameData.ad_game_quit_available_cnt > 0)
                 {
                     interstitialShownScene = "quit_game";
                     GameGlobalData.ShowQuitInterstitial = false;
@@ -355,7 +360,7 @@ public class InGameLoadingPopup : PopupSingleton<InGameLoadingPopup>
                     }
                     adType = GameConstant.ADType.I_QUIT;
                 }
-                else if (GameGlobalData.ShowCloseInterstitial)
+                else if (GameGlobalData.ShowCloseInterstitial && GameDataManager.GameData.ad_game_play_available_cnt > 0)
                 {
                     interstitialShownScene = "close_game";
                     GameGlobalData.currentInterstitialPlayCount = 0;
