@@ -52,6 +52,8 @@ public class InGameMessagePopup : PopupSingleton<InGameMessagePopup>, IEventDyna
     [SerializeField]
     Button btnGDPRClose;
 
+    CompositeDisposable gdprDisposables = new CompositeDisposable();
+
     [Header("TEST")]
     [SerializeField]
     GameObject goTestRoot;
@@ -264,18 +266,19 @@ public class InGameMessagePopup : PopupSingleton<InGameMessagePopup>, IEventDyna
 
     private void InitGDPR()
     {
+        gdprDisposables.Clear();
         this.goTestRoot.SetActive(Version_TP.Instance.isDevVersion);
         if (Version_TP.Instance.isDevVersion)
         {
             TEST_UpdateStatus();
-            // InitGDPR runs on every ShowPopup, so each opening adds another subscription to this
-            // button.
+            // InitGDPR runs on every ShowPopup; the subscriptions of the last opening are
+            // disposed first, so each button has one.
             this.btnDelete.OnClickAsObservable()
                 .Subscribe(_ =>
                 {
                     TEST_RemoveAcceptedPPKey();
                     TEST_UpdateStatus();
-                });
+                }).AddTo(gdprDisposables);
         }
 
         // The notice is skipped once accepted, or outside COPPA target countries. Opening "read
@@ -290,8 +293,7 @@ public class InGameMessagePopup : PopupSingleton<InGameMessagePopup>, IEventDyna
             SetActiveGDPRTopNotice(true);
             SetActiveGDPRInfo(false);
 
-            // First() limits this subscription to a single click. Each opening still adds a new
-            // one.
+            // First() limits this subscription to a single click.
             this.btnReadMore.OnClickAsObservable()
                 .First()
                 .Subscribe(_ =>
@@ -308,20 +310,20 @@ public class InGameMessagePopup : PopupSingleton<InGameMessagePopup>, IEventDyna
                     }
 
                     FacebookManager.Instance.SendAppEventPolicyUpdate(APPEVT_POPUP_OPEN);
-                });
+                }).AddTo(gdprDisposables);
             this.btnPolicyLink.OnClickAsObservable()
                 .Subscribe(_ =>
                 {
                     UnityEngine.Application.OpenURL(GameConstant.urlPolicy);
                     FacebookManager.Instance.SendAppEventPolicyUpdate(APPEVT_POPUP_URL_LINK);
-                });
+                }).AddTo(gdprDisposables);
             this.btnGDPRClose.OnClickAsObservable()
                 .First()
                 .Subscribe(_ =>
                 {
                     FacebookManager.Instance.SendAppEventPolicyUpdate(APPEVT_POPUP_CLOSE);
                     SetActiveGDPRInfo(false);
-                });
+                }).AddTo(gdprDisposables);
         }
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for UniRx's Subject, ReactiveProperty, Unit and Disposable.
+// Stand-in for UniRx's Subject, ReactiveProperty, Unit, Disposable and CompositeDisposable.
 using System;
 using System.Collections.Generic;
 
@@ -12,6 +12,15 @@ namespace UniRx
 	public static class Disposable
 	{
 		public static IDisposable Create(Action disposeAction) => System.Reactive.Disposables.Disposable.Create(disposeAction);
+	}
+
+	/// <summary>Holds subscriptions; Clear disposes and drops them, Dispose also disposes any added later.</summary>
+	public sealed class CompositeDisposable : IDisposable
+	{
+		readonly System.Reactive.Disposables.CompositeDisposable inner = new System.Reactive.Disposables.CompositeDisposable();
+		public void Add(IDisposable item) => inner.Add(item);
+		public void Clear() => inner.Clear();
+		public void Dispose() => inner.Dispose();
 	}
 
 	/// <summary>Hands each value on to the observers subscribed at that moment (no replay).</summary>

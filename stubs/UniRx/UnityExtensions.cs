@@ -1,4 +1,4 @@
-// Stand-in for UniRx's Unity glue: AddTo (dispose with a GameObject), OnClickAsObservable, ObserveEveryValueChanged, ObservableDestroyTrigger.
+// Stand-in for UniRx's Unity glue: AddTo (dispose with a GameObject or a CompositeDisposable), OnClickAsObservable, ObserveEveryValueChanged, ObservableDestroyTrigger.
 using System;
 using System.Collections.Generic;
 using UniRx.Triggers;
@@ -26,6 +26,11 @@ namespace UniRx
 		}
 		public static T AddTo<T>(this T disposable, Component gameObjectComponent) where T : IDisposable =>
 			AddTo(disposable, gameObjectComponent == null ? null : gameObjectComponent.gameObject);
+		public static T AddTo<T>(this T disposable, CompositeDisposable container) where T : IDisposable
+		{
+			container.Add(disposable);
+			return disposable;
+		}
 	}
 
 	public static class UnityUIComponentExtensions
