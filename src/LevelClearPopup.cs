@@ -405,6 +405,7 @@ public class LevelClearPopup : PopupSingleton<LevelClearPopup>, IEventDynamicScr
                 }
 
                 starPoint = 0;
+                tempHonorPoint = 0;
                 // A challenge clear is always starPoint 4. The effect depends on the earlier
                 // result: upgrading from 3 shows the trophy effect and flags the crystal earn for
                 // this level, while a repeat crystal (4) shows the smaller effect.
@@ -630,6 +631,7 @@ public class LevelClearPopup : PopupSingleton<LevelClearPopup>, IEventDynamicScr
                                 }
                             }
 
+                            tempHonorPoint = honorPoint;
                             txtMedalCount.text = honorPoint.ToString();
 
                             if (Singleton<LifeManager>.Instance.isMedalBuff == 1)
@@ -1266,6 +1268,7 @@ public class LevelClearPopup : PopupSingleton<LevelClearPopup>, IEventDynamicScr
         tempHonorBuffPoint = 0;
 
         POPUP_DEFINE.POPUP_STATE = 0;
+        isShowPopup = false;
 
         if (POPUP_DEFINE.IsEmpty())
         {
@@ -1335,7 +1338,6 @@ public class LevelClearPopup : PopupSingleton<LevelClearPopup>, IEventDynamicScr
                     Singleton<NetworkManager>.Instance.userInfo.game_level++;
                     Singleton<LifeManager>.Instance.RemoveOneLife();
                     CheckSuccessShare(true, false, false);
-                    PopupSingleton<InGameLoadingPopup>.Instance.ShowPopup(true, false, false);
                     return;
                 }
             }
