@@ -490,7 +490,7 @@ public class LevelFailPopup : PopupSingleton<LevelFailPopup>
 
     /// <summary>
     /// Adds back whatever temp points ShowMedalAni has not yet returned; they are 0 if it already
-    /// did. The temp fields are not cleared here.
+    /// did. The temp fields are cleared here.
     /// </summary>
     void BaseClosePopupCompleted()
     {
@@ -499,6 +499,8 @@ public class LevelFailPopup : PopupSingleton<LevelFailPopup>
         Switch.SetActive(false);
         Singleton<NetworkManager>.Instance.userInfo.league_honor_point += tempHonorPoint;
         Singleton<NetworkManager>.Instance.userInfo.league_honor_point += tempHonorBuffPoint;
+        tempHonorPoint = 0;
+        tempHonorBuffPoint = 0;
 
         POPUP_DEFINE.POPUP_STATE = POPUP_DEFINE.POPUP_LIST.NONE;
 
