@@ -11,9 +11,8 @@ public class LevelRankingInfo
     private Action<List<GameRank_Json>> onCompleteEvent;
     public LevelRankingInfo(List<GameRankList> list, int nCurrentLevel)
     {
-        // The list is emptied first, so the loop always runs from 0 and builds one empty entry per
-        // level up to nCurrentLevel.
-        list.Clear();
+        // The loop runs from the current count and builds one empty entry per missing level up to
+        // nCurrentLevel.
         for (int i = list.Count; i < nCurrentLevel; ++i)
         {
             GameRankList newList = new GameRankList();
@@ -96,9 +95,9 @@ public class LevelRankingInfo
             data.fb_uid = userInfo.fb_uid;
             data.star_point = nStarPoint;
           
-            // This replaces the level's whole ranking list with just the player's entry, and any
-            // friend entries already loaded are dropped.
-            rankingList[nIdx].ranking = new List<GameRank_Json>();
+            // The player's entry is added to the level's ranking list, which is created when missing.
+            if (rankingList[nIdx].ranking == null)
+                rankingList[nIdx].ranking = new List<GameRank_Json>();
             rankingList[nIdx].ranking.Add(data);
             
             //별포인트 로컬 데이터 추가 
