@@ -290,11 +290,13 @@ public class LifeManager : Singleton<LifeManager>
 		LoadTurtleData();
 		LoadUFOData();
 		LoadOneMoveData();
+		prevTimeSinceStartUp = Time.realtimeSinceStartup;
 		// Every refresh runs on each fixed update; the dispose handle is kept so the loop can be
 		// stopped.
 		LifeTimerDisposable = Observable.EveryFixedUpdate().Subscribe(delegate
 		{
 			AwsChallenge();
+			AdCoinTimeRefresh();
 			RefreshLifeTime();
 			TickingEvt();
 			QuestLeftTime();
