@@ -123,7 +123,8 @@ public class ListItemsFriendRank : MonoBehaviour {
 				if (Singleton<NetworkManager>.Instance.userPictureDictionary.ContainsKey (fb_uid)) {
 					ImageProfile.texture = Singleton<NetworkManager>.Instance.userPictureDictionary [fb_uid];
 				} else {
-					Singleton<NetworkManager>.Instance.GetImage (fb_uid, new NetworkManager.ResponseImgDelegate (SetPhoto));
+					string requestUid = fb_uid;
+					Singleton<NetworkManager>.Instance.GetImage (fb_uid, new NetworkManager.ResponseImgDelegate (texture => SetPhotoFor (requestUid, texture)));
 				}
 
 				// League stars appear only when online, when leagues are included, and when the
@@ -172,8 +173,8 @@ public class ListItemsFriendRank : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// A download reply can arrive after the row is reused, so it writes to whatever uid the row
-	/// holds at that time.
+	/// Shows the picture and caches it under the uid the row holds; a download reply goes through
+	/// SetPhotoFor, since it can arrive after the row is reused.
 	/// </summary>
 	void SetPhoto(Texture2D texture)
 	{
@@ -183,6 +184,17 @@ public class ListItemsFriendRank : MonoBehaviour {
 			Singleton<NetworkManager>.Instance.userPictureDictionary.Add (uidString, texture);
 		}
 
+	}
+
+	private void SetPhotoFor(string requestUid, Texture2D texture)
+	{
+		if (requestUid == uidString) {
+			SetPhoto (texture);
+			return;
+		}
+		if (!Singleton<NetworkManager>.Instance.userPictureDictionary.ContainsKey (requestUid)) {
+			Singleton<NetworkManager>.Instance.userPictureDictionary.Add (requestUid, texture);
+		}
 	}
 
 	private void FindImageDummyFriendsProfile(string name)
