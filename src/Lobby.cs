@@ -3787,10 +3787,11 @@ public class Lobby : Singleton<Lobby>
     private void LeagueTargetButNotJoined()
     {
         Debug.Log("1-2-1-1 리그 상태 확인 ");
-        // The failure callback only re-enables stage scrolling.
+        // The failure callback re-enables stage scrolling and marks the league network as complete.
         champManager.NetCheckLeague(OnCompleteNetCheckLeagueForJoin, () =>
         {
             Singleton<StageManager>.Instance.SetStageScrollEnable(true);
+            GameGlobalData.isCompleteChampLeagueNetwork = true;
         });
     }
 
