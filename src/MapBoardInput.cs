@@ -28,7 +28,7 @@ public class MapBoardInput : MonoBehaviour, IPointerDownHandler, IPointerEnterHa
         }
         else if (Input.GetMouseButton(1))
         {
-            MapToolManager.Instance.DespawnChild(eventData.pointerCurrentRaycast.gameObject);
+            MapToolManager.Instance.DespawnChild(gameObject);
         }
     }
 }
