@@ -214,6 +214,7 @@ namespace Mediations
         void OnRewardedVideoFailedToPlayEvent(string adUnitId, string message)
         {
             Debug.LogError("[AD] Mopub - OnRewardedVideoFailedToPlayEvent : " + message);
+            isRewardADLoaded = false;
             NotifyRewardVideoFailedToPlay();
         }
 
