@@ -13,9 +13,8 @@ public class MessageItem : MonoBehaviour
 	public Text BasicDescription;
 	public RawImage ImageProfile;
 	/// <summary>
-	/// Mode picked from the message: 0 means send a life back, 1 means claim a life. Pooled rows
-	/// reuse this value, because SetItem leaves it as it was when message_type is not 1 or
-	/// message_form is neither 1 nor 2.
+	/// Mode picked from the message: 0 means send a life back, 1 means claim a life. SetItem sets
+	/// it to -1 when message_type is not 1 or message_form is neither 1 nor 2.
 	/// </summary>
 	private int messageType;
 	public GameObject BasicBtnReceive;
@@ -34,6 +33,7 @@ public class MessageItem : MonoBehaviour
 	{
 		// The row may be reused from an earlier message, so its press lock is cleared again.
 		bPressed = false;
+		messageType = -1;
 		// The placeholder is shown until a cached or downloaded picture replaces it.
 		ImageProfile.texture = Singleton<ImageManager>.Instance.textureDefaultPic;
 		message = msg;
@@ -57,8 +57,7 @@ public class MessageItem : MonoBehaviour
 		{
 			MessageItemBasic.SetActive(true);
 		}
-		// With any other messageType value, the text, buttons and arrows keep whatever state they
-		// already had.
+		// With any other messageType value, the row shows the name only and offers no action.
 		if (messageType == 0)
 		{
 			BasicTitle.text = msg.fname;
@@ -75,6 +74,14 @@ public class MessageItem : MonoBehaviour
 			BasicSendArrow.SetActive(false);
 			BasicReceiveArrow.SetActive(true);
 		}
+		else
+		{
+			BasicTitle.text = msg.fname;
+			BasicDescription.text = string.Empty;
+			BasicBtnReceive.SetActive(false);
+			BasicSendArrow.SetActive(false);
+			BasicReceiveArrow.SetActive(false);
+		}
 		// Pictures are cached per fb_uid in NetworkManager, so each friend is fetched once and
 		// shared by all rows.
 		if (msg.fb_uid != null)
@@ -85,9 +92,20 @@ public class MessageItem : MonoBehaviour
 			}
 			else
 			{
-				// The callback may arrive after this row has been given another message, and
-				// SetPhoto reads the current message's uid.
-				Singleton<NetworkManager>.Instance.GetImage(msg.fb_uid, SetPhoto);
+				// The callback may arrive after this row has been given another message, so the
+				// picture is shown only if the row still belongs to the same uid.
+				string uid = msg.fb_uid;
+				Singleton<NetworkManager>.Instance.GetImage(uid, texture =>
+				{
+					if (message != null && message.fb_uid == uid)
+					{
+						SetPhoto(texture);
+					}
+					else if (!Singleton<NetworkManager>.Instance.userPictureDictionary.ContainsKey(uid))
+					{
+						Singleton<NetworkManager>.Instance.userPictureDictionary.Add(uid, texture);
+					}
+				});
 			}
 		}
 		else if (Singleton<ImageManager>.Instance.defaultPortrait != null)
