@@ -249,7 +249,7 @@ public class MiniMap : Singleton<MiniMap>, IEventDynamicScrollRect
 
         for (int i = 0; i < listSlots.Count; i++)
         {
-            listSlots[i].GetComponent<MiniMapSlot>().UpdateLocked(lastStage);
+            listSlots[i].GetComponent<MiniMapSlot>().UpdateLocked((Singleton<NetworkManager>.Instance.userInfo.game_level - 1) / 15 + 1);
         }
 
         blocker.SetActive(true);
