@@ -83,8 +83,8 @@ public sealed class NativeShareManager : Singleton<NativeShareManager>
 
     public void ShareText(Action<NativeShare.SharingResult> completeAction)
     {
-        string strSocialTitle = "";
-        string strSMSTitle = "";
+        string strSocialTitle = MakeMessageContext();
+        string strSMSTitle = strSocialTitle;
 
         onComplete = completeAction;
         NativeShare.ShareText(strSocialTitle, strSMSTitle, string.Empty);
