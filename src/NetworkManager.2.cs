@@ -707,7 +707,8 @@ public partial class NetworkManager : Singleton<NetworkManager>
             ShowLoadingAnimation(false, false);
             OnSuccess();
         }, (int errorCode) => {
-            // On a transport error the loading indicator is not hidden here.
+            // On a transport error the loading indicator is hidden before reporting failure.
+            ShowLoadingAnimation(false, false);
             OnFail();
         }, "8888_COIN_BUY");
     }
