@@ -33,6 +33,13 @@ public partial class NetworkManager : Singleton<NetworkManager>
 						SendJsonListError(cmd, retry);
 					}
 
+					if (jsonReceive == null || jsonReceive.list == null)
+					{
+						GameGlobalData.isCompleteLeagueNetwork = true;
+						GameGlobalData.CheckingLeagueReward = false;
+						return;
+					}
+
 					// 리그 성적 리셋 알림 플래그를 세운다.
 					GameGlobalData.league_reduce_target = false;
 					// The flag is lowered first on every response, so a true value from an earlier
@@ -100,7 +107,7 @@ public partial class NetworkManager : Singleton<NetworkManager>
 							}
 						}
 
-						if (jsonReceive.list[0]["extra_reward_type"].type == JSONObject.Type.NUMBER)
+						if (jsonReceive.list[0].keys.Contains("extra_reward_type") && jsonReceive.list[0]["extra_reward_type"].type == JSONObject.Type.NUMBER)
 						{
 							if (IsLobbyScene())
 							{
@@ -108,7 +115,7 @@ public partial class NetworkManager : Singleton<NetworkManager>
 								PopupSingleton<LeagueResultPopup>.Instance.earnedItemID = PopupSingleton<LeagueRewardPopup>.Instance.extraRewardType;
 							}
 						}
-						else if (jsonReceive.list[0]["extra_reward_type"].type == JSONObject.Type.STRING)
+						else if (jsonReceive.list[0].keys.Contains("extra_reward_type") && jsonReceive.list[0]["extra_reward_type"].type == JSONObject.Type.STRING)
 						{
 							string extraRewardItemID = jsonReceive.list[0]["extra_reward_type"].str;
 							if (IsLobbyScene())
@@ -118,7 +125,7 @@ public partial class NetworkManager : Singleton<NetworkManager>
 							}
 						}
 
-						if (jsonReceive.list[0]["extra_reward_value"].type == JSONObject.Type.NUMBER)
+						if (jsonReceive.list[0].keys.Contains("extra_reward_value") && jsonReceive.list[0]["extra_reward_value"].type == JSONObject.Type.NUMBER)
 						{
 							if (IsLobbyScene())
 							{
@@ -126,7 +133,7 @@ public partial class NetworkManager : Singleton<NetworkManager>
 								PopupSingleton<LeagueResultPopup>.Instance.earnedItemCount = PopupSingleton<LeagueRewardPopup>.Instance.extraRewardNum;
 							}
 						}
-						else if (jsonReceive.list[0]["extra_reward_value"].type == JSONObject.Type.STRING)
+						else if (jsonReceive.list[0].keys.Contains("extra_reward_value") && jsonReceive.list[0]["extra_reward_value"].type == JSONObject.Type.STRING)
 						{
 							string itemReward = jsonReceive.list[0]["extra_reward_value"].str;
 							if (IsLobbyScene())
@@ -136,14 +143,14 @@ public partial class NetworkManager : Singleton<NetworkManager>
 							}
 						}
 
-						if (jsonReceive.list[0]["at_honor_point"].type == JSONObject.Type.NUMBER)
+						if (jsonReceive.list[0].keys.Contains("at_honor_point") && jsonReceive.list[0]["at_honor_point"].type == JSONObject.Type.NUMBER)
 						{
 							if (IsLobbyScene())
 							{
 								PopupSingleton<LeagueRewardPopup>.Instance.lastHonorPoint = int.Parse(jsonReceive.list[0]["at_honor_point"].ToString());
 							}
 						}
-						else if (jsonReceive.list[0]["at_honor_point"].type == JSONObject.Type.STRING)
+						else if (jsonReceive.list[0].keys.Contains("at_honor_point") && jsonReceive.list[0]["at_honor_point"].type == JSONObject.Type.STRING)
 						{
 							string lastHonorPoint = jsonReceive.list[0]["at_honor_point"].str;
 							if (IsLobbyScene())
@@ -321,8 +328,6 @@ public partial class NetworkManager : Singleton<NetworkManager>
 
 					if (GameGlobalData.isCheckQuestPopup == false)
 					{
-						GameGlobalData.isCheckQuestPopup = true;
-
 						if (IsLobbyScene())
 						{
 							Lobby.Instance.CheckTbox();
@@ -544,7 +549,6 @@ public partial class NetworkManager : Singleton<NetworkManager>
 								if (GameGlobalData.CURRENT_SCENE == GameGlobalData.LOBBY_SCENE
 									&& GameGlobalData.isCheckQuestPopup == false)
 								{
-									GameGlobalData.isCheckQuestPopup = true;
 									if (IsLobbyScene())
 									{
 										Lobby.Instance.CheckTbox();
@@ -588,7 +592,6 @@ public partial class NetworkManager : Singleton<NetworkManager>
 									if (GameGlobalData.CURRENT_SCENE == GameGlobalData.LOBBY_SCENE
 										&& GameGlobalData.isCheckQuestPopup == false)
 									{
-										GameGlobalData.isCheckQuestPopup = true;
 										if (IsLobbyScene())
 										{
 											Lobby.Instance.CheckTbox();
@@ -644,8 +647,6 @@ public partial class NetworkManager : Singleton<NetworkManager>
 				{
 					if (GameGlobalData.isCheckQuestPopup == false)
 					{
-						GameGlobalData.isCheckQuestPopup = true;
-
 						if (IsLobbyScene())
 						{
 							Lobby.Instance.CheckTbox();
@@ -724,10 +725,12 @@ public partial class NetworkManager : Singleton<NetworkManager>
 		if (jsonLeagueSend == null)
 		{
 			SendJsonError(cmd, retry);
+			return;
 		}
 		else if (jsonLeagueSend.list == null)
 		{
 			SendJsonListError(cmd, retry);
+			return;
 		}
 
 		if (!jsonLeagueSend.list[0].keys.Contains("message") && jsonLeagueSend.list[0].keys.Contains("result"))
