@@ -139,14 +139,16 @@ public partial class NetworkManager : Singleton<NetworkManager>
 
     private void CallforSendHeart(string message)
 	{
+		Action callback = Call_ServerSend_CallBack;
+		Call_ServerSend_CallBack = null;
 		ServerProxy proxy = new ServerProxy();
 		proxy.SendMessage(serverURL, message, retry, connectionTimeout, timeout, (response, cmd, retry) =>
 		{
-		   // The stored callback is not cleared after it runs, so it stays set until the next call
-		   // that assigns it.
-		   if (Call_ServerSend_CallBack != null)
+		   // The stored callback is taken and cleared when the request is sent, so it runs only
+		   // for this reply.
+		   if (callback != null)
 		   {
-			   Call_ServerSend_CallBack();
+			   callback();
 		   }
 		}, (errorCode) => {
             // On failure the stored callback is not run; only the loading animation is hidden.
@@ -157,12 +159,14 @@ public partial class NetworkManager : Singleton<NetworkManager>
 
 	private void CallforReceiptHeart(string message)
 	{
+		Action callback = Call_ServerSend_CallBack;
+		Call_ServerSend_CallBack = null;
 		ServerProxy proxy = new ServerProxy();
 		proxy.SendMessage(serverURL, message, retry, connectionTimeout, timeout, (response, cmd, retry) =>
 		{
-			if (Call_ServerSend_CallBack != null)
+			if (callback != null)
 			{
-				Call_ServerSend_CallBack();
+				callback();
 			}
 		}, (errorCode) => {
             Debug.Log("error");    
