@@ -560,7 +560,8 @@ public partial class NetworkManager : Singleton<NetworkManager>
 
     jsonObservable.Subscribe(
       resultJson => {
-        IosPushManager.Instance.UpdateValue(resultJson.ToString());
+        if (resultJson != null)
+          IosPushManager.Instance.UpdateValue(resultJson.ToString());
       },
       e => {
       }
@@ -1054,7 +1055,7 @@ public partial class NetworkManager : Singleton<NetworkManager>
 			postObservable.Subscribe(
 				json =>
 				{
-				if (!json.IsNull)
+				if (!json.IsNull && json.list != null && json.list.Count > 2)
 				{
 					var noticeJson = json.list[0];
 					var userInfoJson = json.list[1];
@@ -1276,7 +1277,12 @@ public partial class NetworkManager : Singleton<NetworkManager>
 			// Success is decided by JSONObjectExtend.HasSuccess on the whole reply. A reply that
 			// cannot be parsed reports false.
 			OnResult(JSONObjectExtend.HasSuccess(jsonData));
-		}, null);
+		}, (result) =>
+		{
+			Debug.LogError("set_claim_dormant FAILED");
+			OnResult(false);
+			return;
+		});
 	}
 	#endregion
 }
