@@ -974,6 +974,7 @@ public partial class NetworkManager : Singleton<NetworkManager>
         else
         {
             OnFailed(-1);
+            OnFail(string.Format("requestFailed : {0}", -1));
             return;
         }
 
