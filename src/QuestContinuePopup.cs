@@ -62,14 +62,14 @@ public class QuestContinuePopup : PopupSingleton<QuestContinuePopup>
                 this.aryBoosterStep[i].SetActive(i == (GameGlobalData.oneClearInfo.step.Value - 1));
             }
 
-            // FirstOrDefault gives null when no reward entry matches the step, and rewardInfo is
-            // then used without a check.
+            // FirstOrDefault gives null when no reward entry matches the step, and every reward
+            // slot is then hidden.
             OneClearBoosterRewardInfo rewardInfo = GameGlobalData.oneClearInfo.rewardInfo.FirstOrDefault(
                 info => info.step == GameGlobalData.oneClearInfo.step.Value);
             for (int i = 0; i < 3; ++i)
             {
                 // Slots past the reward list, or with a zero id or count, are hidden.
-                if (i < rewardInfo.listID.Count)
+                if (rewardInfo != null && i < rewardInfo.listID.Count)
                 {
                     int rewardId = rewardInfo.listID[i];
                     int rewardCount = rewardInfo.listCount[i];
