@@ -211,8 +211,7 @@ public class RankingPopup : PopupSingleton<RankingPopup>
 
     /// <summary>
     /// Starts only the requests that are neither loaded nor in flight, then polls each frame. The
-    /// wait ends only on success or loss of reachability; a request that fails while the device
-    /// stays online leaves it waiting.
+    /// wait ends on success, on loss of reachability, or when a request fails.
     /// </summary>
     IEnumerator waitForWorldRankingLoaded(Action OnSuccessed, Action OnFailed)
     {
@@ -227,7 +226,10 @@ public class RankingPopup : PopupSingleton<RankingPopup>
         while (!IsWorldRankingLoaded())
         {
             yield return null;
-            if (Application.internetReachability == NetworkReachability.NotReachable)
+            if (Application.internetReachability == NetworkReachability.NotReachable
+                || (!worldCrystalRankingLoaded && !networkingWorldCrystal)
+                || (!worldGoldRankingLoaded && !networkingWorldGold)
+                || (!worldLevelRankingLoaded && !networkingWorldLevel))
             {
                 connectionLost = true;
                 break;
