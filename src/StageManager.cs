@@ -86,7 +86,10 @@ public class StageManager : Singleton<StageManager>, IEventDynamicScrollRect
     {
         // Same level-to-stage rule as FindLevelball. Levels 1 to 15 are stage 1, and level 16 is
         // stage 2.
-        UserMaxStage = (Singleton<NetworkManager>.Instance.userInfo.game_level - 1) / 15 + 1;
+        if (Singleton<NetworkManager>.Instance.userInfo != null)
+        {
+            UserMaxStage = (Singleton<NetworkManager>.Instance.userInfo.game_level - 1) / 15 + 1;
+        }
 
         CheckMyCostumeType();
 
