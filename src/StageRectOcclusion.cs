@@ -118,10 +118,10 @@ public class StageRectOcclusion : MonoBehaviour, IBeginDragHandler, IDragHandler
 					_scrollRect.content.anchoredPosition = Vector3.Lerp(_scrollRect.content.anchoredPosition, _lerpTarget, lerpTime);
 					
 
-					// Because lerpTime restarts each frame, this snap only fires when one frame's
-					// step reaches 0.9 (a frame of about 0.12 s at 7.5); otherwise the glide ends
-					// through the 3-unit check below or a drag.
-					if(lerpTime >= 0.9f)
+					// Because lerpTime restarts each frame, this snap fires when one frame's
+					// step reaches 0.9 (a frame of about 0.12 s at 7.5) or once the y gap drops
+					// under 3 units; a drag also ends the glide.
+					if(lerpTime >= 0.9f || Mathf.Abs(_scrollRect.content.anchoredPosition.y - _lerpTarget.y) < 3f)
 					{
 						_scrollRect.content.anchoredPosition = _lerpTarget;
 						_lerp = false;
