@@ -833,7 +833,7 @@ public class TutorialManager : Singleton<TutorialManager>
 
     void FingerMove2()
     {
-        IconFinger.GetComponent<SpriteRenderer>().DOFade(0, 0.3f).OnComplete(FingerMove1);
+        IconFinger.GetComponent<SpriteRenderer>().DOFade(0, 0.3f).SetTarget(IconFinger).OnComplete(FingerMove1);
     }
     
     public void CLoseNextStep()

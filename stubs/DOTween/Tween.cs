@@ -271,6 +271,7 @@ namespace DG.Tweening
 	{
 		public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
 		public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
+		public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target; return t; }
 		public static T SetLoops<T>(this T t, int loops, LoopType loopType = LoopType.Restart) where T : Tween
 		{
 			t.loops = loops == 0 ? 1 : loops;
