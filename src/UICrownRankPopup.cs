@@ -110,6 +110,18 @@ public class UICrownRankPopup : MonoBehaviour
             StopCoroutine(coroutineRankUP);
             coroutineRankUP = null;
         }
+
+        if(showRankUp)
+        {
+            StopAllCoroutines();
+            showRankUp = false;
+
+            if(indexPlayer != NOT_EXIST)
+            {
+                listSlots[indexPlayer].Reparent();
+                listSlots[indexPlayer].SetHeight(listSlots[indexPlayer].layoutElement.minHeight);
+            }
+        }
     }
 
     public void OnRankingUpdated()
@@ -141,6 +153,12 @@ public class UICrownRankPopup : MonoBehaviour
     {
         // Stays hidden until CheckRankUp shows it, so the rebuilt list is not drawn half-filled.
         verticalLayout.gameObject.SetActive(false);
+
+        if((isScrollUp || isScrollDown) && indexPlayer != NOT_EXIST)
+            listSlots[indexPlayer].Reparent();
+        isScrollUp = false;
+        isScrollDown = false;
+        indexPlayer = NOT_EXIST;
 
         List<LeagueRewardInfo_Json> listReward = Singleton<MetaContentsManager>.Instance.champLeagueManager.LeagueData.RewardTable;
 
@@ -331,7 +349,7 @@ public class UICrownRankPopup : MonoBehaviour
         if(champManager.LeagueData.IsRankUp)
         {
             Debug.Log("[RANK] RankUp Start");
-            showRankUp = true;
+            showRankUp = indexPlayer != NOT_EXIST;
             champManager.LeagueData.ClearRankUp();
         }
 
@@ -362,6 +380,7 @@ public class UICrownRankPopup : MonoBehaviour
         {
             indexPrevPlayerRank = indexPlayer + DISPLAY_SLOT_COUNT;
         }
+        indexPrevPlayerRank = Mathf.Min(indexPrevPlayerRank, listRankInfo.Count - 1);
 
 
         GameObject playerItem = listSlots[indexPlayer].GetItem();
@@ -383,8 +402,8 @@ public class UICrownRankPopup : MonoBehaviour
 
         float elapsedTime = 0f;
         Vector3 startPos = playerItem.transform.position;
-        // Requires a slot after the player's. Last place in a full list would index out of range.
-        Vector3 targetPos = listSlots[indexPlayer + 1].transform.position;
+        // Uses the slot after the player's, or the player's own slot when it is the last one.
+        Vector3 targetPos = indexPlayer + 1 < listSlots.Count ? listSlots[indexPlayer + 1].transform.position : listSlots[indexPlayer].transform.position;
 
         Debug.Log("Target Item Pos : " +targetPos);
         float distanceY = (targetPos.y - startPos.y);
