@@ -429,8 +429,8 @@ public class UIManager : Singleton<UIManager>
             return;
         }
 
-        // The first pause also turns on the cheat flag and the dev object; later pauses skip this.
-        if (!GameGlobalData.isCheat)
+        // In development builds the first pause also turns on the cheat flag and the dev object; later pauses skip this.
+        if (Singleton<Version_TP>.Instance.isDevVersion && !GameGlobalData.isCheat)
         {
             GameGlobalData.isCheat = true;
             Singleton<GamePlay>.Instance.devObject.SetActive(true);
