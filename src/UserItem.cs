@@ -80,6 +80,7 @@ public class UserItem : MonoBehaviour
         InitRankBoard(user);
 
         uidString = user.fb_uid;
+        string requestUid = user.fb_uid;
 
         if (user.fb_uid == "0" || user.fb_uid == null || user.fb_uid == string.Empty)
         {
@@ -136,7 +137,7 @@ public class UserItem : MonoBehaviour
                 if(Singleton<NetworkManager>.Instance.userPictureDictionary[user.fb_uid] == (Texture)Singleton<ImageManager>.Instance.DummyImage[0])
                 {
                     Singleton<NetworkManager>.Instance.userPictureDictionary.Remove(user.fb_uid);
-                    Singleton<NetworkManager>.Instance.GetImage(user.fb_uid, SetPhoto);
+                    Singleton<NetworkManager>.Instance.GetImage(user.fb_uid, texture => { if (uidString == requestUid) SetPhoto(texture); });
                 }
                 else
                 {
@@ -145,7 +146,7 @@ public class UserItem : MonoBehaviour
             }
             else
             {
-                Singleton<NetworkManager>.Instance.GetImage(user.fb_uid, SetPhoto);
+                Singleton<NetworkManager>.Instance.GetImage(user.fb_uid, texture => { if (uidString == requestUid) SetPhoto(texture); });
             }
         }
     }
