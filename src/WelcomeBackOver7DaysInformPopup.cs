@@ -38,6 +38,8 @@ public class WelcomeBackOver7DaysInformPopup : PopupSingleton<WelcomeBackOver7Da
 		POPUP_DEFINE.POPUP_STATE = popupID;
 
 		InitPopup();
+		// The close path clears isTween, so the popup stays hidden when InitPopup fails.
+		if(!isTween) return;
 
 		Switch.SetActive(true);
 		GameUtils.ShowPopupBlocker(true);
