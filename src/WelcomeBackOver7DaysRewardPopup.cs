@@ -45,6 +45,7 @@ public class WelcomeBackOver7DaysRewardPopup : PopupSingleton<WelcomeBackOver7Da
 		POPUP_DEFINE.POPUP_STATE = popupID;
 
 		InitPopup();
+		if(POPUP_DEFINE.POPUP_STATE != popupID) return;
 
 		Switch.SetActive(true);
 		GameUtils.ShowPopupBlocker(true);
