@@ -28,6 +28,7 @@ public class WelcomeBackPopup : PopupSingleton<WelcomeBackPopup>
 		POPUP_DEFINE.POPUP_STATE = 65;
 
 		InitPopup();
+		if(ui == null) return;
 
 		Switch.SetActive(true);
 		GameUtils.ShowPopupBlocker(true);
