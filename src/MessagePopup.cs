@@ -49,6 +49,7 @@ public class MessagePopup : PopupSingleton<MessagePopup>, IEventDynamicScrollRec
     [SerializeField] private GameObject goGDPRInfo;
     [SerializeField] private Button btnPolicyLink;
     [SerializeField] private Button btnGDPRClose;
+    private CompositeDisposable gdprDisposables = new CompositeDisposable();
 
     private static readonly string APPEVT_POPUP_OPEN = "Privacy Policy Update Popup Opened";
     private static readonly string APPEVT_POPUP_URL_LINK = "Privacy Policy Update Popup URL Clicked";
@@ -293,18 +294,19 @@ public class MessagePopup : PopupSingleton<MessagePopup>, IEventDynamicScrollRec
 
     void InitGDPR()
     {
+        gdprDisposables.Clear();
         #region TEST
         goTestRoot.SetActive(Singleton<Version_TP>.Instance.isDevVersion);
         if (Singleton<Version_TP>.Instance.isDevVersion)
         {
             TEST_UpdateStatus();
-            // This subscription is added again on every InitGDPR call, so after several opens one
-            // click runs the handler several times.
+            // The subscriptions of the last InitGDPR call are disposed first, so one click runs
+            // the handler once.
             btnDelete.OnClickAsObservable().Subscribe(_ =>
             {
                 TEST_RemoveAcceptedPPKey();
                 TEST_UpdateStatus();
-            });
+            }).AddTo(gdprDisposables);
         }
         #endregion
 
@@ -337,19 +339,19 @@ public class MessagePopup : PopupSingleton<MessagePopup>, IEventDynamicScrollRec
                 Singleton<NetworkManager>.Instance.UploadGDPRStatus(GDPR_STATUS.ACCEPTED);
 
             Singleton<FacebookManager>.Instance.SendAppEventPolicyUpdate(APPEVT_POPUP_OPEN);
-        });
+        }).AddTo(gdprDisposables);
 
         btnPolicyLink.OnClickAsObservable().Subscribe(_ =>
         {
             Application.OpenURL(GameConstant.urlPolicy);
             Singleton<FacebookManager>.Instance.SendAppEventPolicyUpdate(APPEVT_POPUP_URL_LINK);
-        });
+        }).AddTo(gdprDisposables);
 
         btnGDPRClose.OnClickAsObservable().First().Subscribe(_ =>
         {
             Singleton<FacebookManager>.Instance.SendAppEventPolicyUpdate(APPEVT_POPUP_CLOSE);
             SetActiveGDPRInfo(false);
-        });
+        }).AddTo(gdprDisposables);
     }
     public void SetActiveGDPRTopNotice(bool bActive) { goTopGDPRNotice.SetActive(bActive); }
     public void SetActiveGDPRInfo(bool bActive) { goGDPRInfo.SetActive(bActive); }
