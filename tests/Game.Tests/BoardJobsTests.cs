@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Level play (jobs P): a new guest lands straight in level 1 — a 5×6 board, 20 moves, goal: 12 red blocks.
+	// Level play: a new guest lands straight in level 1 — a 5×6 board, 20 moves, goal: 12 red blocks.
 	public class BoardJobsTests
 	{
 		// The host kept running on a fresh data folder, with the new guest in level 1. With a game server the host keeps
@@ -100,7 +100,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void P1_P3_LevelLoadsAndSwapsResolve()
+		public void LevelLoadsAndSwapsResolve()
 		{
 			using var game = Level1();
 			string screen = game.Do("screen");
@@ -132,7 +132,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void P8_MatchingRedClearsTheLevel()
+		public void MatchingRedClearsTheLevel()
 		{
 			using var game = Level1();
 			string screen = PlayUntil(game, "LevelClearPopup");
@@ -142,7 +142,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void P9_P10_OutOfMovesContinueThenFail()
+		public void OutOfMovesContinueThenFail()
 		{
 			using var game = Level1();
 			// The play level's cheat button: the moves run out.
@@ -160,7 +160,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void P6_P9_BoosterAndBoughtMovesWithTheServer()
+		public void BoosterAndBoughtMovesWithTheServer()
 		{
 			using var server = new GameServerProcess();
 			using var game = Level1(server.Url);
@@ -185,7 +185,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void P7_PauseThenQuitToTheLobby()
+		public void PauseThenQuitToTheLobby()
 		{
 			using var game = Level1();
 			string screen = game.Do("call UIManager.PauseButton\nwait 1\nscreen");

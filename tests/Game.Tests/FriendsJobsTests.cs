@@ -4,7 +4,7 @@ using static Game.Tests.ServerJobsTests;
 
 namespace Game.Tests
 {
-	// Friends, Facebook, sharing and reminders (F3/F4, F1, P12/R1, F5, N1) in one run with the game-server stand-in: a guest
+	// Friends, Facebook, sharing and reminders in one run with the game-server stand-in: a guest
 	// logs in with the Facebook stand-in's account; a Facebook friend of that account and a Facebook player who is nobody's
 	// friend play beside it (their requests sent to the server as their clients would).
 	public class FriendsJobsTests
@@ -42,21 +42,21 @@ namespace Game.Tests
 			Until(game, "wait 1\nscreen", s => s.Contains("scene Lobby"));
 			CloseAll(game);
 
-			// F3: logged in from the inbox, the lobby comes back with the success notice, and the inbox opens again.
+			// Logged in from the inbox, the lobby comes back with the success notice, and the inbox opens again.
 			game.Do("call PopupManager.Showpopup 10\nwait 1\ncall MessagePopup.FBLoginButton");
 			Assert.Equal(POPUP_DEFINE.POPUP__SUCCESS_LOGIN, Shown(game, POPUP_DEFINE.POPUP__SUCCESS_LOGIN));
 			CloseAll(game);
 			game.Do("call Lobby.ShowMessage");
 			Assert.Equal(POPUP_DEFINE.MAILLIST, Shown(game, POPUP_DEFINE.MAILLIST));
 			CloseAll(game);
-			// F4: out and in again from the options.
+			// Out and in again from the options.
 			game.Do("call PopupManager.Showpopup 11\nwait 1\ncall OptionPopup.FacebookButton\nwait 2\ncall PopupManager.Showpopup 11\nwait 1\ncall OptionPopup.FacebookButton");
 			Assert.Equal(POPUP_DEFINE.POPUP__SUCCESS_LOGIN, Shown(game, POPUP_DEFINE.POPUP__SUCCESS_LOGIN));
 			CloseAll(game);
 			string me = HostProcess.Prefs(data)["strings"]["CAUID"].ToString();
 			Assert.Equal("100000000000001", (string)server.State["players"][me]["fb_uid"]);
 
-			// F1: the friend asks for a life; answered from the inbox, the friend has one life to take.
+			// The friend asks for a life; answered from the inbox, the friend has one life to take.
 			Send("message_send", friend, "\"recvURL\":\"{\\\"request\\\":\\\"1\\\",\\\"to\\\":[\\\"100000000000001\\\"]}\",\"message_type\":2,\"message_form\":0");
 			game.Do("call PopupManager.Showpopup 10\nwait 3\ncall MessageItem.OnPressMessageButton\nwait 3");
 			Assert.Empty(server.State["players"][me]["messages"].AsArray());
@@ -64,7 +64,7 @@ namespace Game.Tests
 			Assert.Equal(me, (string)Assert.Single(lives)["sender"]);
 			CloseAll(game);
 
-			// R1, P12: the friend, and not the stranger, in the rankings' friends tab and on level 1's popup.
+			// The friend, and not the stranger, in the rankings' friends tab and on level 1's popup.
 			string ranking = game.Do("call PopupManager.Showpopup 12\nwait 2\nscreen");
 			Assert.Contains($"TextUserName \"Player {friend}\"", ranking);
 			Assert.DoesNotContain($"Player {stranger}", ranking);
@@ -74,7 +74,7 @@ namespace Game.Tests
 			Assert.DoesNotMatch("22,?345", level);
 			CloseAll(game);
 
-			// F5: the share button hands the image and text to the share sheet; the share reward follows the options.
+			// The share button hands the image and text to the share sheet; the share reward follows the options.
 			string shared = game.Do("call PopupManager.Showpopup 11\nwait 1\nclick shareButtonScript\nwait 2");
 			Assert.Matches("\\[NativeShare stand-in\\] share image .*1x1, text \"[^\"]+\"", shared);
 			game.Do("key Escape");
@@ -84,7 +84,7 @@ namespace Game.Tests
 			Assert.Equal(coins + 30, (int)server.State["players"][me]["coin"]);
 			CloseAll(game);
 
-			// N1: away from the game, a reminder shows; tapped, the game sends its event.
+			// Away from the game, a reminder shows; tapped, the game sends its event.
 			string tapped = game.Do("tap\nwait 1");
 			Assert.Matches("tapped reminder #\\d+", tapped);
 			Assert.Contains("app event PUSH_NOTI_LOCAL_OPENED_M", tapped);

@@ -9,8 +9,8 @@ using static Game.Tests.ServerJobsTests;
 
 namespace Game.Tests
 {
-	// What a level's start and result feed (issue 14): the daily mission (M2), the win-streak share (F5), the piggy bank (M8) and
-	// the one-try event (M5), played from level 5 with the game-server stand-in at the wall clock's pace.
+	// What a level's start and result feed: the daily mission, the win-streak share, the piggy bank and
+	// the one-try event, played from level 5 with the game-server stand-in at the wall clock's pace.
 	public class LevelResultJobsTests
 	{
 		// Closes the popups that come up, one at a time, until none is open or queued: the piggy bank's with its close button
@@ -67,7 +67,7 @@ namespace Game.Tests
 		static bool Sharing(string screen) => Regex.IsMatch(screen, "(?m)^ *SuccessSharePopup\\r?$");
 
 		[Fact]
-		public void M2_F5_M8_M5_LevelResultsStartTheDailyMissionOfferTheShareFillThePiggyBankAndMoveTheOneTryStep()
+		public void LevelResultsStartTheDailyMissionOfferTheShareFillThePiggyBankAndMoveTheOneTryStep()
 		{
 			// A player at level 5. This run's catalogue: the daily mission from level 3 (its gap to the last level off: only 15
 			// levels exist), a share after 2 wins in a row from level 1, the piggy bank from level 3, no crown league, and the

@@ -6,7 +6,7 @@ using static Game.Tests.TitleJobsTests;
 
 namespace Game.Tests
 {
-	// Lobby and map (jobs L) with no game server, for a returning player who has cleared level 1: the lobby opens on the
+	// Lobby and map with no game server, for a returning player who has cleared level 1: the lobby opens on the
 	// saved data after the title's 20 s wait for the server, with the level-info popup of level 2 on top.
 	public class LobbyJobsTests
 	{
@@ -41,7 +41,7 @@ namespace Game.Tests
 		static string[] InLobby(string commands, string data = null) =>
 			HostProcess.Screens(HostProcess.Run(data ?? Returning(), "wait 25\nkey Escape\nwait 1\n" + commands));
 
-		[Fact] // L1: the coins are the 500 the server's account gave (saved with its game init)
+		[Fact] // The coins are the 500 the server's account gave (saved with its game init)
 		public void LobbyShowsLivesCoinsAndTheMap()
 		{
 			string lobby = InLobby("screen").Single();
@@ -51,7 +51,7 @@ namespace Game.Tests
 			Assert.True(Child(map, "myPicture"));
 		}
 
-		[Fact] // L2: one popup at a time, the last queued on top; Back closes the top one; with none open Back asks to quit
+		[Fact] // One popup at a time, the last queued on top; Back closes the top one; with none open Back asks to quit
 		public void PopupsOpenOneAtATimeAndBackClosesTheTopOne()
 		{
 			string[] s = HostProcess.Screens(HostProcess.Run(Returning(), "wait 25\ncall POPUP_DEFINE.Add 7\nwait 1\nscreen\nkey Escape\nwait 1\nscreen\n"
@@ -62,7 +62,7 @@ namespace Game.Tests
 			Assert.True(Shown(s[3], "QuitPopup"));
 		}
 
-		[Fact] // L3: away from home the mini map offers the way back; the home jump takes it away
+		[Fact] // Away from home the mini map offers the way back; the home jump takes it away
 		public void MapJumpsToAStageAndHome()
 		{
 			string[] s = InLobby("call StageManager.JumpToStage 2 false\ncall Lobby.OnMapShowButtonClick\nwait 1\nscreen\ncall MiniMap.OnCloseButtonClick\nwait 1\n"
@@ -71,7 +71,7 @@ namespace Game.Tests
 			Assert.False(Child(Under(s[1], "map"), "goHomeButton"));
 		}
 
-		[Fact] // L4
+		[Fact]
 		public void MiniMapOpensAndJumpsToAStage()
 		{
 			string[] s = InLobby("call Lobby.OnMapShowButtonClick\nwait 1\nscreen\ncall MiniMapSlot.OnMoveToClick\nwait 1\nscreen");
@@ -82,7 +82,7 @@ namespace Game.Tests
 			Assert.False(Child(Under(s[1], "map"), "switch"));
 		}
 
-		[Fact] // L5
+		[Fact]
 		public void TappingALevelOpensItsInfo()
 		{
 			string info = Under(InLobby("call Lobby.GameStart 2\nwait 1\nscreen").Single(), "LevelInfoPopup");
@@ -90,7 +90,7 @@ namespace Game.Tests
 			Assert.Contains("txtMoves \"20\"", info);
 		}
 
-		[Fact] // L6: play spends a life and loads level 2 through the loading popup
+		[Fact] // Play spends a life and loads level 2 through the loading popup
 		public void PlayLoadsTheLevelThroughTheLoadingPopup()
 		{
 			string data = Returning();
@@ -100,7 +100,7 @@ namespace Game.Tests
 			Assert.Equal(4, Int(data, "HeartCount"));
 		}
 
-		[Fact] // O1, O2: the options turn the music off and change the language, both kept on the device; the menu offers the
+		[Fact] // The options turn the music off and change the language, both kept on the device; the menu offers the
 		// languages that have a table, and the lobby's and popups' texts take the chosen one at once and on the next start
 		public void OptionsTurnTheMusicOffAndChangeTheLanguage()
 		{

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The developers' map tool (D2).
+	// The developers' map tool.
 	public class MapToolJobsTests
 	{
 		// Logged in, the map tool opens; a drag and a press paint red blocks, a blue stripe and a yellow drop cell go on,

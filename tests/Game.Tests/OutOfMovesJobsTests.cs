@@ -8,7 +8,7 @@ using static Game.Tests.TitleJobsTests;
 
 namespace Game.Tests
 {
-	// Levels past 10 with the game-server stand-in: the start-booster offer (P2); out of moves (P9, S2), the in-game starter pack
+	// Levels past 10 with the game-server stand-in: the start-booster offer; out of moves, the in-game starter pack
 	// and the quest continue.
 	public class OutOfMovesJobsTests
 	{
@@ -29,7 +29,7 @@ namespace Game.Tests
 			Assert.Matches("(?m)^ *InGameStartBooster\\r?$", Until(game, "wait 1\nscreen", s => Regex.IsMatch(s, "(?m)^ *InGameStartBooster\\r?$"), 15));
 
 		[Fact]
-		public void P2_TheStartBoosterOfferClosesOnASkipOrABuyAndTheLevelPlaysWithTheBoughtBooster()
+		public void TheStartBoosterOfferClosesOnASkipOrABuyAndTheLevelPlaysWithTheBoughtBooster()
 		{
 			// A level-15 player who signed up 200 days ago and never paid, with 500 coins: the offer's player.
 			string device = Guid.NewGuid().ToString("N"), stateFile = ReturningPlayer(device, 15, p => p["reg"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 200 * 86400);
@@ -58,7 +58,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void P9_S2_OutOfMovesOffersTheStarterPackThenTheCoinShopAndGivingUpTheQuestContinue()
+		public void OutOfMovesOffersTheStarterPackThenTheCoinShopAndGivingUpTheQuestContinue()
 		{
 			// A level-16 player with 50 coins (too few for +5 moves), the one-try event on at step 2; crown league and gacha off.
 			string device = Guid.NewGuid().ToString("N"), stateFile = ReturningPlayer(device, 16, p => p["coin"] = 50);

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 6: each lobby popup opens from its id through PopupManager.Showpopup and closes, walked in one run with no game
+	// Each lobby popup opens from its id through PopupManager.Showpopup and closes, walked in one run with no game
 	// server. An id that ClosePopup leaves to the popup's own button (28-33, 65, 74, 84) is closed by that button.
 	// In game, each id queued in POPUP_DEFINE opens its in-game popup (GameManager) and closes.
 	public class PopupJobsTests
@@ -135,12 +135,12 @@ namespace Game.Tests
 				Assert.False(Shown(closed, name), $"id {p[0]}: {name} did not close");
 			}
 
-			// The share reward (F5): its coins are the player's once the server gives them.
+			// The share reward: its coins are the player's once the server gives them.
 			int Coins(string screen) => int.Parse(Regex.Match(screen, "textCoin \"(\\d+)\"").Groups[1].Value);
 			int coins = Coins(game.Do("screen"));
 			Assert.Equal(coins + 30, Coins(game.Do("call PopupManager.Showpopup 78\nwait 1\ncall ShareRewardPopup.OnClickClaimButton\nwait 4\nscreen")));
 
-			// The event sale's free package (S11): taken from the server and marked bought.
+			// The event sale's free package: taken from the server and marked bought.
 			string sale = game.Do("call PopupManager.Showpopup 83\nwait 1\ncall EventSalePopup.Buy 2\nwait 3\nscreen\ncall PopupManager.ClosePopup 83\nwait 1");
 			Assert.Matches("(?m)^ *listCompleteMark\\[2\\]\\r?$", sale);
 			Assert.Contains("[buy_labor_package,user_info,user_item] -> 200", server.Log);
@@ -155,7 +155,7 @@ namespace Game.Tests
 			Assert.False(Shown(game.Do("call LevelTreasureClearPopup.Close\nwait 1\nscreen"), "LevelTreasureClearPopup"), "id 104: LevelTreasureClearPopup did not close");
 			Assert.Contains("[game_tbox_start] -> 200", server.Log);
 
-			// Back in the lobby, an event mission's Go (M3) plays the crown level, whose clear advances the mission.
+			// Back in the lobby, an event mission's Go plays the crown level, whose clear advances the mission.
 			for (int i = 0; i < 40 && !game.Do("wait 1\nscreen").Contains("scene Lobby"); i++) { }
 			game.Do("wait 2\nkey Escape\nwait 1\ncall PopupManager.Showpopup 98\nwait 1\ncall EventMissionSlot.OnClickGo\nwait 2\ncall LevelInfoPopup.OnClickPlay");
 			for (int i = 0; i < 40 && !game.Do("wait 1\nscreen").Contains("scene GamePlay"); i++) { }

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Paid purchases (S1, S4, S6): the store stand-in pays only when a test itself says so, so the paid part runs the host's
+	// Paid purchases: the store stand-in pays only when a test itself says so, so the paid part runs the host's
 	// session in this process; the restore at the next start runs as the host does, unpaid.
 	public class PurchaseJobsTests
 	{
@@ -31,7 +31,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void S1_S4_S6_PaidCoinsAreCreditedOfferBuy2Get1AndAreRestoredWhenTheServerMissedThem()
+		public void PaidCoinsAreCreditedOfferBuy2Get1AndAreRestoredWhenTheServerMissedThem()
 		{
 			// The server's buy-2-get-1 event is on, each coin pack paired with itself.
 			string data = HostProcess.NewDataFolder();

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Jobs that talk to the game server (T2/T3, T4, T6, T7, P8/L7, L1/L2, P13): the game-server stand-in on a free port and the
+	// Jobs that talk to the game server: the game-server stand-in on a free port and the
 	// program at the wall clock's pace, as its replies come in real time.
 	public class ServerJobsTests
 	{
@@ -79,7 +79,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void T4_T6_GuestLogInMakesAnAccountThatTheNextStartFindsAgain()
+		public void GuestLogInMakesAnAccountThatTheNextStartFindsAgain()
 		{
 			using var server = new GameServerProcess();
 			string data = HostProcess.NewDataFolder();
@@ -109,7 +109,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void P8_L7_Level1StartAndResultReachTheServerAndTheMapMovesOn()
+		public void Level1StartAndResultReachTheServerAndTheMapMovesOn()
 		{
 			using var server = new GameServerProcess();
 			using var game = NewGuestInLevel1(HostProcess.NewDataFolder(), server);
@@ -135,7 +135,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void L1_L2_LobbyStartUpRequestsAreAnsweredAndItsPopupsRunThrough()
+		public void LobbyStartUpRequestsAreAnsweredAndItsPopupsRunThrough()
 		{
 			// An account this device played before, made by the server at auth: every level (1–45) cleared, gacha tried.
 			string device = Guid.NewGuid().ToString("N"), stateFile = ReturningPlayer(device, 46, p => p["coin"] = 1234);
@@ -230,7 +230,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void P13_BoosterUsedOfflineMidLevelIsSyncedBackOnline()
+		public void BoosterUsedOfflineMidLevelIsSyncedBackOnline()
 		{
 			using var server = new GameServerProcess();
 			string data = HostProcess.NewDataFolder();
@@ -252,7 +252,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void T7_TheServersNewerVersionForcesOrOffersTheUpdate()
+		public void TheServersNewerVersionForcesOrOffersTheUpdate()
 		{
 			// The version check tells of version 2 (this build is 1): the returning player's title shows the update prompt.
 			foreach (int force in new[] { 1, 0 })
@@ -283,7 +283,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void T2_T3_WhereTheServerSkipsThePrivacyPopupTheAgeWheelAndTheGDPRConsentAsk()
+		public void WhereTheServerSkipsThePrivacyPopupTheAgeWheelAndTheGDPRConsentAsk()
 		{
 			// The server skips the privacy popup (tilting 0), asks the age at log-in, and places this machine in the
 			// country given: Germany asks GDPR consent of an adult; in the US a child of 8 is not asked it.
@@ -313,7 +313,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void P5_TheLevelTutorialAsksItsMovesAndTheObstacleButtonOpensItsTutorial()
+		public void TheLevelTutorialAsksItsMovesAndTheObstacleButtonOpensItsTutorial()
 		{
 			// A player past level 11 who has tried the gacha: the quests, a treasure level and level 2 are open to him.
 			string device = Guid.NewGuid().ToString("N"), stateFile = ReturningPlayer(device, 12);
@@ -408,7 +408,7 @@ namespace Game.Tests
 		static string LoseAndRetry(HostProcess.Live game, GameServerProcess server) => Start(game, server, "call GamePlay.CHEAT_ClickMove0\nwait 3\n"
 			+ "call ComtinuePopup.Close\nwait 6\ncall LevelFailPopup.RetryButton\nwait 3\ncall LevelInfoPopup.OnClickPlay");
 
-		[Fact] // S2, L9, S3, A2 on the stand-in's own data (this machine in KR, no consent steps); the promotion's icon as a file
+		[Fact] // On the stand-in's own data (this machine in KR, no consent steps); the promotion's icon as a file
 		public void LobbyOffersAndInterstitialsAfterTheSecondWinTheSecondLossAndAQuit()
 		{
 			string data = HostProcess.NewDataFolder(), icon = Path.Combine(data, "icon.png");

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Start and title (jobs T) with no game server: the title, consent and age, guest and Facebook log-in, the returning
+	// Start and title with no game server: the title, consent and age, guest and Facebook log-in, the returning
 	// player's entry on saved data, and quitting with Back.
 	public class TitleJobsTests
 	{
@@ -24,7 +24,7 @@ namespace Game.Tests
 		internal static int Int(string data, string key) => (int)HostProcess.Prefs(data)["ints"][key];
 		static string[] Screens(string data, string commands) => HostProcess.Screens(HostProcess.Run(data, commands));
 
-		[Fact] // T1
+		[Fact]
 		public void StartShowsTheTitleWithTheConsentPopup()
 		{
 			string output = HostProcess.Run(HostProcess.NewDataFolder(), "wait 3\nscreen");
@@ -36,7 +36,7 @@ namespace Game.Tests
 			Assert.False(Shown(title, "ForceUpdatePopup") || Shown(title, "LogInConnectionLostPopup"));
 		}
 
-		[Fact] // T2, T3: the policy pages, the age (1..100 years), agreeing; under 13 there is no Facebook button
+		[Fact] // The policy pages, the age (1..100 years), agreeing; under 13 there is no Facebook button
 		public void ConsentTakesTheAgeAndAChildGetsNoFacebookButton()
 		{
 			string data = HostProcess.NewDataFolder();
@@ -53,7 +53,7 @@ namespace Game.Tests
 			Assert.Equal(0, Int(data, "COPPA_AGE_STATE"));
 		}
 
-		[Fact] // T4
+		[Fact]
 		public void NewGuestGoesThroughConsentStraightIntoLevel1()
 		{
 			string data = HostProcess.NewDataFolder();
@@ -66,7 +66,7 @@ namespace Game.Tests
 			Assert.Equal(1, Int(data, "FirstPlayData"));
 		}
 
-		[Fact] // T5: offline the Facebook button tells of the lost connection; with no server the log-in goes on offline
+		[Fact] // Offline the Facebook button tells of the lost connection; with no server the log-in goes on offline
 		public void FacebookLogInOfflineAndWithNoServer()
 		{
 			string[] s = Screens(HostProcess.NewDataFolder(), Agree + "offline\ncall Login.LoginWithFB\nwait 1\nscreen\nkey Escape\nwait 1\nscreen\n"
@@ -77,7 +77,7 @@ namespace Game.Tests
 			Assert.StartsWith("scene GamePlay", s[2]);
 		}
 
-		[Fact] // T6: the account id the game server gave at the first run marks the player; this start has no server
+		[Fact] // The account id the game server gave at the first run marks the player; this start has no server
 		public void ReturningPlayerEntersTheLobbyOnSavedDataAfterTheServerWait()
 		{
 			string[] s = Screens(LobbyJobsTests.Returning(), "wait 3\nscreen\nwait 12\nscreen\nwait 10\nscreen");
@@ -88,7 +88,7 @@ namespace Game.Tests
 			Assert.Contains("txtLevel \"Level 2\"", Under(s[2], "LevelInfoPopup"));
 		}
 
-		[Fact] // T8
+		[Fact]
 		public void BackOnTheTitleAsksToQuit()
 		{
 			string[] s = Screens(HostProcess.NewDataFolder(), Agree + "key Escape\nwait 1\nscreen\nkey Escape\nwait 1\nscreen\n"

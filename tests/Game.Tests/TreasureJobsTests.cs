@@ -7,11 +7,11 @@ using static Game.Tests.TitleJobsTests;
 
 namespace Game.Tests
 {
-	// The treasure map with the game-server stand-in (L8, P11), at the wall clock's pace.
+	// The treasure map with the game-server stand-in, at the wall clock's pace.
 	public class TreasureJobsTests
 	{
 		[Fact]
-		public void L8_P11_TreasureLevelsAdvanceOnTheMapAndTheLastOnesChestPays()
+		public void TreasureLevelsAdvanceOnTheMapAndTheLastOnesChestPays()
 		{
 			// An account this device played before: at level 11 (levels 1–10 cleared, gacha tried), the treasure map open to it.
 			string device = Guid.NewGuid().ToString("N"), stateFile = ReturningPlayer(device, 11);
