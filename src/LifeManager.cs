@@ -130,10 +130,10 @@ public class LifeManager : Singleton<LifeManager>
 		}
 		if (isCoinADWaiting)
 		{
-			int num = GameUtils.ConvertToTimestamp(DateTime.UtcNow);
+			int now = GameUtils.ConvertToTimestamp(DateTime.UtcNow);
 			// The reward is ready once a full adCoinFeedTime (14400 s by default) has passed since
 			// AdCoinLifeTick.
-			if ((num - AdCoinLifeTick) / adCoinFeedTime > 0)
+			if ((now - AdCoinLifeTick) / adCoinFeedTime > 0)
 			{
 				AdCoinLifeTick = GameUtils.ConvertToTimestamp(DateTime.UtcNow);
 				isCoinADWaiting = false;
@@ -347,10 +347,9 @@ public class LifeManager : Singleton<LifeManager>
 		}
 		if (isMedalBuff == 1)
 		{
-			DateTime date = DateTime.UtcNow;
-			int num = GameUtils.ConvertToTimestamp(date);
+			int now = GameUtils.ConvertToTimestamp(DateTime.UtcNow);
 			// The buff ends once a full medalBuffTime has passed; the tick is reset to now.
-			if ((num - lastMedalTick) / medalBuffTime > 0)
+			if ((now - lastMedalTick) / medalBuffTime > 0)
 			{
 				isMedalBuff = 0;
 				lastMedalTick = GameUtils.ConvertToTimestamp(DateTime.UtcNow);
@@ -377,9 +376,8 @@ public class LifeManager : Singleton<LifeManager>
 		}
 		if (isTurtleBuff == 1)
 		{
-			DateTime date = DateTime.UtcNow;
-			int num = GameUtils.ConvertToTimestamp(date);
-			if ((num - lastTurtleTick) / TurtleBuffTime > 0)
+			int now = GameUtils.ConvertToTimestamp(DateTime.UtcNow);
+			if ((now - lastTurtleTick) / TurtleBuffTime > 0)
 			{
 				isTurtleBuff = 0;
 				lastTurtleTick = GameUtils.ConvertToTimestamp(DateTime.UtcNow);
@@ -399,9 +397,8 @@ public class LifeManager : Singleton<LifeManager>
 		}
 		if (isUFOBuff == 1)
 		{
-			DateTime date = DateTime.UtcNow;
-			int num = GameUtils.ConvertToTimestamp(date);
-			if ((num - lastUFOTick) / UFOBuffTime > 0)
+			int now = GameUtils.ConvertToTimestamp(DateTime.UtcNow);
+			if ((now - lastUFOTick) / UFOBuffTime > 0)
 			{
 				isUFOBuff = 0;
 				lastUFOTick = GameUtils.ConvertToTimestamp(DateTime.UtcNow);
@@ -421,9 +418,8 @@ public class LifeManager : Singleton<LifeManager>
 		}
 		if (isOneMoveBuff == 1)
 		{
-			DateTime date = DateTime.UtcNow;
-			int num = GameUtils.ConvertToTimestamp(date);
-			if ((num - lastOneMoveTick) / OneMoveBuffTime > 0)
+			int now = GameUtils.ConvertToTimestamp(DateTime.UtcNow);
+			if ((now - lastOneMoveTick) / OneMoveBuffTime > 0)
 			{
 				isOneMoveBuff = 0;
 				// The worn costume item is cleared when this buff ends.
@@ -447,11 +443,10 @@ public class LifeManager : Singleton<LifeManager>
 		// refill time.
 		if (isFreeLife == 1)
 		{
-			DateTime date = DateTime.UtcNow;
-			int num = GameUtils.ConvertToTimestamp(date);
+			int now = GameUtils.ConvertToTimestamp(DateTime.UtcNow);
 			// Integer division is above zero only once a full freeFeedTime has passed since
 			// lastLifeTick.
-			if ((num - lastLifeTick) / freeFeedTime > 0)
+			if ((now - lastLifeTick) / freeFeedTime > 0)
 			{
 				// When unlimited lives end, the heart count is refilled to 5 and normal refill
 				// resumes from now.
@@ -488,16 +483,15 @@ public class LifeManager : Singleton<LifeManager>
 		// returned.
 		if (GetCurrentHeartCount() < maxLifeCount)
 		{
-			DateTime date2 = DateTime.UtcNow;
-			int num2 = GameUtils.ConvertToTimestamp(date2);
+			int now = GameUtils.ConvertToTimestamp(DateTime.UtcNow);
 			// Whole elapsed intervals since the last tick, e.g. 2500 s at 1200 s per heart gives 2
 			// hearts and leaves 100 s over.
-			int num3 = (num2 - lastLifeTick) / feedHeartTimeSec;
-			if (num3 > 0)
+			int earnedLives = (now - lastLifeTick) / feedHeartTimeSec;
+			if (earnedLives > 0)
 			{
 				// Several intervals can pass while the app is closed; the clamp keeps the count
 				// within 0 to 5.
-				life = Mathf.Clamp(life + num3, 0, 5);
+				life = Mathf.Clamp(life + earnedLives, 0, 5);
 				// The tick is reset to now rather than advanced by whole intervals, so the
 				// leftover seconds of a partial interval are dropped.
 				lastLifeTick = GameUtils.ConvertToTimestamp(DateTime.UtcNow);
@@ -624,15 +618,15 @@ public class LifeManager : Singleton<LifeManager>
 		// e.g. 125 gives 02:05.
 		if (restTime >= 3600)
 		{
-			int num = restTime / 60 / 60;
+			int hours = restTime / 60 / 60;
 			// Minutes are taken from what is left after whole hours, e.g. (3725 - 3600) / 60 = 2.
-			int num2 = (restTime - 3600 * num) / 60;
-			int num3 = restTime % 60;
-			return num + ":" + num2.ToString("D2") + ":" + num3.ToString("D2");
+			int minutes = (restTime - 3600 * hours) / 60;
+			int seconds = restTime % 60;
+			return hours + ":" + minutes.ToString("D2") + ":" + seconds.ToString("D2");
 		}
-		int num4 = restTime / 60;
-		int num5 = restTime % 60;
-		return num4.ToString("D2") + ":" + num5.ToString("D2");
+		int wholeMinutes = restTime / 60;
+		int restSeconds = restTime % 60;
+		return wholeMinutes.ToString("D2") + ":" + restSeconds.ToString("D2");
 	}
 
 	public void SetLastHeartTime(DateTime date)
@@ -814,9 +808,9 @@ public class LifeManager : Singleton<LifeManager>
 		{
 			// Only whole seconds are taken off; the remainder carries to the next step, e.g. 2.3 s
 			// takes 2 and keeps 0.3.
-			int num = (int)Mathf.Floor(aws_elapsedSec);
+			int wholeSeconds = (int)Mathf.Floor(aws_elapsedSec);
 			aws_elapsedSec %= 1f;
-			GameGlobalData.awsChallengeInfo.remain_time.Value -= num;
+			GameGlobalData.awsChallengeInfo.remain_time.Value -= wholeSeconds;
 		}
 	}
 
@@ -829,9 +823,9 @@ public class LifeManager : Singleton<LifeManager>
 		{
 			// Whole seconds are passed to listeners and the fraction is kept, so no time is lost
 			// across calls.
-			int obj = (int)Mathf.Floor(elapsedSec);
+			int wholeSeconds = (int)Mathf.Floor(elapsedSec);
 			elapsedSec %= 1f;
-			OnTicking(obj);
+			OnTicking(wholeSeconds);
 		}
 	}
 

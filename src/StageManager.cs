@@ -391,7 +391,7 @@ public class StageManager : Singleton<StageManager>, IEventDynamicScrollRect
         Transform st = null;
         // The item height comes from the last spawned stage's LayoutElement. 2048 is used only if
         // the window size is zero and nothing is spawned.
-        var obj = 2048f;
+        var itemHeight = 2048f;
 
         var objList = new List<GameObject>();
 
@@ -420,7 +420,7 @@ public class StageManager : Singleton<StageManager>, IEventDynamicScrollRect
         for (var i = 0; i < StageRectOcclusion.MaxContentSize; i++)
         {
             st = PoolManager.Pools["PoolManager_Stage"].Spawn("Stage");
-            obj = st.GetComponent<LayoutElement>().minHeight;
+            itemHeight = st.GetComponent<LayoutElement>().minHeight;
             st.GetComponent<Stage>().currentStageNumber = visibleMinStageTemp + i;
             st.GetComponent<Stage>().Refresh();
             st.SetParent(stageScroll.content, false);
@@ -432,7 +432,7 @@ public class StageManager : Singleton<StageManager>, IEventDynamicScrollRect
         // The scroll works with zero-based indices, hence tempStage - 1 and visibleMinStageTemp -
         // 1.
         stageScroll.Init(this, tempStage - 1, objList, visibleMinStageTemp - 1, GameGlobalData.VisibleMaxStage,
-            obj, 0f, 1, 0, 0, 0);
+            itemHeight, 0f, 1, 0, 0, 0);
         // Shrinks the content height by 512 - 150 = 362 after Init has sized it.
         stageScroll.content.sizeDelta = new Vector2(stageScroll.content.sizeDelta.x, stageScroll.content.sizeDelta.y - 512 + 150);
     }
@@ -1075,7 +1075,7 @@ public class StageManager : Singleton<StageManager>, IEventDynamicScrollRect
         var stages = stageScroll.content.GetComponentsInChildren<Stage>(false);
 
         var findStage = (level - 1) / 15 + 1;
-        var num = 0;
+        var ballIndex = 0;
 
         try
         {
@@ -1086,14 +1086,14 @@ public class StageManager : Singleton<StageManager>, IEventDynamicScrollRect
                     // Index within the stage, from the rule (level - 1) / 15 + 1. Level 16 gives
                     // 16 % 15 - 1 = 0, the first ball of stage 2. Level 30 gives 30 % 15 == 0, so
                     // it takes the stage's last ball instead of index -1.
-                    num = level % 15 - 1;
+                    ballIndex = level % 15 - 1;
                     if (level % 15 == 0)
                     {
-                        num = stages[i].levelBallList.Count - 1;
+                        ballIndex = stages[i].levelBallList.Count - 1;
                     }
 
                     // If several active stages share the number, the last one wins.
-                    findTransform = stages[i].levelBallList[num];
+                    findTransform = stages[i].levelBallList[ballIndex];
                 }
             }
         }
