@@ -8,19 +8,21 @@ using Xunit;
 namespace Game.Tests
 {
 	// Each lobby popup opens from its id through PopupManager.Showpopup and closes, walked in one run with no game
-	// server. An id that ClosePopup leaves to the popup's own button (28-33, 65, 74, 84) is closed by that button.
+	// server. An id that ClosePopup leaves to the popup's own button (28-33, 65, 84) is closed by that button. The
+	// rankings (12) need the server, so their failed requests close them and the connection popup takes their place (closed
+	// at once, as its tween is still running).
 	// In game, each id queued in POPUP_DEFINE opens its in-game popup (GameManager) and closes.
 	public class PopupJobsTests
 	{
 		const string Popups = "1 LevelInfoPopup,3 CoinShopPopup,4 ConnetionPopup,5 InvitePopup,7 LifeShopPopup,9 LobbyItemShopPopup,"
-			+ "10 MessagePopup,11 OptionPopup,12 RankingPopup,13 SendLifePopup,15 AskLifePopup,22 FBLoginSuccessPopup,23 LifeFullPopup,"
+			+ "10 MessagePopup,11 OptionPopup,12 ConnetionPopup.TweenCompClose,13 SendLifePopup,15 AskLifePopup,22 FBLoginSuccessPopup,23 LifeFullPopup,"
 			+ "25 FBLoginPopup,26 FreeLifePopup,27 LeagueRankingPopup,28 LeagueInformPopup.OKButton,29 LeagueInformPopup.OKButton,"
 			+ "30 LeagueInformPopup.OKButton,31 LeagueRewardPopup.Close,32 LeagueResultPopup.Close,33 LeagueInformPopup.OKButton,"
 			+ "36 QuestPopup,38 BunnyQuestPopup,39 StarterPackPopup,40 ReviewPopup,41 ReviewSorryPopup,42 CrossPromotionPopup,"
 			+ "43 AdRewardPopup,44 AdExhaustedPopup,47 map,48 TrophyContestPopup,49 LobbyItemRecommedPopup,51 TreasureBoxLevelInfoPopup,"
 			+ "52 TreasureOpenPopup,55 TreasureRewardInfoPopup,58 TreasureEndPopup,63 CoinShopADPopup,65 WelcomeBackPopup.Close,"
-			+ "67 OneClearPopup,70 AskPushPopup,71 GachaPopup,72 CostumePopup,74 WelcomeBackOver7DaysRewardPopup.Close,"
-			+ "75 WelcomeBackOver7DaysInformPopup,76 InviteFriendsPopup,77 ShareIntroPopup,78 ShareRewardPopup,80 AwsChallengeProgressPopup,"
+			+ "67 OneClearPopup,70 AskPushPopup,71 GachaPopup,72 CostumePopup,"
+			+ "76 InviteFriendsPopup,77 ShareIntroPopup,78 ShareRewardPopup,80 AwsChallengeProgressPopup,"
 			+ "84 EventSaleCompletePopup.Close,86 CrownComingSoonPopup,87 CrownInfoPopup,89 CrownRankingPopup,92 DailyMissionInfoPopup";
 
 		// The level-fail popup closes to the lobby, so it comes last; 104 (treasure clear) needs a treasure level.
@@ -71,9 +73,10 @@ namespace Game.Tests
 
 		// Opened only when the account or the server's data makes them active (restored purchases 94 and buy-2-get-1 99 follow
 		// a paid purchase: PurchaseJobsTests; the AWS challenge's 79/81 need a running challenge, and the lobby no longer
-		// starts one). The update prompt (46) has only its own close.
+		// starts one; the welcome-back box 74 and its progress 75 need the days away). The update prompt (46) has only its
+		// own close.
 		const string ServerPopups = "46 ForceUpdatePopup.Close,50 CoinSaleInfoPopup,67 OneClearPopup,68 NoticePopup,83 EventSalePopup,85 OptimoveTargetingPopup,95 TelviLixCrossPromotionPopup,"
-			+ "97 PiggyBankPopup,98 EventMissionPopup,100 RemoveAdPopup";
+			+ "97 PiggyBankPopup,98 EventMissionPopup,100 RemoveAdPopup,75 WelcomeBackOver7DaysInformPopup";
 
 		// A player at level 46 (the levels before cleared) and, for this run, a catalogue with a coin sale, a notice, an event
 		// sale of three packages, a targeted plus pack, the studio cross promotion (its pictures as files) and the remove-ads
