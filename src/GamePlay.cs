@@ -691,6 +691,7 @@ public class GamePlay : Singleton<GamePlay> {
                 if (!gameData.TryGetValue("moves_crystal", out moveCount))
                 {
                     Debug.LogError($"[GamePlay] level {GameGlobalData.NowPlayLevel}'s moves_crystal is missing!!");
+                    moveCount = gameData ["moves"];
                 }
 				Singleton<ScoreManager>.Instance.scoreText.gameObject.SetActive (false);
 			}

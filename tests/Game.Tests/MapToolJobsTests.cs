@@ -12,7 +12,7 @@ namespace Game.Tests
 	{
 		// Logged in, the map tool opens; a drag and a press paint red blocks, a blue stripe and a yellow drop cell go on,
 		// a right press clears one red, Ctrl+S saves; the drop cell takes colour 4 and Ctrl+S saves again; GamePlay plays the saved
-		// board and pause returns to the tool.
+		// board, and its challenge too; pause returns to the tool.
 		[Fact]
 		public void PaintedBoardIsSavedAndPlayed()
 		{
@@ -42,6 +42,11 @@ namespace Game.Tests
 				call UnityEngine.SceneManagement.SceneManager.LoadScene GamePlay
 				wait 5
 				screen
+				call GamePlay.ClearBtn 3
+				wait 5
+				call LevelClearPopup.OnChallengeButtonClick
+				wait 8
+				screen
 				call UIManager.PauseButton
 				wait 1
 				screen
@@ -61,7 +66,11 @@ namespace Game.Tests
 			Assert.StartsWith("scene GamePlay", screens[1]);
 			Assert.Equal(new[] { "0,0 Red", "0,1 Red", "0,2 Blue Stripe1", "0,3 Red" },
 				Regex.Matches(screens[1], @"(?m)^\s*Block (\d,\d .+?)\r?$").Select(m => m.Groups[1].Value).OrderBy(s => s));
-			Assert.StartsWith("scene MapToolScene3", screens[2]);
+			// Cleared, its crystal challenge plays the board with its moves, as the level has no moves_crystal.
+			Assert.StartsWith("scene GamePlay", screens[2]);
+			Assert.Contains("txtMoves \"20\"", screens[2]);
+			Assert.Equal(4, Regex.Matches(screens[2], @"(?m)^\s*Block \d,\d ").Count);
+			Assert.StartsWith("scene MapToolScene3", screens[3]);
 		}
 	}
 }
