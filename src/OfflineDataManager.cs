@@ -161,9 +161,9 @@ public class OfflineDataManager : Singleton<OfflineDataManager>
             notifierSyncSuccess(result);
         }
 
-        // Success clears only the success callbacks. Failure callbacks stay attached and may fire
-        // on a later failure; the reverse also holds.
+        // Both lists are cleared, so the callers of this sync are not told of a later one.
         notifierSyncSuccess = null;
+        notifierSyncFail = null;
     }
 
     void OnSyncFailed()
@@ -174,6 +174,7 @@ public class OfflineDataManager : Singleton<OfflineDataManager>
             notifierSyncFail();
         }
 
+        notifierSyncSuccess = null;
         notifierSyncFail = null;
     }
 }
